@@ -1,9 +1,3 @@
-using Android.App;
-using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -498,13 +492,13 @@ namespace InfiniteCave
                             else
                             {
                                 errorScreen = new MessageBoxScreen("Error", "Error saving game", "Okay");
-                                InfiniteCaveGame.SendErrorEvent("");
+                                InfiniteCaveGame.SendErrorEvent("", null);
                             }
                         }
                         else
                         {
                             errorScreen = new MessageBoxScreen("Error", "Error saving game", "Okay");
-                            InfiniteCaveGame.SendErrorEvent("");
+                            InfiniteCaveGame.SendErrorEvent("", null);
                         }
                     });
 

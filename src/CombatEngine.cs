@@ -2197,7 +2197,7 @@ namespace InfiniteCave
                     }
                     break;
                 case "OnTurn":
-                    if (reactive.type == ReactiveEffect.ReactiveType.START_TURN)
+                    if (reactive.type == ReactiveEffect.ReactiveType.ON_TURN)
                     {
                         // OnTurn and AfterTurn look only at the first combatant of the Target set,
                         // so that set must not be empty.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Android.Graphics;
 using InfiniteCave.GameData;
 using Microsoft.Xna.Framework;
 

@@ -5,8 +5,6 @@ using System.Text;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Android.OS;
 
 using Android.Gms.Common.Apis;
@@ -15,9 +13,6 @@ using Android.Gms.Games;
 using Android.Gms.Drive;
 using Android.Gms.Games.Snapshot;
 using Android.Gms.Common;
-using Android.Content.Res;
-using Android.Database;
-using Android.Provider;
 
 using InfiniteCave;
 using Android.Graphics;

@@ -1,21 +1,7 @@
 using System;
 
-using Android.App;
-using Android.Content;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
-using Android.OS;
 
-using Android.Gms.Common.Apis;
-using Android.Gms.Games;
 
-using Android.Gms.Drive;
-using Android.Gms.Games.Snapshot;
-using Android.Gms.Common;
-using Android.Content.Res;
-using Android.Database;
-using Android.Provider;
 
 using Android.Graphics;
 

@@ -8,8 +8,6 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Android.Net;
-using Android.OS;
 using InfiniteCave.GameData;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.Xna.Framework;
@@ -52,7 +50,7 @@ namespace InfiniteCave {
     public static string LeaderboardName;
     public static string OriginalLeaderboardName;
     public InfiniteCaveGame() {
-      LeaderboardService.UpdateEndpointsAsync(false, InfiniteCaveGame.Version);
+      LeaderboardService.UpdateEndpointsAsync(false, InfiniteCaveGame.Version, null);
 
       IsMouseVisible = true;
 
@@ -282,7 +280,7 @@ namespace InfiniteCave {
     protected override void OnDeactivated(object sender, EventArgs args) {
       screenManager.JoinThreads();
       if (Session.IsActive) {
-        Session.SaveSession(null, threaded: true);
+        Session.SaveSession(null, autoSave: true);
         Session.singleton.elapsedSeconds += (int)(DateTime.Now - Session.singleton.startTime).TotalSeconds;
       }
       base.OnDeactivated(sender, args);

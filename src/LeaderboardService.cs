@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Plugin.CurrentActivity;
 using System;
 using System.IO;
 using System.Net;

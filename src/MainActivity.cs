@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Text;
 using Android.Util;
 using Android.Views;
-using Android.Webkit;
 using Android.Widget;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content;
 
@@ -21,7 +18,7 @@ using Android.Gms.Ads;
 using Android.Gms.Common.Apis;
 
 using Plugin.InAppBilling;
-using Plugin.CurrentActivity;
+using InfiniteCaveMonoAndroid;
 using Newtonsoft.Json;
 
 namespace InfiniteCave
@@ -124,10 +121,8 @@ namespace InfiniteCave
 
             fl.AddView((View)(game.Services.GetService(typeof(View))));
             SetContentView(fl);
-            game.Run();
             // Every static member here reads _instance, so none of them may run before this
-            // assignment. It is set after game.Run(), so anything that game.Run() triggers
-            // synchronously cannot use them yet.
+            // assignment. game.Run() comes last, once everything below is set up.
             _instance = this;
 
             View gameView = _instance.Window.DecorView;
@@ -146,6 +141,7 @@ namespace InfiniteCave
             googlePlayHelper = new GooglePlayHelper(this);
 
             googlePlayHelper.Initialize();
+            game.Run();
         }
 
         public static void CreateBannerAd()

@@ -1,5 +1,4 @@
 using InfiniteCave.GameData;
-using InfiniteCave.PerformanceTracking;
 using Microsoft.Xna.Framework.Content;
 using System;
 using System.Collections.Generic;

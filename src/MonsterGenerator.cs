@@ -1,6 +1,4 @@
-using InfiniteCave.Content;
 using InfiniteCave.GameData;
-using InfiniteCave.PerformanceTracking;
 using Microsoft.Xna.Framework.Content;
 using System;
 using System.Linq;

@@ -6,9 +6,6 @@ using System.Runtime.Serialization.Json;
 using System.IO;
 using InfiniteCave.GameData;
 using System.Threading;
-using Android.Content;
-using Android.Widget;
-using Android.OS;
 
 namespace InfiniteCave
 {

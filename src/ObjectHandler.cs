@@ -1,4 +1,3 @@
-using InfiniteCave.Content;
 using Microsoft.Xna.Framework.Content;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static InfiniteCave.ObjectInfo;
 using InfiniteCave.GameData;
-using static InfiniteCave.DataReader;
 
 namespace InfiniteCave
 {

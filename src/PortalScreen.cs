@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Newtonsoft.Json;
 using InfiniteCave.GameData;
-using InfiniteCave.PlayerData;
-using InfiniteCave.CaveBuilding;
 
 namespace InfiniteCave
 {

@@ -1957,7 +1957,7 @@ namespace InfiniteCave
         /// <param name="patternSplit">Character for splitting the pattern</param>
         /// <param name="tagsSplit">Character for splitting the tags</param>
         /// <returns>Whether the tags match the pattern</returns>
-        public static bool MatchTags(string pattern, string tags, char patternSplit, char tagsSplit)
+        public static bool MatchTags(string pattern, string tags, char patternSplit = '|', char tagsSplit = ' ')
         {
             bool matches = true;
             List<string> splitTags = new List<string>(tags.Split(tagsSplit));

@@ -544,6 +544,12 @@ namespace InfiniteCaveMonoAndroid {
             }
         }
         
+        public class Mipmap {
+            
+            // aapt resource value: 0x7f0b0000
+            public const int ic_google_plus__colored = 2131427328;
+        }
+        
         public class String {
             
             // aapt resource value: 0x7f050018
