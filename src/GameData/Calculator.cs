@@ -12,7 +12,7 @@ namespace InfiniteCave.GameData
     /// </summary>
     class Calculator
     {
-        public static double EvaluateExpression(string expression, StatCalculator lookupManager, int? seed = null)
+        public static double EvaluateExpression(string expression, StatCalculator lookupManager = null, int? seed = null)
         {
             // r stays null without a seed, so RND in an unseeded call would fail. r is reset to
             // null at the end.
