@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A piece of armor, worn in one slot.
     /// </summary>
     public class Armor : Equipment
     {
@@ -22,5 +22,10 @@ namespace InfiniteCave.GameData
             Feet,
             Shield
         }
+
+        /// <summary>
+        /// The slot the armor is worn in.
+        /// </summary>
+        public ArmorSlot Slot { get; set; }
     }
 }

@@ -7,9 +7,13 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A gear space for armor worn in one slot.
     /// </summary>
     public class ArmorSpace : EquipmentSpace
     {
+        /// <summary>
+        /// The slot the armor is worn in.
+        /// </summary>
+        public Armor.ArmorSlot ArmorSlot { get; set; }
     }
 }

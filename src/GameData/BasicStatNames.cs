@@ -7,9 +7,16 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// The registry of the basic stat codes that levels raise and base statistics hold.
     /// </summary>
-    public class BasicStatNames
+    public static class BasicStatNames
     {
+        /// <summary>
+        /// The basic stat codes, in base-statistics order.
+        /// </summary>
+        public static string[] Names
+        {
+            get { throw new NotImplementedException("[data]"); }
+        }
     }
 }

@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// Anyone who stands on a map: the party's players, monsters and quest NPCs.
     /// </summary>
     public class Character
     {
@@ -24,6 +24,55 @@ namespace InfiniteCave.GameData
             Casting,
             Hit,
             Dead
+        }
+
+        /// <summary>
+        /// The name shown in menus, dialogue and combat.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The content name this character is saved and counted under.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string AssetName { get; set; }
+
+        /// <summary>
+        /// What the character is doing right now.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public CharacterState State { get; set; }
+
+        /// <summary>
+        /// The way the character faces on the map.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public Direction Direction { get; set; }
+
+        /// <summary>
+        /// The sprite drawn on the map while standing.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public AnimatingSprite MapSprite { get; set; }
+
+        /// <summary>
+        /// The sprite drawn on the map while walking; null uses MapSprite.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public AnimatingSprite WalkingSprite { get; set; }
+
+        /// <summary>
+        /// The shadow drawn under the character on the map.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public Texture2D ShadowTexture { get; set; }
+
+        /// <summary>
+        /// Sets State to Walking or Still and plays the map animation for Direction.
+        /// </summary>
+        public void ResetAnimation(bool isMoving)
+        {
+            throw new NotImplementedException("[data]");
         }
     }
 }

@@ -7,9 +7,23 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A character class: its name, whether it casts spells, and its three skill sets.
     /// </summary>
     public class CharacterClass
     {
+        /// <summary>
+        /// The class name.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// True for spell casters (Spell/MP), false for skill users (Skill/EN).
+        /// </summary>
+        public bool MagicUser { get; set; }
+
+        /// <summary>
+        /// The skill sets a level can be taken in.
+        /// </summary>
+        public SkillSet[] SkillSets { get; set; }
     }
 }

@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A consumable piece of gear, used through its skill's main active.
     /// </summary>
     public class Item : Gear
     {

@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A gear space for consumable items.
     /// </summary>
     public class ItemSpace : GearSpace
     {

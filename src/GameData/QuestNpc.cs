@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A non-player character on a map who gives out quests.
     /// </summary>
     public class QuestNpc : Character
     {

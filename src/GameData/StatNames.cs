@@ -7,9 +7,24 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// The registry of stat codes (SPD, STR, CHP, ...) and their indexes.
     /// </summary>
-    public class StatNames
+    public static class StatNames
     {
+        /// <summary>
+        /// How many stats there are.
+        /// </summary>
+        public static int Length
+        {
+            get { throw new NotImplementedException("[data]"); }
+        }
+
+        /// <summary>
+        /// The index of a stat code.
+        /// </summary>
+        public static int GetStatIndex(string stat)
+        {
+            throw new NotImplementedException("[data]");
+        }
     }
 }

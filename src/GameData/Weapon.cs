@@ -7,9 +7,23 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A weapon, with the sound cues it plays in combat.
     /// </summary>
     public class Weapon : Equipment
     {
+        /// <summary>
+        /// Cue played when the weapon swings.
+        /// </summary>
+        public string SwingCueName { get; set; }
+
+        /// <summary>
+        /// Cue played when the weapon hits.
+        /// </summary>
+        public string HitCueName { get; set; }
+
+        /// <summary>
+        /// Cue played when the weapon is blocked.
+        /// </summary>
+        public string BlockCueName { get; set; }
     }
 }

@@ -7,9 +7,23 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A gear space for weapons, with the sound cues its weapons play.
     /// </summary>
     public class WeaponSpace : EquipmentSpace
     {
+        /// <summary>
+        /// Cue played when the weapon swings.
+        /// </summary>
+        public string SwingCueName { get; set; }
+
+        /// <summary>
+        /// Cue played when the weapon hits.
+        /// </summary>
+        public string HitCueName { get; set; }
+
+        /// <summary>
+        /// Cue played when the weapon is blocked.
+        /// </summary>
+        public string BlockCueName { get; set; }
     }
 }
