@@ -7,9 +7,57 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A treasure chest: its gold, its gear (generated from its seed and levels) and its texture.
     /// </summary>
     public class Chest
     {
+        /// <summary>
+        /// The name of the chest.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The gold in the chest.
+        /// </summary>
+        public int Gold { get; set; }
+
+        /// <summary>
+        /// The texture drawn on the map.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public Texture2D Texture { get; set; }
+
+        /// <summary>
+        /// The seed the contents are generated from.
+        /// </summary>
+        public int Seed { get; set; }
+
+        /// <summary>
+        /// The lowest level of generated gear.
+        /// </summary>
+        public int MinLevel { get; set; }
+
+        /// <summary>
+        /// The highest level of generated gear.
+        /// </summary>
+        public int MaxLevel { get; set; }
+
+        /// <summary>
+        /// Whether the contents have been generated.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public bool Generated { get; set; }
+
+        /// <summary>
+        /// The gear left in the chest; null until the chest is generated.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public List<ContentEntry<Gear>> Entries { get; set; }
+
+        /// <summary>
+        /// The gear the chest was generated with; null until the chest is generated.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public List<ContentEntry<Gear>> OriginalEntries { get; set; }
     }
 }

@@ -7,9 +7,13 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A fight with set monsters, standing on a map tile.
     /// </summary>
     public class FixedCombat
     {
+        /// <summary>
+        /// The monsters of the fight; the first is drawn on the map.
+        /// </summary>
+        public List<ContentEntry<Monster>> Entries { get; set; } = new List<ContentEntry<Monster>>();
     }
 }

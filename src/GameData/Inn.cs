@@ -7,9 +7,14 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// An inn where the party rests for a charge per player.
     /// </summary>
     public class Inn
     {
+        /// <summary>
+        /// The gold charged for each player; set from the deepest level on each visit.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public int ChargePerPlayer { get; set; }
     }
 }

@@ -7,9 +7,35 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A range of whole numbers that a random value is drawn from.
     /// </summary>
-    public class Int32Range
+    public struct Int32Range
     {
+        /// <summary>
+        /// The lowest value.
+        /// </summary>
+        public int Minimum;
+
+        /// <summary>
+        /// The highest value.
+        /// </summary>
+        public int Maximum;
+
+        /// <summary>
+        /// Creates a range from its lowest and highest values.
+        /// </summary>
+        public Int32Range(int minimum, int maximum)
+        {
+            Minimum = minimum;
+            Maximum = maximum;
+        }
+
+        /// <summary>
+        /// Draws a random value in the range.
+        /// </summary>
+        public int GenerateValue(Random random)
+        {
+            throw new NotImplementedException("[data]");
+        }
     }
 }

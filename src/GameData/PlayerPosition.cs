@@ -7,9 +7,39 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// Where the party leader stands on the map: tile, offset into it and facing.
     /// </summary>
     public class PlayerPosition
     {
+        /// <summary>
+        /// The way the leader faces.
+        /// </summary>
+        public Direction Direction { get; set; }
+
+        /// <summary>
+        /// The tile the leader stands on.
+        /// </summary>
+        public Point TilePosition { get; set; }
+
+        /// <summary>
+        /// The offset in pixels from the tile while moving.
+        /// </summary>
+        public Vector2 TileOffset { get; set; }
+
+        /// <summary>
+        /// Whether the leader is moving.
+        /// </summary>
+        public bool IsMoving { get; set; }
+
+        /// <summary>
+        /// The leader's position on the screen.
+        /// </summary>
+        public Vector2 ScreenPosition
+        {
+            get
+            {
+                throw new NotImplementedException("[world]");
+            }
+        }
     }
 }

@@ -7,9 +7,13 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A store selling gear, in categories.
     /// </summary>
     public class Store
     {
+        /// <summary>
+        /// The categories of gear the store sells.
+        /// </summary>
+        public List<StoreCategory> StoreCategories { get; set; } = new List<StoreCategory>();
     }
 }

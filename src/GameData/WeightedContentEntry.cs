@@ -7,9 +7,13 @@ using Microsoft.Xna.Framework.Content;
 namespace InfiniteCave.GameData
 {
     /// <summary>
-    /// TODO
+    /// A content entry with a weight for random picks (the monsters of a random combat).
     /// </summary>
     public class WeightedContentEntry<T> : ContentEntry<T>
     {
+        /// <summary>
+        /// The relative chance of picking this entry.
+        /// </summary>
+        public int Weight { get; set; }
     }
 }
