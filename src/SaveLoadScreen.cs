@@ -8,7 +8,7 @@ using InfiniteCave.GameData;
 namespace InfiniteCave
 {
     /// <summary>
-    /// TODO
+    /// Lists the local save slots to save into or load from.
     /// </summary>
     class SaveLoadScreen : GameScreen
     {
@@ -20,5 +20,33 @@ namespace InfiniteCave
             Save,
             Load
         }
+
+        #region GameScreen Overrides
+
+        /// <summary>
+        /// Loads the save list textures and lays out the slots.
+        /// </summary>
+        public override void LoadContent()
+        {
+            throw new NotImplementedException("[world]");
+        }
+
+        /// <summary>
+        /// Selects, saves, loads or deletes a slot.
+        /// </summary>
+        public override void HandleInput()
+        {
+            throw new NotImplementedException("[world]");
+        }
+
+        /// <summary>
+        /// Draws the save slots and buttons.
+        /// </summary>
+        public override void Draw(GameTime gameTime)
+        {
+            throw new NotImplementedException("[world]");
+        }
+
+        #endregion
     }
 }
