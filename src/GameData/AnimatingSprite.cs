@@ -12,10 +12,29 @@ namespace InfiniteCave.GameData
     public class AnimatingSprite
     {
         /// <summary>
+        /// Asset name of the sprite sheet, loaded into Texture when first used.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string TextureName { get; set; }
+
+        private Texture2D texture;
+
+        /// <summary>
         /// The sprite sheet.
         /// </summary>
         [ContentSerializerIgnore]
-        public Texture2D Texture { get; set; }
+        public Texture2D Texture
+        {
+            get
+            {
+                if (texture == null && !string.IsNullOrEmpty(TextureName))
+                {
+                    texture = GearGenerator.ContentManager.Load<Texture2D>(TextureName);
+                }
+                return texture;
+            }
+            set { texture = value; }
+        }
 
         /// <summary>
         /// Size of one frame in pixels.

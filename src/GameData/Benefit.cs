@@ -17,15 +17,53 @@ namespace InfiniteCave.GameData
         public string Name { get; set; }
 
         /// <summary>
+        /// Asset name of the benefit's skill space.
+        /// </summary>
+        public string BenefitSpaceContentName { get; set; }
+
+        private SkillSpace benefitSpace;
+
+        /// <summary>
         /// The skill space the benefit's skill is generated from.
         /// </summary>
-        public SkillSpace BenefitSpace { get; set; }
+        [ContentSerializerIgnore]
+        public SkillSpace BenefitSpace
+        {
+            get
+            {
+                if (benefitSpace == null && !string.IsNullOrEmpty(BenefitSpaceContentName))
+                {
+                    benefitSpace = GearGenerator.ContentManager.Load<SkillSpace>(BenefitSpaceContentName);
+                }
+                return benefitSpace;
+            }
+            set { benefitSpace = value; }
+        }
+
+        /// <summary>
+        /// Asset name of the paired curse; empty when there is none.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string CurseContentName { get; set; }
+
+        private Benefit curse;
 
         /// <summary>
         /// The curse paired with this benefit, or null.
         /// </summary>
-        [ContentSerializer(Optional = true)]
-        public Benefit Curse { get; set; }
+        [ContentSerializerIgnore]
+        public Benefit Curse
+        {
+            get
+            {
+                if (curse == null && !string.IsNullOrEmpty(CurseContentName))
+                {
+                    curse = GearGenerator.ContentManager.Load<Benefit>(CurseContentName);
+                }
+                return curse;
+            }
+            set { curse = value; }
+        }
 
         /// <summary>
         /// Skill level added per gear level.

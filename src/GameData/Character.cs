@@ -62,10 +62,29 @@ namespace InfiniteCave.GameData
         public AnimatingSprite WalkingSprite { get; set; }
 
         /// <summary>
+        /// Asset name of the map shadow.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string ShadowTextureName { get; set; }
+
+        private Texture2D shadowTexture;
+
+        /// <summary>
         /// The shadow drawn under the character on the map.
         /// </summary>
         [ContentSerializerIgnore]
-        public Texture2D ShadowTexture { get; set; }
+        public Texture2D ShadowTexture
+        {
+            get
+            {
+                if (shadowTexture == null && !string.IsNullOrEmpty(ShadowTextureName))
+                {
+                    shadowTexture = GearGenerator.ContentManager.Load<Texture2D>(ShadowTextureName);
+                }
+                return shadowTexture;
+            }
+            set { shadowTexture = value; }
+        }
 
         /// <summary>
         /// Sets State to Walking or Still and plays the map animation for Direction.

@@ -22,10 +22,29 @@ namespace InfiniteCave.GameData
         public int Gold { get; set; }
 
         /// <summary>
+        /// Asset name of the chest texture.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string TextureName { get; set; }
+
+        private Texture2D texture;
+
+        /// <summary>
         /// The texture drawn on the map.
         /// </summary>
         [ContentSerializerIgnore]
-        public Texture2D Texture { get; set; }
+        public Texture2D Texture
+        {
+            get
+            {
+                if (texture == null && !string.IsNullOrEmpty(TextureName))
+                {
+                    texture = GearGenerator.ContentManager.Load<Texture2D>(TextureName);
+                }
+                return texture;
+            }
+            set { texture = value; }
+        }
 
         /// <summary>
         /// The seed the contents are generated from.

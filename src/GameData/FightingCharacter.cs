@@ -12,9 +12,29 @@ namespace InfiniteCave.GameData
     public class FightingCharacter : Character
     {
         /// <summary>
+        /// Asset name of the character class, loaded into CharacterClass when first used.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string CharacterClassContentName { get; set; }
+
+        private CharacterClass characterClass;
+
+        /// <summary>
         /// The class whose skill sets this character levels in.
         /// </summary>
-        public CharacterClass CharacterClass { get; set; }
+        [ContentSerializerIgnore]
+        public CharacterClass CharacterClass
+        {
+            get
+            {
+                if (characterClass == null && !string.IsNullOrEmpty(CharacterClassContentName))
+                {
+                    characterClass = GearGenerator.ContentManager.Load<CharacterClass>(CharacterClassContentName);
+                }
+                return characterClass;
+            }
+            set { characterClass = value; }
+        }
 
         /// <summary>
         /// The character's level.

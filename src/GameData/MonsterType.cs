@@ -50,9 +50,29 @@ namespace InfiniteCave.GameData
         public AnimatingSprite[] CharacterSprites { get; set; }
 
         /// <summary>
+        /// Asset name of the character class, loaded into CharacterClass when first used.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string CharacterClassContentName { get; set; }
+
+        private CharacterClass characterClass;
+
+        /// <summary>
         /// The class monsters of this type level in.
         /// </summary>
-        public CharacterClass CharacterClass { get; set; }
+        [ContentSerializerIgnore]
+        public CharacterClass CharacterClass
+        {
+            get
+            {
+                if (characterClass == null && !string.IsNullOrEmpty(CharacterClassContentName))
+                {
+                    characterClass = GearGenerator.ContentManager.Load<CharacterClass>(CharacterClassContentName);
+                }
+                return characterClass;
+            }
+            set { characterClass = value; }
+        }
 
         /// <summary>
         /// Lowest level the type appears at.

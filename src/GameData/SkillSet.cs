@@ -33,9 +33,34 @@ namespace InfiniteCave.GameData
         public string Name { get; set; }
 
         /// <summary>
-        /// The skill spaces new skills are drawn from.
+        /// Asset names of the skill spaces, loaded into SkillSpaces when first used.
         /// </summary>
-        public List<SkillSpace> SkillSpaces { get; set; } = new List<SkillSpace>();
+        public List<string> SkillSpaceContentNames { get; set; } = new List<string>();
+
+        private List<SkillSpace> skillSpaces;
+
+        /// <summary>
+        /// The skill spaces new skills are drawn from; each links back to this set.
+        /// </summary>
+        [ContentSerializerIgnore]
+        public List<SkillSpace> SkillSpaces
+        {
+            get
+            {
+                if (skillSpaces == null)
+                {
+                    skillSpaces = new List<SkillSpace>();
+                    foreach (string name in SkillSpaceContentNames)
+                    {
+                        SkillSpace skillSpace = GearGenerator.ContentManager.Load<SkillSpace>(name);
+                        skillSpace.SkillSet = this;
+                        skillSpaces.Add(skillSpace);
+                    }
+                }
+                return skillSpaces;
+            }
+            set { skillSpaces = value; }
+        }
 
         /// <summary>
         /// Base draw weight of each skill space.

@@ -17,10 +17,29 @@ namespace InfiniteCave.GameData
         public string Name { get; set; }
 
         /// <summary>
+        /// Asset name of the shopkeeper's picture.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public string ShopkeeperTextureName { get; set; }
+
+        private Texture2D shopkeeperTexture;
+
+        /// <summary>
         /// The shopkeeper's picture.
         /// </summary>
         [ContentSerializerIgnore]
-        public Texture2D ShopkeeperTexture { get; set; }
+        public Texture2D ShopkeeperTexture
+        {
+            get
+            {
+                if (shopkeeperTexture == null && !string.IsNullOrEmpty(ShopkeeperTextureName))
+                {
+                    shopkeeperTexture = GearGenerator.ContentManager.Load<Texture2D>(ShopkeeperTextureName);
+                }
+                return shopkeeperTexture;
+            }
+            set { shopkeeperTexture = value; }
+        }
 
         /// <summary>
         /// The message shown after the player's name.
