@@ -42,12 +42,13 @@ namespace InfiniteCave.GameData
         public Point FrameDimensions { get; set; }
 
         /// <summary>
-        /// Frames on each row of the sheet.
+        /// Frames on each row of the sheet; animation frames are numbered from 1, row by row.
         /// </summary>
         public int FramesPerRow { get; set; }
 
         /// <summary>
-        /// Offset of the frame's anchor from the draw position.
+        /// The point of the frame (in frame pixels) that is drawn at the draw position; with
+        /// IsCentered it is measured from the frame's centre instead of its top-left corner.
         /// </summary>
         [ContentSerializer(Optional = true)]
         public Vector2 SourceOffset { get; set; }
@@ -56,10 +57,10 @@ namespace InfiniteCave.GameData
         /// Tint the sprite is drawn with.
         /// </summary>
         [ContentSerializer(Optional = true)]
-        public Color Color { get; set; }
+        public Color Color { get; set; } = Color.White;
 
         /// <summary>
-        /// Hue shift the sprite is drawn with (0-6).
+        /// Hue the sprite is tinted with (0-6 around the colour wheel); 0 means no tint.
         /// </summary>
         [ContentSerializer(Optional = true)]
         public float Chroma { get; set; }
@@ -71,7 +72,7 @@ namespace InfiniteCave.GameData
         public bool IsFlipped { get; set; }
 
         /// <summary>
-        /// Whether the draw position is the frame's centre.
+        /// Whether the frame's centre (plus SourceOffset) is drawn at the draw position.
         /// </summary>
         [ContentSerializer(Optional = true)]
         public bool IsCentered { get; set; }
@@ -88,12 +89,41 @@ namespace InfiniteCave.GameData
         public List<Animation> Animations { get; set; } = new List<Animation>();
 
         /// <summary>
-        /// Whether the current animation has reached its end.
+        /// Index of the playing animation in Animations, or -1.
+        /// </summary>
+        private int currentAnimation = -1;
+
+        /// <summary>
+        /// The frame shown, numbered from 1 like Animation's frames.
+        /// </summary>
+        private int currentFrame = 1;
+
+        /// <summary>
+        /// Seconds the current frame has been shown.
+        /// </summary>
+        private float frameTime;
+
+        /// <summary>
+        /// Whether a non-looping animation has shown its last frame for its interval.
+        /// </summary>
+        private bool isPlaybackComplete = true;
+
+        /// <summary>
+        /// The playing animation, or null.
+        /// </summary>
+        internal Animation CurrentAnimation
+        {
+            get { return currentAnimation >= 0 && currentAnimation < Animations.Count ? Animations[currentAnimation] : null; }
+        }
+
+        /// <summary>
+        /// Whether the current animation has reached its end (always false for a looping one,
+        /// true when nothing plays).
         /// </summary>
         [ContentSerializerIgnore]
         public bool IsPlaybackComplete
         {
-            get { throw new NotImplementedException("[data]"); }
+            get { return isPlaybackComplete; }
         }
 
         /// <summary>
@@ -102,7 +132,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public bool isLoop
         {
-            get { throw new NotImplementedException("[data]"); }
+            get { return CurrentAnimation != null && CurrentAnimation.IsLoop; }
         }
 
         /// <summary>
@@ -114,51 +144,141 @@ namespace InfiniteCave.GameData
         }
 
         /// <summary>
-        /// Starts the animation at an index.
+        /// Starts the animation at an index from its first frame (its last when PlayReversed).
         /// </summary>
         public void PlayAnimation(int index)
         {
-            throw new NotImplementedException("[data]");
+            if (index < 0 || index >= Animations.Count)
+            {
+                throw new ArgumentOutOfRangeException("index");
+            }
+            currentAnimation = index;
+            currentFrame = PlayReversed ? Animations[index].EndingFrame : Animations[index].StartingFrame;
+            frameTime = 0;
+            isPlaybackComplete = false;
         }
 
         /// <summary>
-        /// Starts the animation with a name.
+        /// Starts the animation with a name; a name the sprite lacks stops playback (IsPlaybackComplete
+        /// turns true) and leaves the frame shown as it was.
         /// </summary>
         public void PlayAnimation(string name)
         {
-            throw new NotImplementedException("[data]");
+            int index = Animations.FindIndex(animation => animation.Name == name);
+            if (index == -1)
+            {
+                currentAnimation = -1;
+                frameTime = 0;
+                isPlaybackComplete = true;
+                return;
+            }
+            PlayAnimation(index);
         }
 
         /// <summary>
-        /// Jumps to the current animation's last frame.
+        /// Jumps to the current animation's last frame and ends its playback.
         /// </summary>
         public void AdvanceToEnd()
         {
-            throw new NotImplementedException("[data]");
+            Animation animation = CurrentAnimation;
+            if (animation != null)
+            {
+                currentFrame = PlayReversed ? animation.StartingFrame : animation.EndingFrame;
+            }
+            frameTime = 0;
+            isPlaybackComplete = true;
         }
 
         /// <summary>
-        /// Advances playback by elapsed seconds.
+        /// Advances playback by elapsed seconds: each frame shows for the animation's Interval
+        /// milliseconds; a looping animation starts over, any other stops on its last frame.
         /// </summary>
         public void UpdateAnimation(float elapsedSeconds)
         {
-            throw new NotImplementedException("[data]");
+            Animation animation = CurrentAnimation;
+            if (animation == null || isPlaybackComplete)
+            {
+                return;
+            }
+            float interval = Math.Max(animation.Interval, 1) / 1000f;
+            frameTime += elapsedSeconds;
+            while (frameTime >= interval && !isPlaybackComplete)
+            {
+                frameTime -= interval;
+                int lastFrame = PlayReversed ? animation.StartingFrame : animation.EndingFrame;
+                if (currentFrame == lastFrame)
+                {
+                    if (animation.IsLoop)
+                    {
+                        currentFrame = PlayReversed ? animation.EndingFrame : animation.StartingFrame;
+                    }
+                    else
+                    {
+                        isPlaybackComplete = true;
+                    }
+                }
+                else
+                {
+                    currentFrame += PlayReversed ? -1 : 1;
+                }
+            }
         }
 
         /// <summary>
-        /// Draws the current frame at a position and layer depth.
+        /// Draws the current frame at a position and layer depth, mirrored when IsFlipped.
         /// </summary>
         public void Draw(SpriteBatch spriteBatch, Vector2 position, float layerDepth)
         {
-            throw new NotImplementedException("[data]");
+            Draw(spriteBatch, position, layerDepth, IsFlipped ? SpriteEffects.FlipHorizontally : SpriteEffects.None);
         }
 
         /// <summary>
-        /// Draws the current frame at a position and layer depth with sprite effects.
+        /// Draws the current frame at a position and layer depth with the given sprite effects
+        /// (IsFlipped is not applied).
         /// </summary>
         public void Draw(SpriteBatch spriteBatch, Vector2 position, float layerDepth, SpriteEffects spriteEffect)
         {
-            throw new NotImplementedException("[data]");
+            Texture2D sheet = Texture;
+            if (sheet == null || FrameDimensions.X <= 0 || FrameDimensions.Y <= 0)
+            {
+                return;
+            }
+            int framesPerRow = Math.Max(FramesPerRow, 1);
+            int frameIndex = Math.Max(currentFrame - 1, 0);
+            Rectangle source = new Rectangle(
+                frameIndex % framesPerRow * FrameDimensions.X,
+                frameIndex / framesPerRow * FrameDimensions.Y,
+                FrameDimensions.X,
+                FrameDimensions.Y);
+            Vector2 origin = SourceOffset;
+            if (IsCentered)
+            {
+                origin += new Vector2(FrameDimensions.X / 2f, FrameDimensions.Y / 2f);
+            }
+            spriteBatch.Draw(sheet, position, source, GetTint(), 0f, origin, 1f, spriteEffect, layerDepth);
+        }
+
+        /// <summary>
+        /// Color, tinted by the Chroma hue when Chroma is set.
+        /// </summary>
+        private Color GetTint()
+        {
+            if (Chroma <= 0)
+            {
+                return Color;
+            }
+            // A half-saturated colour of hue Chroma (0 red, 2 green, 4 blue) multiplies Color.
+            float hue = Chroma % 6f;
+            float x = 1 - Math.Abs(hue % 2 - 1);
+            Vector3 rgb;
+            if (hue < 1) rgb = new Vector3(1, x, 0);
+            else if (hue < 2) rgb = new Vector3(x, 1, 0);
+            else if (hue < 3) rgb = new Vector3(0, 1, x);
+            else if (hue < 4) rgb = new Vector3(0, x, 1);
+            else if (hue < 5) rgb = new Vector3(x, 0, 1);
+            else rgb = new Vector3(1, 0, x);
+            rgb = (rgb + Vector3.One) / 2;
+            return new Color(Color.R * rgb.X / 255f, Color.G * rgb.Y / 255f, Color.B * rgb.Z / 255f, Color.A / 255f);
         }
 
         /// <summary>
@@ -182,7 +302,13 @@ namespace InfiniteCave.GameData
         /// </summary>
         public object Clone()
         {
-            throw new NotImplementedException("[data]");
+            AnimatingSprite copy = (AnimatingSprite)MemberwiseClone();
+            copy.Animations = new List<Animation>();
+            foreach (Animation animation in Animations)
+            {
+                copy.Animations.Add(new Animation(animation.Name, animation.StartingFrame, animation.EndingFrame, animation.Interval, animation.IsLoop));
+            }
+            return copy;
         }
     }
 }

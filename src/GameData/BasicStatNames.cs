@@ -14,9 +14,9 @@ namespace InfiniteCave.GameData
         /// <summary>
         /// The basic stat codes, in base-statistics order.
         /// </summary>
-        public static string[] Names
+        public static string[] Names { get; } =
         {
-            get { throw new NotImplementedException("[data]"); }
-        }
+            "MHP", "MMP", "MEN", "SPD", "STR", "STA", "DEX", "LCK", "INT", "SPR"
+        };
     }
 }

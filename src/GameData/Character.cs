@@ -87,11 +87,33 @@ namespace InfiniteCave.GameData
         }
 
         /// <summary>
-        /// Sets State to Walking or Still and plays the map animation for Direction.
+        /// Sets State to Walking or Still and plays the map animation for Direction on the sprite
+        /// drawn in that state: "Walk" or "Idle" followed by the direction ("WalkUp", "IdleDown", ...),
+        /// else plain "Walk"/"Idle", else the sprite's first animation. An animation already
+        /// playing is left running, so this can be called every frame.
         /// </summary>
         public void ResetAnimation(bool isMoving)
         {
-            throw new NotImplementedException("[data]");
+            State = isMoving ? CharacterState.Walking : CharacterState.Still;
+            AnimatingSprite sprite = isMoving && WalkingSprite != null ? WalkingSprite : MapSprite;
+            if (sprite == null || sprite.Animations.Count == 0)
+            {
+                return;
+            }
+            string baseName = isMoving ? "Walk" : "Idle";
+            int index = sprite.Animations.FindIndex(animation => animation.Name == baseName + Direction);
+            if (index == -1)
+            {
+                index = sprite.Animations.FindIndex(animation => animation.Name == baseName);
+            }
+            if (index == -1)
+            {
+                index = 0;
+            }
+            if (sprite.CurrentAnimation != sprite.Animations[index])
+            {
+                sprite.PlayAnimation(index);
+            }
         }
     }
 }

@@ -25,5 +25,11 @@ namespace InfiniteCave.GameData
         /// The skill sets a level can be taken in.
         /// </summary>
         public SkillSet[] SkillSets { get; set; }
+
+        /// <summary>
+        /// The basic stats at level 1, indexed like BasicStatNames.Names; null uses Balance.BASE_STATISTICS.
+        /// </summary>
+        [ContentSerializer(Optional = true)]
+        public int[] BaseStatistics { get; set; }
     }
 }

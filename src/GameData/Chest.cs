@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -78,5 +79,16 @@ namespace InfiniteCave.GameData
         /// </summary>
         [ContentSerializerIgnore]
         public List<ContentEntry<Gear>> OriginalEntries { get; set; }
+
+        /// <summary>
+        /// A copy whose gold and entries change without touching this chest.
+        /// </summary>
+        public Chest Clone()
+        {
+            Chest copy = (Chest)MemberwiseClone();
+            copy.Entries = Entries == null ? null : Entries.Select(entry => entry.Clone()).ToList();
+            copy.OriginalEntries = OriginalEntries == null ? null : OriginalEntries.Select(entry => entry.Clone()).ToList();
+            return copy;
+        }
     }
 }

@@ -16,11 +16,33 @@ namespace InfiniteCave.GameData
         /// </summary>
         public string ContentName { get; set; }
 
+        private T content;
+
         /// <summary>
-        /// The content itself; resolved from ContentName when it is not given inline.
+        /// The content itself; when it is not given inline it is resolved from ContentName the
+        /// first time it is read: gear is rebuilt from its asset name, anything else is loaded.
         /// </summary>
         [ContentSerializer(Optional = true)]
-        public T Content { get; set; }
+        public T Content
+        {
+            get
+            {
+                // No ContentManager means the content builder is writing this entry: leave it as given.
+                if (content == null && !string.IsNullOrEmpty(ContentName) && GearGenerator.ContentManager != null)
+                {
+                    if (typeof(Gear).IsAssignableFrom(typeof(T)))
+                    {
+                        content = (T)(object)GearGenerator.GenerateGear(ContentName);
+                    }
+                    else
+                    {
+                        content = GearGenerator.ContentManager.Load<T>(ContentName);
+                    }
+                }
+                return content;
+            }
+            set { content = value; }
+        }
 
         /// <summary>
         /// The number of copies in the stack.
@@ -29,11 +51,11 @@ namespace InfiniteCave.GameData
         public int Count { get; set; }
 
         /// <summary>
-        /// Copies this entry.
+        /// Copies this entry (same runtime type, same content object).
         /// </summary>
         public ContentEntry<T> Clone()
         {
-            throw new NotImplementedException("[data]");
+            return (ContentEntry<T>)MemberwiseClone();
         }
     }
 }

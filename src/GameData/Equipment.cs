@@ -12,11 +12,17 @@ namespace InfiniteCave.GameData
     public class Equipment : Gear
     {
         /// <summary>
-        /// Whether the character's class can use this equipment.
+        /// Whether the character's class can use this equipment: its class Name is in SupportedClasses,
+        /// or SupportedClasses is empty.
         /// </summary>
         public bool CheckClassRestrictions(FightingCharacter character)
         {
-            throw new NotImplementedException("[data]");
+            // No list, or an empty one, means every class.
+            if (SupportedClasses == null || SupportedClasses.Count == 0)
+            {
+                return true;
+            }
+            return character.CharacterClass != null && SupportedClasses.Contains(character.CharacterClass.Name);
         }
 
         /// <summary>
@@ -24,7 +30,7 @@ namespace InfiniteCave.GameData
         /// </summary>
         public bool CheckLevelRestrictions(FightingCharacter character)
         {
-            throw new NotImplementedException("[data]");
+            return character.CharacterLevel >= MinimumCharacterLevel;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -64,11 +65,88 @@ namespace InfiniteCave.GameData
         public Skill ItemSkill { get; private set; }
 
         /// <summary>
-        /// Adds a skill to the gear's combined skill; isBase marks the base-type skill.
+        /// Adds a skill to the gear's combined skill. The first skill, or one marked isBase (the
+        /// base-type skill, which GearGenerator adds after the benefit skills), becomes ItemSkill;
+        /// the other skills are merged into it: their actives are appended, and their main passive
+        /// joins ItemSkill's main passive (or becomes it when ItemSkill has none).
         /// </summary>
         public void AddSkill(Skill skill, bool isBase = false)
         {
-            throw new NotImplementedException("[data]");
+            if (ItemSkill == null)
+            {
+                ItemSkill = skill;
+            }
+            else if (isBase)
+            {
+                Skill merged = ItemSkill;
+                ItemSkill = skill;
+                MergeSkill(merged);
+            }
+            else
+            {
+                MergeSkill(skill);
+            }
+        }
+
+        /// <summary>
+        /// Merges a skill into ItemSkill. Actives move over behind ItemSkill's own, so the
+        /// "BaseSkill:'this' ActiveNumber:'k'" responses of the moved passive are renumbered.
+        /// </summary>
+        private void MergeSkill(Skill skill)
+        {
+            int offset = ItemSkill.ActiveSkills.Count;
+            foreach (ActiveSkill activeSkill in skill.ActiveSkills)
+            {
+                activeSkill.OriginSkill = ItemSkill;
+                ItemSkill.ActiveSkills.Add(activeSkill);
+            }
+            if (ItemSkill.MainActive == -1 && skill.MainActive != -1)
+            {
+                ItemSkill.MainActive = offset + skill.MainActive;
+            }
+            if (skill.MainPassive == -1)
+            {
+                return;
+            }
+            SkillEffect passive = skill.GetMainPassive();
+            foreach (ResponseEffect response in passive.ResponseEffects)
+            {
+                if (response.Response != null && response.Response.Contains("BaseSkill:'this'"))
+                {
+                    response.Response = Regex.Replace(response.Response, @"ActiveNumber:'(\d+)'",
+                        match => "ActiveNumber:'" + (int.Parse(match.Groups[1].Value) + offset) + "'");
+                }
+            }
+            if (ItemSkill.MainPassive == -1)
+            {
+                passive.OriginSkill = ItemSkill;
+                ItemSkill.SkillEffects.Add(passive);
+                ItemSkill.MainPassive = ItemSkill.SkillEffects.Count - 1;
+                return;
+            }
+            SkillEffect main = ItemSkill.GetMainPassive();
+            main.ResponseEffects.AddRange(passive.ResponseEffects);
+            main.SkillModifiers.AddRange(passive.SkillModifiers);
+            main.StatEffects.AddRange(passive.StatEffects);
+            main.DeltaEffects.AddRange(passive.DeltaEffects);
+            main.ControlEffects.AddRange(passive.ControlEffects);
+        }
+
+        /// <summary>
+        /// Gear is equal when its AssetName is (the same asset name rebuilds the same gear).
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            Gear other = obj as Gear;
+            return other != null && other.AssetName == AssetName;
+        }
+
+        /// <summary>
+        /// A hash that agrees with Equals.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return AssetName == null ? 0 : AssetName.GetHashCode();
         }
     }
 }

@@ -16,5 +16,13 @@ namespace InfiniteCave.GameData
         /// </summary>
         [ContentSerializer(Optional = true)]
         public int ChargePerPlayer { get; set; }
+
+        /// <summary>
+        /// A copy whose charge changes without touching this inn.
+        /// </summary>
+        public Inn Clone()
+        {
+            return (Inn)MemberwiseClone();
+        }
     }
 }

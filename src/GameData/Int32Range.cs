@@ -31,11 +31,11 @@ namespace InfiniteCave.GameData
         }
 
         /// <summary>
-        /// Draws a random value in the range.
+        /// Draws a random value from Minimum to Maximum, both included.
         /// </summary>
         public int GenerateValue(Random random)
         {
-            throw new NotImplementedException("[data]");
+            return random.Next(Minimum, Math.Max(Minimum, Maximum) + 1);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace InfiniteCave.GameData
         public Point SpawnMapPosition { get; set; }
 
         /// <summary>
-        /// The content name of the tile sheet.
+        /// The name of the tile sheet under Textures\Maps.
         /// </summary>
         public string TextureName { get; set; }
 
@@ -46,23 +46,49 @@ namespace InfiniteCave.GameData
         /// </summary>
         public int TilesPerRow { get; set; }
 
-        /// <summary>
-        /// The tile sheet, loaded by LoadTextures.
-        /// </summary>
-        [ContentSerializerIgnore]
-        public Texture2D Texture { get; set; }
+        private Texture2D texture;
 
         /// <summary>
-        /// The content name of the combat background.
+        /// The tile sheet, loaded by LoadTextures (called on first use when still null).
+        /// </summary>
+        [ContentSerializerIgnore]
+        public Texture2D Texture
+        {
+            get
+            {
+                if (texture == null && GearGenerator.ContentManager != null)
+                {
+                    LoadTextures(GearGenerator.ContentManager);
+                }
+                return texture;
+            }
+            set { texture = value; }
+        }
+
+        /// <summary>
+        /// The name of the combat background under Textures\Combat.
         /// </summary>
         [ContentSerializer(Optional = true)]
         public string CombatTextureName { get; set; }
 
+        private Texture2D combatTexture;
+
         /// <summary>
-        /// The combat background, loaded by LoadTextures.
+        /// The combat background, loaded by LoadTextures (called on first use when still null).
         /// </summary>
         [ContentSerializerIgnore]
-        public Texture2D CombatTexture { get; set; }
+        public Texture2D CombatTexture
+        {
+            get
+            {
+                if (combatTexture == null && GearGenerator.ContentManager != null)
+                {
+                    LoadTextures(GearGenerator.ContentManager);
+                }
+                return combatTexture;
+            }
+            set { combatTexture = value; }
+        }
 
         /// <summary>
         /// The music cue played on the map.
@@ -168,27 +194,70 @@ namespace InfiniteCave.GameData
         public RandomCombat RandomCombat { get; set; }
 
         /// <summary>
-        /// Loads Texture and CombatTexture from their names.
+        /// Loads Texture ("Textures\Maps\" + TextureName) and CombatTexture
+        /// ("Textures\Combat\" + CombatTextureName), each one that is still missing and named.
         /// </summary>
         public void LoadTextures(ContentManager contentManager)
         {
-            throw new NotImplementedException("[data]");
+            if (texture == null && !string.IsNullOrEmpty(TextureName))
+            {
+                texture = contentManager.Load<Texture2D>("Textures\\Maps\\" + TextureName);
+            }
+            if (combatTexture == null && !string.IsNullOrEmpty(CombatTextureName))
+            {
+                combatTexture = contentManager.Load<Texture2D>("Textures\\Combat\\" + CombatTextureName);
+            }
         }
 
         /// <summary>
-        /// Finds the portal with the given name.
+        /// Finds the portal with the given name, or null.
         /// </summary>
         public Portal FindPortal(string name)
         {
-            throw new NotImplementedException("[data]");
+            return Portals == null ? null : Portals.Find(portal => portal.Name == name);
         }
 
         /// <summary>
-        /// Copies the map deeply enough that changes to the copy leave the loaded asset unchanged.
+        /// Copies the map deeply enough that changes to the copy leave the loaded asset unchanged:
+        /// every entry list and entry is copied, and so are the chests, inns and stores in them.
+        /// Tile layers, portals and the other contents are shared, as nothing changes them.
         /// </summary>
         public object Clone()
         {
-            throw new NotImplementedException("[data]");
+            Map copy = (Map)MemberwiseClone();
+            copy.Portals = Portals == null ? new List<Portal>() : new List<Portal>(Portals);
+            copy.PortalEntries = CopyEntries(PortalEntries, null);
+            copy.ChestEntries = CopyEntries(ChestEntries, chest => chest.Clone());
+            copy.FixedCombatEntries = CopyEntries(FixedCombatEntries, null);
+            copy.PlayerNpcEntries = CopyEntries(PlayerNpcEntries, null);
+            copy.QuestNpcEntries = CopyEntries(QuestNpcEntries, null);
+            copy.InnEntries = CopyEntries(InnEntries, inn => inn.Clone());
+            copy.StoreEntries = CopyEntries(StoreEntries, store => store.Clone());
+            copy.TavernEntries = CopyEntries(TavernEntries, null);
+            return copy;
+        }
+
+        /// <summary>
+        /// Copies an entry list (a missing list gives an empty one), copying each entry and, with
+        /// copyContent, its content.
+        /// </summary>
+        private static List<MapEntry<T>> CopyEntries<T>(List<MapEntry<T>> entries, Func<T, T> copyContent) where T : class
+        {
+            List<MapEntry<T>> copies = new List<MapEntry<T>>();
+            if (entries == null)
+            {
+                return copies;
+            }
+            foreach (MapEntry<T> entry in entries)
+            {
+                MapEntry<T> copy = (MapEntry<T>)entry.Clone();
+                if (copyContent != null && copy.Content != null)
+                {
+                    copy.Content = copyContent(copy.Content);
+                }
+                copies.Add(copy);
+            }
+            return copies;
         }
     }
 }

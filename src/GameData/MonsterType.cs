@@ -17,11 +17,11 @@ namespace InfiniteCave.GameData
         public static MonsterType[] MonsterTypes { get; private set; }
 
         /// <summary>
-        /// Loads every monster type into MonsterTypes.
+        /// Loads every monster type (the MonsterType[] asset "MonsterTypes\MonsterTypes") into MonsterTypes.
         /// </summary>
         public static void LoadMonsterTypes(ContentManager contentManager)
         {
-            throw new NotImplementedException("[data]");
+            MonsterTypes = contentManager.Load<MonsterType[]>("MonsterTypes\\MonsterTypes");
         }
 
         /// <summary>

@@ -12,18 +12,18 @@ namespace InfiniteCave.GameData
     public class Player : FightingCharacter
     {
         /// <summary>
-        /// Experience gathered.
+        /// Experience gathered in total (it is not reset at a level-up).
         /// </summary>
         [ContentSerializer(Optional = true)]
         public int Experience { get; set; }
 
         /// <summary>
-        /// The experience needed to reach the next level.
+        /// The total Experience at which the player reaches CharacterLevel + 1.
         /// </summary>
         [ContentSerializerIgnore]
         public int ExperienceForNextLevel
         {
-            get { throw new NotImplementedException("[data]"); }
+            get { return Balance.ExperienceForLevel(CharacterLevel + 1); }
         }
 
         /// <summary>
@@ -112,5 +112,36 @@ namespace InfiniteCave.GameData
         /// </summary>
         [ContentSerializer(Optional = true)]
         public List<string> InitialEquipmentContentNames { get; set; } = new List<string>();
+
+        /// <summary>
+        /// A fresh player made from this one (a content-loaded, shared asset): the content members
+        /// are copied, the sprites cloned so their playback is its own, and the run-time state
+        /// (skills, levels, equipment, status, experience) starts empty.
+        /// </summary>
+        public Player Clone()
+        {
+            Player copy = new Player();
+            copy.Name = Name;
+            copy.AssetName = AssetName;
+            copy.Direction = Direction;
+            copy.MapSprite = MapSprite == null ? null : (AnimatingSprite)MapSprite.Clone();
+            copy.WalkingSprite = WalkingSprite == null ? null : (AnimatingSprite)WalkingSprite.Clone();
+            copy.CombatSprite = CombatSprite == null ? null : (AnimatingSprite)CombatSprite.Clone();
+            copy.ShadowTextureName = ShadowTextureName;
+            copy.ShadowTexture = ShadowTexture;
+            copy.CharacterClassContentName = CharacterClassContentName;
+            copy.CharacterClass = CharacterClass;
+            copy.CharacterLevel = CharacterLevel;
+            copy.SkillSeed = SkillSeed;
+            copy.PinnedSkills = new List<string>(PinnedSkills ?? new List<string>());
+            copy.ActivePortraitTextureName = ActivePortraitTextureName;
+            copy.InactivePortraitTextureName = InactivePortraitTextureName;
+            copy.UnselectablePortraitTextureName = UnselectablePortraitTextureName;
+            copy.ActivePortraitTexture = ActivePortraitTexture;
+            copy.InactivePortraitTexture = InactivePortraitTexture;
+            copy.UnselectablePortraitTexture = UnselectablePortraitTexture;
+            copy.InitialEquipmentContentNames = new List<string>(InitialEquipmentContentNames ?? new List<string>());
+            return copy;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -53,13 +54,14 @@ namespace InfiniteCave.GameData
         public List<QuestRequirement<Gear>> GearRequirements { get; set; } = new List<QuestRequirement<Gear>>();
 
         /// <summary>
-        /// Whether every requirement is met.
+        /// Whether every requirement's CompletedCount has reached its Count.
         /// </summary>
         public bool AreRequirementsMet
         {
             get
             {
-                throw new NotImplementedException("[data]");
+                return MonsterRequirements.TrueForAll(requirement => requirement.CompletedCount >= requirement.Count) &&
+                    GearRequirements.TrueForAll(requirement => requirement.CompletedCount >= requirement.Count);
             }
         }
 
@@ -92,5 +94,25 @@ namespace InfiniteCave.GameData
         /// </summary>
         [ContentSerializer(Optional = true)]
         public List<Gear> GearRewards { get; set; } = new List<Gear>();
+
+        /// <summary>
+        /// A copy whose stage, entries, chests and requirement progress change without touching
+        /// this quest (the loaded asset).
+        /// </summary>
+        public Quest Clone()
+        {
+            Quest copy = (Quest)MemberwiseClone();
+            copy.FixedCombatEntries = FixedCombatEntries.Select(entry => (WorldEntry<FixedCombat>)entry.Clone()).ToList();
+            copy.ChestEntries = ChestEntries.Select(entry =>
+            {
+                WorldEntry<Chest> chestEntry = (WorldEntry<Chest>)entry.Clone();
+                chestEntry.Content = chestEntry.Content == null ? null : chestEntry.Content.Clone();
+                return chestEntry;
+            }).ToList();
+            copy.MonsterRequirements = MonsterRequirements.Select(requirement => (QuestRequirement<Monster>)requirement.Clone()).ToList();
+            copy.GearRequirements = GearRequirements.Select(requirement => (QuestRequirement<Gear>)requirement.Clone()).ToList();
+            copy.GearRewards = new List<Gear>(GearRewards);
+            return copy;
+        }
     }
 }

@@ -11,10 +11,27 @@ namespace InfiniteCave.GameData
     /// </summary>
     public class Skill
     {
+        private static Skill[] baseSkills;
+
         /// <summary>
-        /// The skills everyone has: [0] Attack, [1] Defend, [2] Flee, [4] the fallback when nothing else is usable.
+        /// The skills everyone has: [0] Attack, [1] Defend, [2] Flee, [4] the fallback when nothing
+        /// else is usable. Setting them links each one's actives and effects back to it.
         /// </summary>
-        public static Skill[] BaseSkills { get; set; }
+        public static Skill[] BaseSkills
+        {
+            get { return baseSkills; }
+            set
+            {
+                baseSkills = value;
+                if (baseSkills != null)
+                {
+                    foreach (Skill skill in baseSkills)
+                    {
+                        skill.LinkOriginSkill();
+                    }
+                }
+            }
+        }
 
         /// <summary>
         /// The skill's name.
@@ -76,6 +93,21 @@ namespace InfiniteCave.GameData
         /// </summary>
         [ContentSerializerIgnore]
         public SkillSpace SkillSpace { get; set; }
+
+        /// <summary>
+        /// Sets OriginSkill on the skill's actives and effects (content-loaded skills have no back-links).
+        /// </summary>
+        internal void LinkOriginSkill()
+        {
+            foreach (ActiveSkill activeSkill in ActiveSkills)
+            {
+                activeSkill.OriginSkill = this;
+            }
+            foreach (SkillEffect skillEffect in SkillEffects)
+            {
+                skillEffect.OriginSkill = this;
+            }
+        }
 
         /// <summary>
         /// The main active skill.

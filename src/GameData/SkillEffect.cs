@@ -22,11 +22,18 @@ namespace InfiniteCave.GameData
         public static Dictionary<string, Skill> NormalStatusEffects { get; } = new Dictionary<string, Skill>();
 
         /// <summary>
-        /// Fills NormalStatusEffects from the loaded status-effect skills.
+        /// Fills NormalStatusEffects from the loaded status-effect skills, keyed by skill name, and
+        /// links each skill's actives and effects back to it.
         /// </summary>
         public static void CreateNormalStatusEffectDictionary(Skill[] statusEffects)
         {
-            throw new NotImplementedException("[data]");
+            NormalStatusEffects.Clear();
+            foreach (Skill skill in statusEffects)
+            {
+                // Content-loaded skills have no back-links; responses and "This" lookups need them.
+                skill.LinkOriginSkill();
+                NormalStatusEffects[skill.Name] = skill;
+            }
         }
 
         /// <summary>

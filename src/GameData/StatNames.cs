@@ -12,19 +12,28 @@ namespace InfiniteCave.GameData
     public static class StatNames
     {
         /// <summary>
+        /// The stat codes, in index order.
+        /// </summary>
+        private static readonly string[] names =
+        {
+            "CHP", "MHP", "CMP", "MMP", "CEN", "MEN", "TIM", "SPD", "WPP", "ARP", "ARM", "STR",
+            "STA", "DEX", "LCK", "INT", "SPR", "HPR", "MPR", "ACC", "EVA", "CRC", "CRD", "IMM"
+        };
+
+        /// <summary>
         /// How many stats there are.
         /// </summary>
         public static int Length
         {
-            get { throw new NotImplementedException("[data]"); }
+            get { return names.Length; }
         }
 
         /// <summary>
-        /// The index of a stat code.
+        /// The index of a stat code, or -1 when it is not one.
         /// </summary>
         public static int GetStatIndex(string stat)
         {
-            throw new NotImplementedException("[data]");
+            return Array.IndexOf(names, stat);
         }
     }
 }

@@ -75,5 +75,15 @@ namespace InfiniteCave.GameData
         /// </summary>
         [ContentSerializerIgnore]
         public int LastGenerated { get; set; }
+
+        /// <summary>
+        /// A copy whose generated gear changes without touching this category.
+        /// </summary>
+        public StoreCategory Clone()
+        {
+            StoreCategory copy = (StoreCategory)MemberwiseClone();
+            copy.AvailableGear = AvailableGear == null ? null : new List<Gear>(AvailableGear);
+            return copy;
+        }
     }
 }
