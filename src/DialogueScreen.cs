@@ -12,6 +12,34 @@ namespace InfiniteCave
     /// </summary>
     class DialogueScreen : GameScreen
     {
+        #region Fields
+
+        private Texture2D fadeTexture;
+        private Texture2D backgroundTexture;
+        private Texture2D plankTexture;
+        private Texture2D buttonTexture;
+        private Vector2 plankPosition;
+        private InputBox continueBox;
+
+        /// <summary>
+        /// DialogueText as last wrapped, and its lines.
+        /// </summary>
+        private string wrappedText;
+        private List<string> textLines = new List<string>();
+
+        private readonly Vector2 continuePosition = new Vector2(669, 437);
+        private readonly Vector2 textPosition = new Vector2(120, 120);
+
+        /// <summary>
+        /// Width the text is wrapped to, and the lines that fit between the title and the button.
+        /// </summary>
+        private const int textWidth = 560;
+        private const int maximumLines = 14;
+
+        private const string continueText = "Continue";
+
+        #endregion
+
         #region Properties
 
         /// <summary>
@@ -26,6 +54,21 @@ namespace InfiniteCave
 
         #endregion
 
+        #region Initialization
+
+        /// <summary>
+        /// Creates an empty dialogue popup; set TitleText and DialogueText before adding it.
+        /// </summary>
+        public DialogueScreen()
+        {
+            IsPopup = true;
+
+            continueBox = new InputBox();
+            AddInputBox(continueBox);
+        }
+
+        #endregion
+
         #region GameScreen Overrides
 
         /// <summary>
@@ -33,15 +76,27 @@ namespace InfiniteCave
         /// </summary>
         public override void LoadContent()
         {
-            throw new NotImplementedException("[screens]");
+            ContentManager content = ScreenManager.Game.Content;
+            fadeTexture = content.Load<Texture2D>("Textures\\GameScreens\\FadeScreen");
+            backgroundTexture = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
+            plankTexture = content.Load<Texture2D>("Textures\\MainMenu\\MainMenuPlank03");
+            buttonTexture = content.Load<Texture2D>("Textures\\Buttons\\PhoneButton");
+
+            plankPosition = new Vector2((InfiniteCaveGame.DISPLAY_WIDTH - plankTexture.Width) / 2, 38);
+            continueBox.SetBounds(buttonTexture, continuePosition);
         }
 
         /// <summary>
-        /// Closes the dialogue on its button or Back.
+        /// Closes the dialogue on its button, Ok or Back.
         /// </summary>
         public override void HandleInput()
         {
-            throw new NotImplementedException("[screens]");
+            if (continueBox.IsTriggered() ||
+                InputManager.IsActionTriggered(InputManager.Action.Ok) ||
+                InputManager.IsActionTriggered(InputManager.Action.Back))
+            {
+                ExitScreen();
+            }
         }
 
         /// <summary>
@@ -49,7 +104,43 @@ namespace InfiniteCave
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            throw new NotImplementedException("[screens]");
+            // The text is wrapped again only when it changed.
+            if (!ReferenceEquals(wrappedText, DialogueText))
+            {
+                wrappedText = DialogueText;
+                textLines = Fonts.BreakTextIntoList(DialogueText, Fonts.DescriptionFont, textWidth);
+            }
+
+            SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
+            Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
+
+            if (!ScreenManager.FadedoutTextureDrawn)
+            {
+                ScreenManager.FadedoutTextureDrawn = true;
+                spriteBatch.Draw(fadeTexture, display, Color.White);
+            }
+            spriteBatch.Draw(backgroundTexture, display, Color.White);
+
+            // The title is centred on the plank.
+            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
+            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, TitleText, plankPosition, plankTexture.Bounds);
+            spriteBatch.DrawString(Fonts.HeaderFont, TitleText, titlePosition, Fonts.TitleColor);
+
+            Vector2 linePosition = textPosition;
+            for (int i = 0; i < textLines.Count && i < maximumLines; i++)
+            {
+                spriteBatch.DrawString(Fonts.DescriptionFont, textLines[i], linePosition, Fonts.DescriptionColor);
+                linePosition.Y += Fonts.DescriptionFont.LineSpacing + 4;
+            }
+
+            // The button is shown only while the dialogue has the focus.
+            if (IsActive)
+            {
+                spriteBatch.Draw(buttonTexture, continuePosition, Color.White);
+                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, continueText, continuePosition, buttonTexture.Bounds);
+            }
+
+            spriteBatch.End();
         }
 
         #endregion

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -12,6 +14,20 @@ namespace InfiniteCave
     /// </summary>
     public static class Fonts
     {
+        #region Fields
+
+        /// <summary>
+        /// How far above its border's depth bordered text is drawn.
+        /// </summary>
+        private const float borderDepthOffset = 0.0001f;
+
+        /// <summary>
+        /// Border width of DrawBorderedCenteredText.
+        /// </summary>
+        private const int centeredBorderWidth = 2;
+
+        #endregion
+
         #region Fonts
 
         /// <summary>
@@ -51,56 +67,66 @@ namespace InfiniteCave
         /// <summary>
         /// Colour of plank titles.
         /// </summary>
-        public static Color TitleColor { get; private set; }
+        public static Color TitleColor { get; private set; } = new Color(59, 18, 6);
 
         /// <summary>
         /// Colour of the selected row.
         /// </summary>
-        public static Color HighlightColor { get; private set; }
+        public static Color HighlightColor { get; private set; } = new Color(241, 173, 10);
 
         /// <summary>
         /// Colour of a normal row.
         /// </summary>
-        public static Color DisplayColor { get; private set; }
+        public static Color DisplayColor { get; private set; } = new Color(68, 32, 19);
 
         /// <summary>
         /// Colour of column headers.
         /// </summary>
-        public static Color CaptionColor { get; private set; }
+        public static Color CaptionColor { get; private set; } = new Color(160, 82, 20);
 
         /// <summary>
         /// Colour of description text.
         /// </summary>
-        public static Color DescriptionColor { get; private set; }
+        public static Color DescriptionColor { get; private set; } = new Color(76, 49, 8);
 
         /// <summary>
         /// Colour of dialog text and counts.
         /// </summary>
-        public static Color CountColor { get; private set; }
+        public static Color CountColor { get; private set; } = new Color(79, 24, 44);
 
         /// <summary>
         /// Colour of a row the character cannot use.
         /// </summary>
-        public static Color RestrictionColor { get; private set; }
+        public static Color RestrictionColor { get; private set; } = new Color(128, 118, 108);
 
         #endregion
 
         #region Content
 
         /// <summary>
-        /// Loads the fonts.
+        /// Loads the fonts (Content/Fonts/*.xnb, built from DejaVu Sans descriptions).
         /// </summary>
         public static void LoadContent(ContentManager contentManager)
         {
-            throw new NotImplementedException("[screens]");
+            HeaderFont = contentManager.Load<SpriteFont>("Fonts\\HeaderFont");
+            DescriptionFont = contentManager.Load<SpriteFont>("Fonts\\DescriptionFont");
+            ButtonNamesFont = contentManager.Load<SpriteFont>("Fonts\\ButtonNamesFont");
+            GearInfoFont = contentManager.Load<SpriteFont>("Fonts\\GearInfoFont");
+            CaptionFont = contentManager.Load<SpriteFont>("Fonts\\CaptionFont");
+            DamageFont = contentManager.Load<SpriteFont>("Fonts\\DamageFont");
         }
 
         /// <summary>
-        /// Releases the fonts.
+        /// Releases the fonts; the content manager that loaded them owns their textures.
         /// </summary>
         public static void UnloadContent()
         {
-            throw new NotImplementedException("[screens]");
+            HeaderFont = null;
+            DescriptionFont = null;
+            ButtonNamesFont = null;
+            GearInfoFont = null;
+            CaptionFont = null;
+            DamageFont = null;
         }
 
         #endregion
@@ -108,35 +134,109 @@ namespace InfiniteCave
         #region Text Helpers
 
         /// <summary>
-        /// Wraps text after a number of characters per line, keeping at most maxLines lines.
+        /// Wraps text at word boundaries so that no line is longer than maximumCharactersPerLine
+        /// (a longer word keeps a line of its own), keeping at most maxLines lines. Newlines in
+        /// the text start a new line.
         /// </summary>
         public static string BreakTextIntoLines(string text, int maximumCharactersPerLine, int maximumLines)
         {
-            throw new NotImplementedException("[screens]");
+            if (string.IsNullOrEmpty(text))
+            {
+                return string.Empty;
+            }
+
+            List<string> lines = new List<string>();
+            foreach (string paragraph in text.Split('\n'))
+            {
+                StringBuilder line = new StringBuilder();
+                foreach (string word in paragraph.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    // A word that would pass the limit starts the next line.
+                    if (line.Length > 0 && line.Length + 1 + word.Length > maximumCharactersPerLine)
+                    {
+                        lines.Add(line.ToString());
+                        line.Clear();
+                    }
+
+                    if (line.Length > 0)
+                    {
+                        line.Append(' ');
+                    }
+                    line.Append(word);
+                }
+                lines.Add(line.ToString());
+            }
+
+            // Lines past the maximum are dropped.
+            if (lines.Count > maximumLines)
+            {
+                lines.RemoveRange(maximumLines, lines.Count - maximumLines);
+            }
+
+            return string.Join("\n", lines);
         }
 
         /// <summary>
-        /// Wraps text to a pixel width; each newline starts a new paragraph.
+        /// Wraps text to a pixel width; each newline starts a new paragraph, and a paragraph with
+        /// no words gives an empty line.
         /// </summary>
         public static List<string> BreakTextIntoList(string text, SpriteFont font, int rowWidth)
         {
-            throw new NotImplementedException("[screens]");
+            List<string> lines = new List<string>();
+            if (string.IsNullOrEmpty(text))
+            {
+                return lines;
+            }
+
+            foreach (string paragraph in text.Split('\n'))
+            {
+                string line = string.Empty;
+                foreach (string word in paragraph.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string candidate = line.Length == 0 ? word : line + " " + word;
+
+                    // A word that makes the line too wide starts the next one.
+                    if (line.Length > 0 && font.MeasureString(candidate).X > rowWidth)
+                    {
+                        lines.Add(line);
+                        line = word;
+                    }
+                    else
+                    {
+                        line = candidate;
+                    }
+                }
+                lines.Add(line);
+            }
+
+            return lines;
         }
 
         /// <summary>
-        /// Formats an amount of gold for display.
+        /// Formats an amount of gold for display, with thousands separators (12,345).
         /// </summary>
         public static string GetGoldString(int gold)
         {
-            throw new NotImplementedException("[screens]");
+            return gold.ToString("N0", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
-        /// Position at which text is centred in a button drawn at buttonPosition.
+        /// Position at which text is centred in a button drawn at buttonPosition; only the size of
+        /// buttonBounds is used. The result is floored to whole pixels.
         /// </summary>
         public static Vector2 GetCenterPositionInButton(SpriteFont font, string text, Vector2 buttonPosition, Rectangle buttonBounds)
         {
-            throw new NotImplementedException("[screens]");
+            return GetCenterPosition(font.MeasureString(text), buttonPosition, buttonBounds);
+        }
+
+        /// <summary>
+        /// Position at which something of the given size is centred in bounds placed at position.
+        /// </summary>
+        private static Vector2 GetCenterPosition(Vector2 size, Vector2 position, Rectangle bounds)
+        {
+            return new Vector2(
+                position.X + (float)Math.Floor((bounds.Width - size.X) / 2),
+                position.Y + (float)Math.Floor((bounds.Height - size.Y) / 2));
         }
 
         #endregion
@@ -144,11 +244,11 @@ namespace InfiniteCave
         #region Drawing Helpers
 
         /// <summary>
-        /// Draws text centred in a button drawn at position.
+        /// Draws white text centred in a button drawn at position.
         /// </summary>
         public static void DrawCenteredText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Rectangle bounds)
         {
-            throw new NotImplementedException("[screens]");
+            DrawCenteredText(spriteBatch, font, text, position, bounds, Color.White, 1f);
         }
 
         /// <summary>
@@ -156,15 +256,16 @@ namespace InfiniteCave
         /// </summary>
         public static void DrawCenteredText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Rectangle bounds, Color color, float scale)
         {
-            throw new NotImplementedException("[screens]");
+            Vector2 textPosition = GetCenterPosition(font.MeasureString(text) * scale, position, bounds);
+            spriteBatch.DrawString(font, text, textPosition, color, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
         }
 
         /// <summary>
-        /// Draws text centred in bounds, shrunk to fit them.
+        /// Draws white text centred in bounds, shrunk to fit them.
         /// </summary>
         public static void DrawCenteredScaledText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Rectangle bounds)
         {
-            throw new NotImplementedException("[screens]");
+            DrawCenteredScaledText(spriteBatch, font, text, position, bounds, Color.White);
         }
 
         /// <summary>
@@ -172,23 +273,43 @@ namespace InfiniteCave
         /// </summary>
         public static void DrawCenteredScaledText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Rectangle bounds, Color color)
         {
-            throw new NotImplementedException("[screens]");
+            // Only ever shrinks: text that fits keeps its size.
+            Vector2 size = font.MeasureString(text);
+            float scale = Math.Min(1f, Math.Min(bounds.Width / size.X, bounds.Height / size.Y));
+            DrawCenteredText(spriteBatch, font, text, position, bounds, color, scale);
         }
 
         /// <summary>
-        /// Draws text fitted into a column of maxWidth pixels.
+        /// Draws text fitted into a column of maxWidth pixels: wider text is shrunk to the width.
         /// </summary>
         public static void DrawString(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, int maxWidth, Color color)
         {
-            throw new NotImplementedException("[screens]");
+            float scale = Math.Min(1f, maxWidth / font.MeasureString(text).X);
+            spriteBatch.DrawString(font, text, position, color, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
         }
 
         /// <summary>
-        /// Draws text with a border around the glyphs.
+        /// Draws text with a border around the glyphs: the text is drawn borderWidth pixels off in
+        /// eight directions in the border colour, then on top in its own colour. The text sits a
+        /// hair above layerDepth so that a depth-sorted (FrontToBack) batch draws it over its border.
         /// </summary>
         public static void DrawBorderedText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Color color, Color borderColor, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth, int borderWidth)
         {
-            throw new NotImplementedException("[screens]");
+            for (int x = -1; x <= 1; x++)
+            {
+                for (int y = -1; y <= 1; y++)
+                {
+                    if (x == 0 && y == 0)
+                    {
+                        continue;
+                    }
+
+                    Vector2 offset = new Vector2(x * borderWidth, y * borderWidth);
+                    spriteBatch.DrawString(font, text, position + offset, borderColor, rotation, origin, scale, effects, layerDepth);
+                }
+            }
+
+            spriteBatch.DrawString(font, text, position, color, rotation, origin, scale, effects, Math.Min(1f, layerDepth + borderDepthOffset));
         }
 
         /// <summary>
@@ -196,15 +317,44 @@ namespace InfiniteCave
         /// </summary>
         public static void DrawBorderedText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Color color, Color borderColor, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth, int borderWidth, int minX, int maxX)
         {
-            throw new NotImplementedException("[screens]");
+            float textWidth = font.MeasureString(text).X * scale.X;
+            position.X = ClampX(position.X, textWidth, minX, maxX);
+
+            DrawBorderedText(spriteBatch, font, text, position, color, borderColor, rotation, origin, scale, effects, layerDepth, borderWidth);
         }
 
         /// <summary>
-        /// Draws bordered text centred on position, kept horizontally between minX and maxX.
+        /// Draws bordered text whose lines are each centred on position.X, from position.Y down,
+        /// kept horizontally between minX and maxX.
         /// </summary>
         public static void DrawBorderedCenteredText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Color color, float layerDepth, int minX, int maxX)
         {
-            throw new NotImplementedException("[screens]");
+            Vector2 linePosition = position;
+            foreach (string line in text.Split('\n'))
+            {
+                float lineWidth = font.MeasureString(line).X;
+                linePosition.X = ClampX((float)Math.Floor(position.X - lineWidth / 2), lineWidth, minX, maxX);
+
+                DrawBorderedText(spriteBatch, font, line, linePosition, color, Color.Black, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, layerDepth, centeredBorderWidth);
+
+                linePosition.Y += font.LineSpacing;
+            }
+        }
+
+        /// <summary>
+        /// Moves x so that a run of the given width stays between minX and maxX.
+        /// </summary>
+        private static float ClampX(float x, float width, int minX, int maxX)
+        {
+            if (x + width > maxX)
+            {
+                x = maxX - width;
+            }
+            if (x < minX)
+            {
+                x = minX;
+            }
+            return x;
         }
 
         #endregion

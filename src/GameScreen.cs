@@ -12,6 +12,20 @@ namespace InfiniteCave
     /// </summary>
     public abstract class GameScreen
     {
+        #region Fields
+
+        /// <summary>
+        /// Position in the transition: 0 is fully shown, 1 is fully hidden.
+        /// </summary>
+        private float transitionPosition = 1;
+
+        /// <summary>
+        /// Whether a screen above this one has the focus, as last passed to Update.
+        /// </summary>
+        private bool otherScreenHasFocus;
+
+        #endregion
+
         #region Properties
 
         /// <summary>
@@ -34,7 +48,7 @@ namespace InfiniteCave
         /// </summary>
         public float TransitionAlpha
         {
-            get { throw new NotImplementedException("[screens]"); }
+            get { return 1f - transitionPosition; }
         }
 
         /// <summary>
@@ -52,7 +66,11 @@ namespace InfiniteCave
         /// </summary>
         public bool IsActive
         {
-            get { throw new NotImplementedException("[screens]"); }
+            get
+            {
+                return !otherScreenHasFocus &&
+                    (ScreenState == ScreenState.TransitionOn || ScreenState == ScreenState.Active);
+            }
         }
 
         /// <summary>
@@ -61,7 +79,8 @@ namespace InfiniteCave
         public ScreenManager ScreenManager { get; internal set; }
 
         /// <summary>
-        /// The screen's own touch boxes, in the order they were added.
+        /// The screen's own touch boxes, in the order they were added. The ScreenManager registers
+        /// them with InputScreen while the screen has the focus.
         /// </summary>
         protected internal List<InputBox> InputBoxes { get; } = new List<InputBox>();
 
@@ -106,6 +125,13 @@ namespace InfiniteCave
         }
 
         /// <summary>
+        /// Releases the screen's content when it is removed.
+        /// </summary>
+        public virtual void UnloadContent()
+        {
+        }
+
+        /// <summary>
         /// Handles input; only called while the screen has the focus.
         /// </summary>
         public virtual void HandleInput()
@@ -113,11 +139,74 @@ namespace InfiniteCave
         }
 
         /// <summary>
-        /// Updates the screen and advances its transition.
+        /// Updates the screen and advances its transition. Called every frame, whether or not the
+        /// screen has the focus or is covered.
         /// </summary>
         public virtual void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            throw new NotImplementedException("[screens]");
+            this.otherScreenHasFocus = otherScreenHasFocus;
+
+            if (IsExiting)
+            {
+                // An exiting screen fades off and is removed once the fade is done.
+                ScreenState = ScreenState.TransitionOff;
+
+                if (!UpdateTransition(gameTime, TransitionOffTime, 1))
+                {
+                    ScreenManager.RemoveScreen(this);
+                }
+            }
+            else if (coveredByOtherScreen)
+            {
+                // A covered screen fades off and then stays hidden (not drawn).
+                if (UpdateTransition(gameTime, TransitionOffTime, 1))
+                {
+                    ScreenState = ScreenState.TransitionOff;
+                }
+                else
+                {
+                    ScreenState = ScreenState.Hidden;
+                }
+            }
+            else
+            {
+                // Otherwise it fades on and becomes active.
+                if (UpdateTransition(gameTime, TransitionOnTime, -1))
+                {
+                    ScreenState = ScreenState.TransitionOn;
+                }
+                else
+                {
+                    ScreenState = ScreenState.Active;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves the transition position; returns false once it has reached its end.
+        /// </summary>
+        private bool UpdateTransition(GameTime gameTime, TimeSpan time, int direction)
+        {
+            // A zero time completes the transition in one frame.
+            float transitionDelta;
+            if (time == TimeSpan.Zero)
+            {
+                transitionDelta = 1;
+            }
+            else
+            {
+                transitionDelta = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / time.TotalMilliseconds);
+            }
+
+            transitionPosition += transitionDelta * direction;
+
+            if ((direction < 0 && transitionPosition <= 0) || (direction > 0 && transitionPosition >= 1))
+            {
+                transitionPosition = MathHelper.Clamp(transitionPosition, 0, 1);
+                return false;
+            }
+
+            return true;
         }
 
         /// <summary>
@@ -128,11 +217,27 @@ namespace InfiniteCave
         }
 
         /// <summary>
-        /// Starts the screen's exit: transitions it off, or removes it at once.
+        /// Starts the screen's exit: transitions it off, or removes it at once when it has no
+        /// transition-off time. Exiting is raised once; later calls do nothing.
         /// </summary>
         public void ExitScreen()
         {
-            throw new NotImplementedException("[screens]");
+            if (IsExiting)
+            {
+                return;
+            }
+
+            IsExiting = true;
+
+            if (Exiting != null)
+            {
+                Exiting(this, EventArgs.Empty);
+            }
+
+            if (TransitionOffTime == TimeSpan.Zero)
+            {
+                ScreenManager.RemoveScreen(this);
+            }
         }
 
         #endregion

@@ -62,11 +62,67 @@ namespace InfiniteCave
         }
 
         /// <summary>
-        /// Moves the highlight and raises the selected entry's Selected event.
+        /// Moves the highlight and raises the selected entry's Selected event. A tap released on
+        /// an entry's box selects it; pressing or hovering a box only highlights it. The cursor
+        /// keys move the highlight (stopping at the first and last entries); Ok, or a subclass's
+        /// select button (selectButtonActivated), selects the highlighted entry.
         /// </summary>
         public override void HandleInput()
         {
-            throw new NotImplementedException("[screens]");
+            int oldSelectedEntry = selectedEntry;
+            bool entryTriggered = false;
+
+            // Entry i owns input box i.
+            bool touched = false;
+            for (int i = 0; i < MenuEntries.Count && !touched; i++)
+            {
+                if (InputBoxes[i].IsTriggered())
+                {
+                    selectedEntry = i;
+                    entryTriggered = true;
+                    touched = true;
+                }
+                else if (InputBoxes[i].IsDown())
+                {
+                    selectedEntry = i;
+                    touched = true;
+                }
+            }
+
+            // A hover moves the highlight only when no entry is pressed.
+            for (int i = 0; i < MenuEntries.Count && !touched; i++)
+            {
+                if (InputBoxes[i].IsHover())
+                {
+                    selectedEntry = i;
+                    touched = true;
+                }
+            }
+
+            if (InputManager.IsActionTriggered(InputManager.Action.CursorUp))
+            {
+                selectedEntry = Math.Max(0, selectedEntry - 1);
+            }
+            else if (InputManager.IsActionTriggered(InputManager.Action.CursorDown))
+            {
+                selectedEntry = Math.Min(MenuEntries.Count - 1, selectedEntry + 1);
+            }
+
+            if (selectedEntry != oldSelectedEntry)
+            {
+                AudioManager.PlayCue("MenuMove");
+            }
+
+            if (entryTriggered || selectButtonActivated || InputManager.IsActionTriggered(InputManager.Action.Ok))
+            {
+                MenuEntry entry = SelectedMenuEntry;
+                if (entry != null)
+                {
+                    entry.OnSelectEntry();
+                }
+            }
+
+            selectButtonActivated = false;
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -9,6 +10,8 @@ namespace InfiniteCave
 {
     /// <summary>
     /// Game component that keeps the stack of screens and updates, feeds input to and draws them.
+    /// Screens draw into the 800x480 target that InfiniteCaveGame letterboxes into the window at
+    /// the rectangle (xDiff, yDiff, width, height).
     /// </summary>
     public class ScreenManager : DrawableGameComponent
     {
@@ -34,6 +37,32 @@ namespace InfiniteCave
         /// </summary>
         public int height;
 
+        /// <summary>
+        /// The screens, bottom first. Guarded by screensLock.
+        /// </summary>
+        private readonly List<GameScreen> screens = new List<GameScreen>();
+
+        /// <summary>
+        /// Screens added from other threads, waiting for the game thread to load them. Guarded by
+        /// screensLock.
+        /// </summary>
+        private readonly List<GameScreen> pendingScreens = new List<GameScreen>();
+
+        private readonly object screensLock = new object();
+
+        /// <summary>
+        /// The thread the game runs on; screens load their content only there.
+        /// </summary>
+        private readonly int gameThreadId;
+
+        private bool isInitialized;
+
+        /// <summary>
+        /// The screen whose boxes are registered with InputScreen, and the boxes registered for it.
+        /// </summary>
+        private GameScreen inputScreen;
+        private List<InputBox> registeredBoxes = new List<InputBox>();
+
         #endregion
 
         #region Properties
@@ -44,7 +73,8 @@ namespace InfiniteCave
         public SpriteBatch SpriteBatch { get; private set; }
 
         /// <summary>
-        /// Whether a popup already drew the fullscreen fade this frame.
+        /// Whether a popup already drew the fullscreen fade this frame; cleared before each frame
+        /// is drawn.
         /// </summary>
         public bool FadedoutTextureDrawn { get; set; }
 
@@ -53,11 +83,49 @@ namespace InfiniteCave
         #region Initialization
 
         /// <summary>
-        /// Creates the screen manager for a game.
+        /// Creates the screen manager for a game. It must be created on the game's thread.
         /// </summary>
         public ScreenManager(Game game)
             : base(game)
         {
+            gameThreadId = Thread.CurrentThread.ManagedThreadId;
+        }
+
+        /// <summary>
+        /// Initializes the component; screens added from now on load their content at once.
+        /// </summary>
+        public override void Initialize()
+        {
+            base.Initialize();
+
+            isInitialized = true;
+        }
+
+        /// <summary>
+        /// Creates the shared sprite batch and loads the screens added before initialization.
+        /// </summary>
+        protected override void LoadContent()
+        {
+            SpriteBatch = new SpriteBatch(GraphicsDevice);
+
+            // The letterbox is known from the start, so the first touches map correctly.
+            UpdateViewPort();
+
+            foreach (GameScreen screen in GetScreens())
+            {
+                screen.LoadContent();
+            }
+        }
+
+        /// <summary>
+        /// Unloads every screen's content.
+        /// </summary>
+        protected override void UnloadContent()
+        {
+            foreach (GameScreen screen in GetScreens())
+            {
+                screen.UnloadContent();
+            }
         }
 
         #endregion
@@ -65,35 +133,178 @@ namespace InfiniteCave
         #region Screens
 
         /// <summary>
-        /// Adds a screen to the top of the stack and loads its content.
+        /// Adds a screen to the top of the stack and loads its content. Safe from any thread: a
+        /// screen added from another thread joins the stack in the game thread's next Update.
         /// </summary>
         public void AddScreen(GameScreen screen)
         {
-            throw new NotImplementedException("[screens]");
+            screen.ScreenManager = this;
+            screen.IsExiting = false;
+
+            if (Thread.CurrentThread.ManagedThreadId != gameThreadId)
+            {
+                lock (screensLock)
+                {
+                    pendingScreens.Add(screen);
+                }
+                return;
+            }
+
+            lock (screensLock)
+            {
+                screens.Add(screen);
+            }
+
+            // Before initialization, LoadContent above loads it.
+            if (isInitialized)
+            {
+                screen.LoadContent();
+            }
         }
 
         /// <summary>
-        /// Removes a screen at once, without a transition.
+        /// Removes a screen at once, without a transition. Its touch boxes are dropped in the next
+        /// Update.
         /// </summary>
         public void RemoveScreen(GameScreen screen)
         {
-            throw new NotImplementedException("[screens]");
+            bool removed;
+            lock (screensLock)
+            {
+                removed = screens.Remove(screen);
+                pendingScreens.Remove(screen);
+            }
+
+            if (removed && isInitialized)
+            {
+                screen.UnloadContent();
+            }
         }
 
         /// <summary>
-        /// Returns a snapshot of the current screens, bottom first.
+        /// Returns a snapshot of the current screens, bottom first. Safe from any thread.
         /// </summary>
         public GameScreen[] GetScreens()
         {
-            throw new NotImplementedException("[screens]");
+            lock (screensLock)
+            {
+                return screens.ToArray();
+            }
         }
 
         /// <summary>
-        /// Waits for the worker threads the screens started.
+        /// Waits for the worker threads the screens started (the loading boxes' threads).
         /// </summary>
         public void JoinThreads()
         {
-            throw new NotImplementedException("[screens]");
+            foreach (GameScreen screen in GetScreens())
+            {
+                LoadingBoxScreen loadingBoxScreen = screen as LoadingBoxScreen;
+                if (loadingBoxScreen != null)
+                {
+                    loadingBoxScreen.Join();
+                }
+            }
+        }
+
+        #endregion
+
+        #region Update
+
+        /// <summary>
+        /// Updates every screen, top first; the topmost screen that is not exiting gets the focus:
+        /// its touch boxes are registered with InputScreen and it handles input.
+        /// </summary>
+        public override void Update(GameTime gameTime)
+        {
+            // Screens added from other threads join the stack here, on the game thread.
+            GameScreen[] pending;
+            lock (screensLock)
+            {
+                pending = pendingScreens.ToArray();
+                pendingScreens.Clear();
+                screens.AddRange(pending);
+            }
+            foreach (GameScreen screen in pending)
+            {
+                screen.LoadContent();
+            }
+
+            // Screens may add or remove screens while they update, so work from a copy.
+            List<GameScreen> screensToUpdate = new List<GameScreen>(GetScreens());
+
+            bool otherScreenHasFocus = false;
+            bool coveredByOtherScreen = false;
+            GameScreen focusedScreen = null;
+
+            while (screensToUpdate.Count > 0)
+            {
+                GameScreen screen = screensToUpdate[screensToUpdate.Count - 1];
+                screensToUpdate.RemoveAt(screensToUpdate.Count - 1);
+
+                // A screen removed by one above it this frame is skipped.
+                lock (screensLock)
+                {
+                    if (!screens.Contains(screen))
+                    {
+                        continue;
+                    }
+                }
+
+                screen.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+
+                if (screen.ScreenState == ScreenState.TransitionOn || screen.ScreenState == ScreenState.Active)
+                {
+                    // The first such screen from the top has the focus.
+                    if (!otherScreenHasFocus)
+                    {
+                        focusedScreen = screen;
+                        RegisterInputBoxes(screen);
+                        screen.HandleInput();
+
+                        otherScreenHasFocus = true;
+                    }
+
+                    // A popup leaves the screens below it visible.
+                    if (!screen.IsPopup)
+                    {
+                        coveredByOtherScreen = true;
+                    }
+                }
+            }
+
+            // With no screen focused, no boxes stay registered.
+            if (focusedScreen == null)
+            {
+                RegisterInputBoxes(null);
+            }
+        }
+
+        /// <summary>
+        /// Makes the given screen's boxes the registered ones, dropping the previous screen's. A
+        /// screen that gains the focus starts with every box in the NONE condition.
+        /// </summary>
+        private void RegisterInputBoxes(GameScreen screen)
+        {
+            if (screen == inputScreen)
+            {
+                return;
+            }
+
+            InputScreen.Remove(registeredBoxes);
+            registeredBoxes = new List<InputBox>();
+
+            if (screen != null)
+            {
+                registeredBoxes.AddRange(screen.InputBoxes);
+                foreach (InputBox box in registeredBoxes)
+                {
+                    box.condition = InputBox.TouchCondition.NONE;
+                }
+                InputScreen.Add(registeredBoxes);
+            }
+
+            inputScreen = screen;
         }
 
         #endregion
@@ -101,19 +312,54 @@ namespace InfiniteCave
         #region Drawing
 
         /// <summary>
-        /// Begins the shared sprite batch without a scaling transform and returns it.
+        /// Draws every screen that is not hidden, bottom first, into the current render target.
         /// </summary>
-        public SpriteBatch GetAndBeginSpriteBatchNoScale(SpriteSortMode sortMode = SpriteSortMode.Deferred, BlendState blendState = null)
+        public override void Draw(GameTime gameTime)
         {
-            throw new NotImplementedException("[screens]");
+            // Each frame the first popup draws the fullscreen fade again.
+            FadedoutTextureDrawn = false;
+
+            foreach (GameScreen screen in GetScreens())
+            {
+                if (screen.ScreenState == ScreenState.Hidden)
+                {
+                    continue;
+                }
+
+                screen.Draw(gameTime);
+            }
         }
 
         /// <summary>
-        /// Recomputes the letterbox rectangle from the window size and the ad height.
+        /// Begins the shared sprite batch without a scaling transform and returns it. Screens draw
+        /// in 800x480 coordinates; InfiniteCaveGame scales the whole target into the window.
+        /// </summary>
+        public SpriteBatch GetAndBeginSpriteBatchNoScale(SpriteSortMode sortMode = SpriteSortMode.Deferred, BlendState blendState = null)
+        {
+            SpriteBatch.Begin(sortMode, blendState);
+            return SpriteBatch;
+        }
+
+        /// <summary>
+        /// Recomputes the letterbox rectangle: the largest 800x480-shaped rectangle that fits the
+        /// back buffer above the ad banner (InfiniteCaveGame.AdSize pixels at the bottom), centred
+        /// in that area.
         /// </summary>
         public void UpdateViewPort()
         {
-            throw new NotImplementedException("[screens]");
+            PresentationParameters parameters = GraphicsDevice.PresentationParameters;
+            int areaWidth = parameters.BackBufferWidth;
+            int areaHeight = parameters.BackBufferHeight - InfiniteCaveGame.AdSize;
+
+            // The smaller of the two scales keeps the whole 800x480 image visible.
+            float scale = Math.Min(
+                (float)areaWidth / InfiniteCaveGame.DISPLAY_WIDTH,
+                (float)areaHeight / InfiniteCaveGame.DISPLAY_HEIGHT);
+
+            width = (int)(InfiniteCaveGame.DISPLAY_WIDTH * scale);
+            height = (int)(InfiniteCaveGame.DISPLAY_HEIGHT * scale);
+            xDiff = (areaWidth - width) / 2;
+            yDiff = (areaHeight - height) / 2;
         }
 
         #endregion

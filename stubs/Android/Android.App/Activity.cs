@@ -1,6 +1,6 @@
 // Stand-in for Android's android.app.Activity: lifecycle methods that tell the registered
 // Application.IActivityLifecycleCallbacks, a content view, a window, RunOnUiThread on the game's
-// thread, and a browser intent that prints its address.
+// thread, a browser intent that prints its address, and Finish, which closes the game's window.
 using System;
 using Android.Content;
 using Android.OS;
@@ -37,7 +37,7 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Set by Finish; nothing else reads it.
+        /// Set by Finish.
         /// </summary>
         public bool IsFinishing { get; private set; }
 
@@ -141,9 +141,14 @@ namespace Android.App
             }
         }
 
+        /// <summary>
+        /// Finishing the activity ends the app: the game's window closes, and the host then takes
+        /// the activity through OnPause, OnStop and OnDestroy.
+        /// </summary>
         public void Finish()
         {
             IsFinishing = true;
+            Microsoft.Xna.Framework.GameThread.ExitGame();
         }
 
         /// <summary>

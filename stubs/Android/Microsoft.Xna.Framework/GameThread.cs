@@ -103,6 +103,19 @@ namespace Microsoft.Xna.Framework
             }
         }
 
+        /// <summary>
+        /// Closes the attached game's window on the game's thread, as finishing the app's only
+        /// activity ends the app on Android (Activity.Finish).
+        /// </summary>
+        internal static void ExitGame()
+        {
+            Game game = attachedGame;
+            if (game != null)
+            {
+                RunOrPost(game.Exit);
+            }
+        }
+
         private static void Detach(object sender, EventArgs e)
         {
             lock (gate)

@@ -1,0 +1,80 @@
+using InfiniteCave;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace InfiniteCave.Tests
+{
+    /// <summary>
+    /// Main menu entries chosen by the keys and by touch.
+    /// </summary>
+    [Collection("Game")]
+    public class MainMenuScreenTests
+    {
+        // Entry order: Audio, Help, Credits, Website, Controls, Gear Filter, (Remove Ads), Exit.
+        private const int HelpEntry = 1;
+
+        [Fact]
+        public void TheCursorKeysMoveTheHighlightAndOkChoosesTheEntry()
+        {
+            using (ScreenTestGame game = new ScreenTestGame().Start())
+            {
+                game.ScreenManager.AddScreen(new MainMenuScreen());
+                game.Frame();
+
+                game.Press(Keys.Down);
+                game.Press(Keys.Down);
+                game.Press(Keys.Up);
+                game.Press(Keys.Down);
+                game.Press(Keys.Enter);
+
+                Assert.IsType<CreditsScreen>(game.TopScreen);
+            }
+        }
+
+        [Fact]
+        public void PressingAnEntryHighlightsItAndReleasingChoosesIt()
+        {
+            using (ScreenTestGame game = new ScreenTestGame().Start())
+            {
+                MainMenuScreen menu = new MainMenuScreen();
+                game.ScreenManager.AddScreen(menu);
+                game.Frame();
+
+                InputBox help = menu.InputBoxes[HelpEntry];
+                game.Frame(game.MouseAt(help.bounds.Center, true));
+                Assert.Same(menu, game.TopScreen);
+
+                game.Frame(game.MouseAt(help.bounds.Center, false));
+                Assert.IsType<HelpScreen>(game.TopScreen);
+
+                // Back on the help page returns to the menu.
+                game.Frame();
+                game.Press(Keys.Escape);
+                Assert.Same(menu, game.TopScreen);
+            }
+        }
+
+        [Fact]
+        public void EntriesBelowTheViewAreReachedByScrolling()
+        {
+            using (ScreenTestGame game = new ScreenTestGame().Start())
+            {
+                MainMenuScreen menu = new MainMenuScreen();
+                game.ScreenManager.AddScreen(menu);
+                game.Frame();
+                int last = menu.InputBoxes.Count - 4;
+                Assert.True(menu.InputBoxes[last].bounds.Bottom < 0);
+
+                // The scroll-down arrow is the last box.
+                InputBox scrollDown = menu.InputBoxes[menu.InputBoxes.Count - 1];
+                for (int i = 0; i < 3; i++)
+                {
+                    game.Tap(scrollDown);
+                }
+
+                Assert.True(menu.InputBoxes[last].bounds.Top > 0);
+                Assert.True(menu.InputBoxes[0].bounds.Bottom < 0);
+            }
+        }
+    }
+}
