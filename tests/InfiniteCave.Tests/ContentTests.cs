@@ -41,13 +41,17 @@ namespace InfiniteCave.Tests
         [Fact]
         public void AMonsterGeneratedAtALevelHasItsSkillsAndGear()
         {
-            Monster monster = MonsterGenerator.GenerateMonster(7, 4, fixture.Content);
+            List<Monster> monsters = Enumerable.Range(1, 20).Select(seed => MonsterGenerator.GenerateMonster(seed, 4, fixture.Content)).ToList();
 
-            Assert.Equal(4, monster.CharacterLevel);
-            Assert.Same(Skill.BaseSkills[0], monster.Skills[0]);
-            Assert.Equal(monster.CharacterLevel, monster.Skills.Count);
-            Assert.NotEmpty(monster.EquippedEquipment);
-            Assert.NotNull(monster.CombatSprite.Texture);
+            foreach (Monster monster in monsters)
+            {
+                Assert.Equal(4, monster.CharacterLevel);
+                Assert.Same(Skill.BaseSkills[0], monster.Skills[0]);
+                Assert.Equal(monster.CharacterLevel, monster.Skills.Count);
+                Assert.NotNull(monster.CombatSprite.Texture);
+            }
+            // Gear is worn at the type's equip rates.
+            Assert.Contains(monsters, monster => monster.EquippedEquipment.Count > 0);
         }
 
         [Fact]
