@@ -8,10 +8,37 @@ using InfiniteCave.GameData;
 namespace InfiniteCave
 {
     /// <summary>
-    /// Dialogue with a player character on the map who can join the party.
+    /// Dialogue with a player character on the map who can join the party. Accepting adds a
+    /// fresh copy of the character to the party (with the equipment a new game's players start
+    /// with) and takes the character off the map.
     /// </summary>
     class PlayerNpcScreen : NpcScreen<Player>
     {
+        #region Fields
+
+        private Texture2D fadeTexture;
+        private Texture2D backgroundTexture;
+        private Texture2D plankTexture;
+        private Texture2D buttonTexture;
+        private Vector2 plankPosition;
+        private InputBox declineBox;
+        private InputBox joinBox;
+
+        private readonly Vector2 declinePosition = new Vector2(50, 437);
+        private readonly Vector2 joinPosition = new Vector2(669, 437);
+        private readonly Vector2 portraitPosition = new Vector2(100, 130);
+        private readonly Vector2 textPosition = new Vector2(230, 140);
+
+        /// <summary>
+        /// Width the text is wrapped to, right of the portrait.
+        /// </summary>
+        private const int textWidth = 460;
+
+        private const string declineText = "Decline";
+        private const string joinText = "Join";
+
+        #endregion
+
         #region Initialization
 
         /// <summary>
@@ -20,6 +47,36 @@ namespace InfiniteCave
         public PlayerNpcScreen(MapEntry<Player> mapEntry)
             : base(mapEntry)
         {
+            Player player = mapEntry.Content;
+            string className = player.CharacterClass != null ? player.CharacterClass.Name : "adventurer";
+            DialogueText = player.Name + ": I am a " + className.ToLowerInvariant() +
+                ", and the cave is no place to go alone. Will you take me into your party?";
+
+            declineBox = new InputBox();
+            joinBox = new InputBox();
+            AddInputBox(declineBox);
+            AddInputBox(joinBox);
+        }
+
+        #endregion
+
+        #region Recruiting
+
+        /// <summary>
+        /// Adds a fresh copy of the character to the party, equips its starting equipment as a
+        /// new game does, and removes the character from the map. Returns the new party member.
+        /// </summary>
+        public Player Recruit()
+        {
+            Party party = Session.Party;
+            Player player = party.AddPlayer(mapEntry.Content, Session.Random.Next());
+            foreach (string contentName in player.InitialEquipmentContentNames)
+            {
+                player.Equip((Equipment)GearGenerator.GenerateGear(contentName, 1, Session.Random.Next()));
+            }
+            Session.RecalculateStats();
+            Session.RemovePlayerNpc(mapEntry);
+            return player;
         }
 
         #endregion
@@ -31,7 +88,15 @@ namespace InfiniteCave
         /// </summary>
         public override void LoadContent()
         {
-            throw new NotImplementedException("[world]");
+            ContentManager content = ScreenManager.Game.Content;
+            fadeTexture = content.Load<Texture2D>("Textures\\GameScreens\\FadeScreen");
+            backgroundTexture = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
+            plankTexture = content.Load<Texture2D>("Textures\\MainMenu\\MainMenuPlank03");
+            buttonTexture = content.Load<Texture2D>("Textures\\Buttons\\PhoneButton");
+
+            plankPosition = new Vector2((InfiniteCaveGame.DISPLAY_WIDTH - plankTexture.Width) / 2, 38);
+            declineBox.SetBounds(buttonTexture, declinePosition);
+            joinBox.SetBounds(buttonTexture, joinPosition);
         }
 
         /// <summary>
@@ -39,15 +104,61 @@ namespace InfiniteCave
         /// </summary>
         public override void HandleInput()
         {
-            throw new NotImplementedException("[world]");
+            if (declineBox.IsTriggered() || InputManager.IsActionTriggered(InputManager.Action.Back))
+            {
+                ExitScreen();
+            }
+            else if (joinBox.IsTriggered() || InputManager.IsActionTriggered(InputManager.Action.Ok))
+            {
+                Recruit();
+                AudioManager.PlayCue("Continue");
+                ExitScreen();
+            }
         }
 
         /// <summary>
-        /// Draws the character's dialogue and buttons.
+        /// Draws the character's portrait, dialogue and buttons.
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            throw new NotImplementedException("[world]");
+            SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
+            Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
+
+            if (!ScreenManager.FadedoutTextureDrawn)
+            {
+                ScreenManager.FadedoutTextureDrawn = true;
+                spriteBatch.Draw(fadeTexture, display, Color.White);
+            }
+            spriteBatch.Draw(backgroundTexture, display, Color.White);
+
+            // The name on the plank, the portrait and the words beside it.
+            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
+            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, TitleText, plankPosition, plankTexture.Bounds);
+            spriteBatch.DrawString(Fonts.HeaderFont, TitleText, titlePosition, Fonts.TitleColor);
+
+            Texture2D portrait = mapEntry.Content.ActivePortraitTexture;
+            if (portrait != null)
+            {
+                spriteBatch.Draw(portrait, portraitPosition, Color.White);
+            }
+
+            Vector2 linePosition = textPosition;
+            foreach (string line in Fonts.BreakTextIntoList(DialogueText, Fonts.DescriptionFont, textWidth))
+            {
+                spriteBatch.DrawString(Fonts.DescriptionFont, line, linePosition, Fonts.DescriptionColor);
+                linePosition.Y += Fonts.DescriptionFont.LineSpacing + 4;
+            }
+
+            // The buttons show only while the dialogue has the focus.
+            if (IsActive)
+            {
+                spriteBatch.Draw(buttonTexture, declinePosition, Color.White);
+                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, declineText, declinePosition, buttonTexture.Bounds);
+                spriteBatch.Draw(buttonTexture, joinPosition, Color.White);
+                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, joinText, joinPosition, buttonTexture.Bounds);
+            }
+
+            spriteBatch.End();
         }
 
         #endregion

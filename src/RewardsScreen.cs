@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -8,7 +9,10 @@ using InfiniteCave.GameData;
 namespace InfiniteCave
 {
     /// <summary>
-    /// Shows and hands out the experience, gold and gear earned by a combat or a quest.
+    /// Shows and hands out the experience, gold and gear earned by a combat or a quest. The
+    /// rewards are given once: when the screen is closed, or earlier when Session.SaveSession
+    /// calls GiveRewards before saving. Players whose experience took them up a level choose
+    /// their levels on the LevelUpScreen that opens when this screen closes.
     /// </summary>
     class RewardsScreen : GameScreen
     {
@@ -28,6 +32,30 @@ namespace InfiniteCave
         private int gold;
         private List<Gear> gear;
 
+        /// <summary>
+        /// Whether the rewards have been given.
+        /// </summary>
+        private bool rewardsGiven;
+
+        private Texture2D fadeTexture;
+        private Texture2D backgroundTexture;
+        private Texture2D plankTexture;
+        private Texture2D buttonTexture;
+        private Vector2 plankPosition;
+        private InputBox continueBox;
+
+        private readonly Vector2 continuePosition = new Vector2(669, 437);
+        private readonly Vector2 textPosition = new Vector2(120, 120);
+        private readonly Vector2 gearPosition = new Vector2(120, 220);
+
+        /// <summary>
+        /// Gear rows shown, and the pitch between them.
+        /// </summary>
+        private const int maximumGearRows = 5;
+        private const int gearRowSpacing = 38;
+
+        private const string continueText = "Continue";
+
         #endregion
 
         #region Initialization
@@ -40,7 +68,11 @@ namespace InfiniteCave
             this.mode = mode;
             this.experience = experience;
             this.gold = gold;
-            this.gear = gear;
+            this.gear = gear ?? new List<Gear>();
+
+            IsPopup = true;
+            continueBox = new InputBox();
+            AddInputBox(continueBox);
         }
 
         #endregion
@@ -48,11 +80,87 @@ namespace InfiniteCave
         #region Rewards
 
         /// <summary>
-        /// Gives the rewards to the party; does nothing if they were already given.
+        /// Gives the rewards to the party; does nothing if they were already given. The gold goes
+        /// to the party, the experience to each living player (raising CharacterLevel while it
+        /// reaches the next level), the gear into the inventory.
         /// </summary>
         public void GiveRewards()
         {
-            throw new NotImplementedException("[combat]");
+            if (rewardsGiven || Session.Party == null)
+            {
+                return;
+            }
+            rewardsGiven = true;
+
+            Party party = Session.Party;
+            party.PartyGold += gold;
+
+            foreach (Player player in party.Players)
+            {
+                if (player.IsDeadOrDying)
+                {
+                    continue;
+                }
+
+                player.Experience += experience;
+
+                // The level choices are made on the level-up screen; here only the level rises.
+                while (player.Experience >= player.ExperienceForNextLevel)
+                {
+                    player.CharacterLevel++;
+                }
+            }
+
+            foreach (Gear reward in gear)
+            {
+                party.AddToInventory(reward, 1);
+            }
+
+            // Out of combat the party's stats are calculated afresh (as after fleeing a fight).
+            Session.RecalculateStats();
+        }
+
+        /// <summary>
+        /// Gives the rewards, closes the screen and opens the level-up screen for the players
+        /// whose levels outnumber their level choices (the rule LoadingScreen uses).
+        /// </summary>
+        private void Close()
+        {
+            GiveRewards();
+            ExitScreen();
+
+            List<Player> leveledUpPlayers = Session.Party.Players
+                .Where(player => player.LevelingOrder.Levels.Count + 1 < player.CharacterLevel)
+                .ToList();
+            if (leveledUpPlayers.Count > 0)
+            {
+                ScreenManager.AddScreen(new LevelUpScreen(leveledUpPlayers));
+            }
+        }
+
+        /// <summary>
+        /// The rewards as lines of text.
+        /// </summary>
+        private List<string> GetRewardLines()
+        {
+            List<string> lines = new List<string>();
+            if (experience > 0)
+            {
+                lines.Add("Experience: " + experience + " for each player standing");
+            }
+            if (gold > 0)
+            {
+                lines.Add("Gold: " + Fonts.GetGoldString(gold));
+            }
+            if (gear.Count > 0)
+            {
+                lines.Add("Gear:");
+            }
+            if (lines.Count == 0)
+            {
+                lines.Add("Nothing this time.");
+            }
+            return lines;
         }
 
         #endregion
@@ -64,7 +172,14 @@ namespace InfiniteCave
         /// </summary>
         public override void LoadContent()
         {
-            throw new NotImplementedException("[combat]");
+            ContentManager content = ScreenManager.Game.Content;
+            fadeTexture = content.Load<Texture2D>("Textures\\GameScreens\\FadeScreen");
+            backgroundTexture = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
+            plankTexture = content.Load<Texture2D>("Textures\\MainMenu\\MainMenuPlank03");
+            buttonTexture = content.Load<Texture2D>("Textures\\Buttons\\PhoneButton");
+
+            plankPosition = new Vector2((InfiniteCaveGame.DISPLAY_WIDTH - plankTexture.Width) / 2, 38);
+            continueBox.SetBounds(buttonTexture, continuePosition);
         }
 
         /// <summary>
@@ -72,7 +187,12 @@ namespace InfiniteCave
         /// </summary>
         public override void HandleInput()
         {
-            throw new NotImplementedException("[combat]");
+            if (continueBox.IsTriggered() ||
+                InputManager.IsActionTriggered(InputManager.Action.Ok) ||
+                InputManager.IsActionTriggered(InputManager.Action.Back))
+            {
+                Close();
+            }
         }
 
         /// <summary>
@@ -80,7 +200,53 @@ namespace InfiniteCave
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            throw new NotImplementedException("[combat]");
+            SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
+            Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
+
+            if (!ScreenManager.FadedoutTextureDrawn)
+            {
+                ScreenManager.FadedoutTextureDrawn = true;
+                spriteBatch.Draw(fadeTexture, display, Color.White);
+            }
+            spriteBatch.Draw(backgroundTexture, display, Color.White);
+
+            // The title on its plank.
+            string title = mode == RewardScreenMode.Quest ? "Quest Rewards" : "Victory";
+            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
+            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, title, plankPosition, plankTexture.Bounds);
+            spriteBatch.DrawString(Fonts.HeaderFont, title, titlePosition, Fonts.TitleColor);
+
+            // Experience and gold, then the gear with its icons.
+            Vector2 linePosition = textPosition;
+            foreach (string line in GetRewardLines())
+            {
+                spriteBatch.DrawString(Fonts.GearInfoFont, line, linePosition, Fonts.DisplayColor);
+                linePosition.Y += Fonts.GearInfoFont.LineSpacing + 10;
+            }
+
+            Vector2 rowPosition = new Vector2(gearPosition.X, Math.Max(gearPosition.Y, linePosition.Y));
+            for (int i = 0; i < gear.Count && i < maximumGearRows; i++)
+            {
+                if (gear[i].IconTexture != null)
+                {
+                    spriteBatch.Draw(gear[i].IconTexture, rowPosition, Color.White);
+                }
+                spriteBatch.DrawString(Fonts.GearInfoFont, gear[i].Name, rowPosition + new Vector2(45, 6), Fonts.DisplayColor);
+                rowPosition.Y += gearRowSpacing;
+            }
+            if (gear.Count > maximumGearRows)
+            {
+                spriteBatch.DrawString(Fonts.GearInfoFont, "and " + (gear.Count - maximumGearRows) + " more", rowPosition + new Vector2(45, 6), Fonts.DisplayColor);
+            }
+
+            // The button shows only while the screen has the focus.
+            if (IsActive)
+            {
+                spriteBatch.Draw(buttonTexture, continuePosition, Color.White);
+                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, continueText, continuePosition, buttonTexture.Bounds);
+            }
+
+            spriteBatch.End();
         }
 
         #endregion
