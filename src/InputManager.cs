@@ -170,6 +170,22 @@ namespace InfiniteCave
             return false;
         }
 
+        /// <summary>
+        /// Whether a key of the action is held down this frame (walking goes on while it is held).
+        /// </summary>
+        public static bool IsActionPressed(Action action)
+        {
+            foreach (Keys key in actionKeys[action])
+            {
+                if (currentKeyboardState.IsKeyDown(key))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         #endregion
     }
 }

@@ -71,11 +71,28 @@ namespace InfiniteCave
 
         /// <summary>
         /// Creates the menu's entries. Entry i owns input box i, so every entry is added before any
-        /// other box: [world]'s New Game, Continue, Save and Load come first, then these, then the
-        /// other boxes.
+        /// other box: the game's entries (Back to Game or Continue, New Game, Save, Load) come
+        /// first, then the settings and the rest, then the other boxes.
         /// </summary>
         public MainMenuScreen()
         {
+            // The game's entries: over a running game, back to it and saving; otherwise
+            // continuing from the autosave when there is one.
+            if (Session.IsActive)
+            {
+                AddEntry("Back to Game", "Return to your journey", BackToGameMenuEntrySelected);
+            }
+            else if (Session.AutoSave != null)
+            {
+                AddEntry("Continue", "Continue from where you left", ContinueMenuEntrySelected);
+            }
+            AddEntry("New Game", "Start a new journey into the cave", NewGameMenuEntrySelected);
+            if (Session.IsActive)
+            {
+                AddEntry("Save Game", "Save your journey", SaveGameMenuEntrySelected);
+            }
+            AddEntry("Load Game", "Load a saved journey", LoadGameMenuEntrySelected);
+
             AddEntry("Audio", "Sounds, music and volume", AudioMenuEntrySelected);
             AddEntry("Help", "Hints for your journey", HelpMenuEntrySelected);
             AddEntry("Credits", "Who made the game", CreditsMenuEntrySelected);
@@ -165,10 +182,17 @@ namespace InfiniteCave
         }
 
         /// <summary>
-        /// Handles the menu entries, the select button and the scroll arrows.
+        /// Handles the menu entries, the select button and the scroll arrows; Back returns to a
+        /// running game.
         /// </summary>
         public override void HandleInput()
         {
+            if (Session.IsActive && InputManager.IsActionTriggered(InputManager.Action.Back))
+            {
+                ExitScreen();
+                return;
+            }
+
             // Set before base.HandleInput so that call sees this frame's select press.
             selectButtonActivated = selectBox.IsTriggered();
             base.HandleInput();
@@ -287,6 +311,69 @@ namespace InfiniteCave
         #endregion
 
         #region Handle Menu Responses
+
+        /// <summary>
+        /// Closes the menu over the running game.
+        /// </summary>
+        private void BackToGameMenuEntrySelected(object sender, EventArgs e)
+        {
+            ExitScreen();
+        }
+
+        /// <summary>
+        /// Loads the autosave.
+        /// </summary>
+        private void ContinueMenuEntrySelected(object sender, EventArgs e)
+        {
+            SaveGameDescription autoSave = Session.AutoSave;
+            if (autoSave != null)
+            {
+                LoadingScreen.Load(ScreenManager, true, new GameplayScreen(autoSave));
+            }
+        }
+
+        /// <summary>
+        /// Starts a new game from the main game description, after confirming when a game is
+        /// running (its unsaved progress would be lost).
+        /// </summary>
+        private void NewGameMenuEntrySelected(object sender, EventArgs e)
+        {
+            if (Session.IsActive)
+            {
+                MessageBoxScreen confirmNewGame = new MessageBoxScreen("Are you sure you want to start a new game?", false);
+                confirmNewGame.Accepted += ConfirmNewGameAccepted;
+                ScreenManager.AddScreen(confirmNewGame);
+            }
+            else
+            {
+                ConfirmNewGameAccepted(null, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Starts the new game behind the loading screen.
+        /// </summary>
+        private void ConfirmNewGameAccepted(object sender, EventArgs e)
+        {
+            GameStartDescription gameStartDescription = ScreenManager.Game.Content.Load<GameStartDescription>("MainGameDescription");
+            LoadingScreen.Load(ScreenManager, true, new GameplayScreen(gameStartDescription));
+        }
+
+        /// <summary>
+        /// Opens the save slots to save the running game.
+        /// </summary>
+        private void SaveGameMenuEntrySelected(object sender, EventArgs e)
+        {
+            ScreenManager.AddScreen(new SaveLoadScreen(SaveLoadScreen.SaveLoadScreenMode.Save));
+        }
+
+        /// <summary>
+        /// Opens the save slots to load a game.
+        /// </summary>
+        private void LoadGameMenuEntrySelected(object sender, EventArgs e)
+        {
+            ScreenManager.AddScreen(new SaveLoadScreen(SaveLoadScreen.SaveLoadScreenMode.Load));
+        }
 
         /// <summary>
         /// Opens the audio settings.

@@ -32,14 +32,23 @@ namespace InfiniteCave.GameData
         public bool IsMoving { get; set; }
 
         /// <summary>
-        /// The leader's position on the screen.
+        /// The leader's position on the screen: the top-left corner of its tile where the tile
+        /// engine's camera draws it, moved by the offset into the tile.
         /// </summary>
         public Vector2 ScreenPosition
         {
             get
             {
-                throw new NotImplementedException("[world]");
+                return InfiniteCave.TileEngine.GetScreenPosition(TilePosition) + TileOffset;
             }
+        }
+
+        /// <summary>
+        /// A copy of this position, so that later moves leave the copy unchanged.
+        /// </summary>
+        public PlayerPosition Clone()
+        {
+            return (PlayerPosition)MemberwiseClone();
         }
     }
 }
