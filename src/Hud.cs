@@ -175,7 +175,7 @@ namespace InfiniteCave
             // name
             int textX = panel.X + portraitWidth + 10;
             int textWidth = panel.Right - 6 - textX;
-            Fonts.DrawString(spriteBatch, Fonts.ButtonNamesFont, player.Name, new Vector2(textX, panel.Y + 5), textWidth, Color.White);
+            Fonts.DrawString(spriteBatch, Fonts.ButtonNamesFont, player.Name, new Vector2(textX, panel.Y + 2), textWidth, Color.White);
 
             if (status == null)
             {
@@ -183,8 +183,8 @@ namespace InfiniteCave
             }
 
             // HP and MP
-            DrawBar(spriteBatch, "HP", status["CHP"], status["MHP"], hpColor, new Rectangle(textX, panel.Y + 27, textWidth, barHeight));
-            DrawBar(spriteBatch, "MP", status["CMP"], status["MMP"], mpColor, new Rectangle(textX, panel.Y + 55, textWidth, barHeight));
+            DrawBar(spriteBatch, "HP", status["CHP"], status["MHP"], hpColor, new Rectangle(textX, panel.Y + 39, textWidth, barHeight));
+            DrawBar(spriteBatch, "MP", status["CMP"], status["MMP"], mpColor, new Rectangle(textX, panel.Y + 67, textWidth, barHeight));
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace InfiniteCave
         {
             current = Math.Max(0, Math.Min(current, maximum));
             string text = label + " " + current + "/" + maximum;
-            Fonts.DrawString(spriteBatch, Fonts.DescriptionFont, text, new Vector2(bounds.X, bounds.Y - 15), bounds.Width, Color.White);
+            Fonts.DrawString(spriteBatch, Fonts.DescriptionFont, text, new Vector2(bounds.X, bounds.Y - 17), bounds.Width, Color.White);
 
             spriteBatch.Draw(blankTexture, bounds, barBackgroundColor);
             if (maximum > 0)

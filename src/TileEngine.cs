@@ -228,7 +228,8 @@ namespace InfiniteCave
             Direction? direction = GetInputDirection();
             if (direction == null)
             {
-                PartyLeaderPosition.IsMoving = false;
+                // without input the leader comes to rest in the middle of its tile
+                PartyLeaderPosition.IsMoving = SettleOnTile(PartyLeaderPosition, movementSpeed * (float)gameTime.ElapsedGameTime.TotalSeconds);
                 return;
             }
 
@@ -379,6 +380,23 @@ namespace InfiniteCave
 
             position.TileOffset = horizontal ? new Vector2(along, across) : new Vector2(across, along);
             return arrived;
+        }
+
+        /// <summary>
+        /// Moves the leader up to step pixels towards the middle of its tile. Returns whether it
+        /// moved.
+        /// </summary>
+        private static bool SettleOnTile(PlayerPosition position, float step)
+        {
+            Vector2 offset = position.TileOffset;
+            if (offset == Vector2.Zero)
+            {
+                return false;
+            }
+
+            float length = offset.Length();
+            position.TileOffset = length <= step ? Vector2.Zero : offset * ((length - step) / length);
+            return true;
         }
 
         /// <summary>
