@@ -1479,6 +1479,10 @@ namespace InfiniteCave
             if (chest == null || modifiedChestEntry == null)
                 return;
 
+            // the counts are of the generated entries: a freshly loaded chest is generated first
+            if (!chest.Generated)
+                ChestGenerator.GenerateChest(chest);
+
             // loop through each chest entry
             chest.Gold = modifiedChestEntry.Gold;
             for (int i = 0; i < chest.Entries.Count; i++)

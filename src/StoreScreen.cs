@@ -73,6 +73,7 @@ namespace InfiniteCave
             }
 
             this.store = store;
+            IsPopup = true;
             storeLevel = (int)Session.singleton.deepestLevel;
 
             // The stock is now the one for the deepest floor (Session.EncounterStore has just made
