@@ -355,10 +355,10 @@ namespace InfiniteCave
                             MediaPlayer.Stop();
                         }
 
-                        // The old Song is removed from the library and disposed before the new one
-                        // loads. A later AddMusic for the same name will load it again.
+                        // The old Song is removed from the library before the new one
+                        // loads. It is not disposed: the content manager keeps it, and a later
+                        // AddMusic for the same name gets that same Song back.
                         RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
-                        audioManager.musicCue.Dispose();
                         audioManager.musicCue = null;
                     }
 
@@ -445,7 +445,6 @@ namespace InfiniteCave
                         }
 
                         RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
-                        audioManager.musicCue.Dispose();
                         audioManager.musicCue = null;
                     }
 
@@ -502,7 +501,6 @@ namespace InfiniteCave
                     MediaPlayer.Stop();
 
                     RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
-                    audioManager.musicCue.Dispose();
                     audioManager.musicCue = null;
                 }
             }
