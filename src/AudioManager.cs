@@ -392,9 +392,9 @@ namespace InfiniteCave
                 {
                     // Restore looping
                     MediaPlayer.IsRepeating = audioManager.isRepeating;
-                    // This plays whatever musicCue holds. It may be null if no track has been
-                    // pushed yet.
-                    MediaPlayer.Play(audioManager.musicCue);
+                    // This plays whatever musicCue holds, once a track has been pushed.
+                    if (audioManager.musicCue != null)
+                        MediaPlayer.Play(audioManager.musicCue);
                 }
                 else
                 {
