@@ -358,10 +358,10 @@ namespace InfiniteCave
                             MediaPlayer.Stop();
                         }
 
-                        // The old Song is removed from the library and disposed before the new one
-                        // loads. A later AddMusic for the same name will load it again.
+                        // The old Song is removed from the library before the new one
+                        // loads. It is not disposed: the content manager keeps it, and a later
+                        // AddMusic for the same name gets that same Song back.
                         RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
-                        audioManager.musicCue.Dispose();
                         audioManager.musicCue = null;
                     }
 
@@ -395,9 +395,9 @@ namespace InfiniteCave
                 {
                     // Restore looping
                     MediaPlayer.IsRepeating = audioManager.isRepeating;
-                    // This plays whatever musicCue holds. It may be null if no track has been
-                    // pushed yet.
-                    MediaPlayer.Play(audioManager.musicCue);
+                    // This plays whatever musicCue holds, once a track has been pushed.
+                    if (audioManager.musicCue != null)
+                        MediaPlayer.Play(audioManager.musicCue);
                 }
                 else
                 {
@@ -448,7 +448,6 @@ namespace InfiniteCave
                         }
 
                         RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
-                        audioManager.musicCue.Dispose();
                         audioManager.musicCue = null;
                     }
 
@@ -505,7 +504,6 @@ namespace InfiniteCave
                     MediaPlayer.Stop();
 
                     RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
-                    audioManager.musicCue.Dispose();
                     audioManager.musicCue = null;
                 }
             }
