@@ -299,11 +299,8 @@ namespace InfiniteCave
 
             if (audioManager.SongLibrary.ContainsKey(cueName))
             {
-                // Remove song; the content manager lets go of it too, so that a later AddMusic
-                // loads it again rather than getting back the disposed song from its cache (it
-                // keys assets with forward slashes)
+                // Remove song
                 audioManager.SongLibrary.Remove(cueName);
-                audioManager.game.Content.UnloadAsset("Audio/Music/" + cueName);
             }
         }
 
