@@ -837,8 +837,8 @@ namespace InfiniteCave
                             // check gear counts
                             foreach (ContentEntry<Gear> item in singleton.party.Inventory)
                             {
-                                // if same item
-                                if (item.Content == requirement.Content)
+                                // if same item (equal gear: the requirement rebuilds its own object)
+                                if (item.Content.Equals(requirement.Content))
                                     requirement.CompletedCount += item.Count;
                             }
                         }

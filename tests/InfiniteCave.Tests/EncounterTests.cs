@@ -350,6 +350,25 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void AGearRequirementCountsTheGearCarriedAndTakesIt()
+        {
+            SettleInTown();
+            Quest quest = Session.Quest;
+            Gear potion = GearGenerator.GenerateGear("GearSpaces\\ItemSpaces\\Potions", 1);
+            quest.MonsterRequirements.Clear();
+            quest.GearRequirements.Add(new QuestRequirement<Gear>() { ContentName = potion.AssetName, Count = 2 });
+
+            // One potion is not enough; a second completes the quest, which takes both.
+            Session.Party.AddToInventory(potion, 1);
+            Frame();
+            Assert.Equal(Quest.QuestStage.Active, quest.Stage);
+            Session.Party.AddToInventory(potion, 2);
+            Frame();
+            Assert.Equal(Quest.QuestStage.Rewardable, quest.Stage);
+            Assert.Equal(1, CountInInventory(potion));
+        }
+
+        [Fact]
         public void RewardsAreGivenOnceEvenWhenASaveGivesThemFirstAndALevelUpFollows()
         {
             SettleInTown();
