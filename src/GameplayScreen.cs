@@ -163,7 +163,7 @@ namespace InfiniteCave
 
         /// <summary>
         /// Opens the main menu on request (Back does too outside combat, where combat uses it);
-        /// outside combat, tapping a portrait opens that member's statistics.
+        /// tapping a portrait opens that member's statistics.
         /// </summary>
         public override void HandleInput()
         {
@@ -174,13 +174,17 @@ namespace InfiniteCave
                 return;
             }
 
-            if (!CombatEngine.IsActive && Session.Party != null)
+            // a portrait opens the member's statistics; in combat those of the fight, with its
+            // status effects
+            if (Session.Party != null)
             {
                 for (int i = 0; i < portraitBoxes.Count && i < Session.Party.Players.Count; i++)
                 {
                     if (portraitBoxes[i].IsTriggered())
                     {
-                        ScreenManager.AddScreen(new StatisticsScreen(Session.Party.Players[i]));
+                        Player player = Session.Party.Players[i];
+                        Combatant combatant = Hud.FindCombatant(player);
+                        ScreenManager.AddScreen(combatant != null ? new StatisticsScreen(combatant) : new StatisticsScreen(player));
                         break;
                     }
                 }

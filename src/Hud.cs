@@ -9,8 +9,8 @@ namespace InfiniteCave
 {
     /// <summary>
     /// The heads-up display drawn over the map and combat: a strip along the bottom of the screen
-    /// with each party member's portrait, name, HP and MP, and the action text of combat at the
-    /// top.
+    /// with each party member's portrait, name, HP and MP (in combat, those of the fight), and the
+    /// action text of combat at the top.
     /// </summary>
     class Hud
     {
@@ -117,6 +117,19 @@ namespace InfiniteCave
             return new Rectangle(left + index * panelWidth, strip.Y, panelWidth, strip.Height);
         }
 
+        /// <summary>
+        /// The member's combatant in the current fight, or null outside combat.
+        /// </summary>
+        public static Combatant FindCombatant(Player player)
+        {
+            if (!CombatEngine.IsActive)
+            {
+                return null;
+            }
+
+            return CombatEngine.Players.Find(combatant => combatant.Character == player);
+        }
+
         #endregion
 
         #region Draw
@@ -141,8 +154,8 @@ namespace InfiniteCave
                 DrawPlayer(spriteBatch, party.Players[i], GetPanelBounds(i, party.Players.Count));
             }
 
-            // the action text, centred at the top between combat's button columns
-            if (!string.IsNullOrEmpty(ActionText))
+            // the action text of a fight, centred at the top between combat's button columns
+            if (CombatEngine.IsActive && !string.IsNullOrEmpty(ActionText))
             {
                 Vector2 size = Fonts.HeaderFont.MeasureString(ActionText);
                 Rectangle back = new Rectangle((int)(400 - size.X / 2) - 10, 4, (int)size.X + 20, (int)size.Y + 4);
@@ -159,7 +172,9 @@ namespace InfiniteCave
         /// </summary>
         private void DrawPlayer(SpriteBatch spriteBatch, Player player, Rectangle panel)
         {
-            CurrentStatus status = player.CurrentStatus;
+            // in combat the fight's own status of the member
+            Combatant combatant = FindCombatant(player);
+            CurrentStatus status = combatant != null ? combatant.CurrentStatus : player.CurrentStatus;
             bool dead = status == null || status["CHP"] <= 0;
 
             // portrait

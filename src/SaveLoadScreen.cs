@@ -168,7 +168,7 @@ namespace InfiniteCave
             Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
             backgroundPosition = new Vector2((display.Width - backgroundTexture.Width) / 2, (display.Height - backgroundTexture.Height) / 2);
             plankPosition = backgroundPosition + new Vector2((backgroundTexture.Width - plankTexture.Width) / 2, 40);
-            lineBorderPosition = backgroundPosition + new Vector2(125, 380);
+            lineBorderPosition = backgroundPosition + new Vector2((backgroundTexture.Width - lineBorderTexture.Width) / 2, 380);
             backPosition = backgroundPosition + new Vector2(141, 407);
             deletePosition = backgroundPosition + new Vector2(479, 407);
             selectPosition = backgroundPosition + new Vector2(592, 407);
