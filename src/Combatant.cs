@@ -91,7 +91,22 @@ namespace InfiniteCave
         /// </summary>
         public virtual Rectangle getBounds()
         {
-            throw new NotImplementedException("[combat]");
+            AnimatingSprite sprite = CombatSprite;
+            if (sprite == null)
+            {
+                // A monster without a sprite gets an empty box at its feet.
+                return new Rectangle((int)Position.X, (int)Position.Y, 0, 0);
+            }
+
+            // The frame as drawn: the sprite's SourceOffset (from the frame's centre when
+            // IsCentered) sits at Position.
+            Vector2 origin = sprite.SourceOffset;
+            if (sprite.IsCentered)
+            {
+                origin += new Vector2(sprite.FrameDimensionsX() / 2f, sprite.FrameDimensionsY() / 2f);
+            }
+            return new Rectangle((int)(Position.X - origin.X), (int)(Position.Y - origin.Y),
+                sprite.FrameDimensionsX(), sprite.FrameDimensionsY());
         }
 
         /// <summary>
@@ -99,7 +114,7 @@ namespace InfiniteCave
         /// </summary>
         public virtual void Update(GameTime gameTime)
         {
-            throw new NotImplementedException("[combat]");
+            CombatSprite?.UpdateAnimation((float)gameTime.ElapsedGameTime.TotalSeconds);
         }
 
         /// <summary>
@@ -107,7 +122,15 @@ namespace InfiniteCave
         /// </summary>
         public virtual void Draw(GameTime gameTime)
         {
-            throw new NotImplementedException("[combat]");
+            if (CombatSprite == null)
+            {
+                return;
+            }
+
+            // Depth 0 is the front: a combatant lower on the screen is nearer. The highlight rings
+            // are drawn one pixel either side of this depth.
+            Viewport viewport = Session.ScreenManager.GraphicsDevice.Viewport;
+            CombatSprite.Draw(Session.ScreenManager.SpriteBatch, Position, 1 - Position.Y / viewport.Height);
         }
 
         #endregion
