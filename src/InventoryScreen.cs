@@ -49,7 +49,30 @@ namespace InfiniteCave
         public InventoryScreen(bool isItems)
         {
             this.isItems = isItems;
+            titleText = isItems ? "Potions" : "Equipment";
+            backButtonText = "Back";
+            selectButtonText = string.Empty;
+            xButtonText = string.Empty;
+            yButtonText = string.Empty;
+            leftTriggerText = string.Empty;
+            rightTriggerText = string.Empty;
+            selectOnActionTriggered = CombatEngine.IsActive;
         }
+
+        #endregion
+
+        #region Layout
+
+        /// <summary>
+        /// Column offsets from the row start: icon, name, level and count.
+        /// </summary>
+        private const int nameColumnInterval = 50;
+        private const int levelColumnInterval = 370;
+        private const int countColumnInterval = 110;
+
+        private const string nameColumnText = "Name";
+        private const string levelColumnText = "Level";
+        private const string countColumnText = "Count";
 
         #endregion
 
@@ -60,7 +83,36 @@ namespace InfiniteCave
         /// </summary>
         public override ReadOnlyCollection<ContentEntry<Gear>> GetDataList()
         {
-            throw new NotImplementedException("[party]");
+            List<ContentEntry<Gear>> entries = new List<ContentEntry<Gear>>();
+            foreach (ContentEntry<Gear> entry in Session.Party.Inventory)
+            {
+                if ((entry.Content is Item) == isItems)
+                {
+                    entries.Add(entry);
+                }
+            }
+            return entries.AsReadOnly();
+        }
+
+        /// <summary>
+        /// In combat, hands the chosen item to the GearSelected subscriber and closes the screen.
+        /// </summary>
+        protected override void SelectTriggered(ContentEntry<Gear> entry)
+        {
+            if (!CombatEngine.IsActive)
+            {
+                // Using gear outside combat: the select button is never labelled there.
+                throw new NotImplementedException("[party]");
+            }
+            if (!IsUsableInCombat(entry))
+            {
+                return;
+            }
+            if (GearSelected != null)
+            {
+                GearSelected(entry.Content);
+            }
+            ExitScreen();
         }
 
         /// <summary>
@@ -68,7 +120,28 @@ namespace InfiniteCave
         /// </summary>
         protected override void DrawEntry(ContentEntry<Gear> entry, Vector2 position, bool isSelected)
         {
-            throw new NotImplementedException("[party]");
+            SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
+            bool enabled = !disabledEntries.Contains(entry) && (!CombatEngine.IsActive || IsUsableInCombat(entry));
+            Color textColor = enabled ? (isSelected ? Fonts.HighlightColor : Fonts.DisplayColor) : Fonts.RestrictionColor;
+
+            if (entry.Content.IconTexture != null)
+            {
+                spriteBatch.Draw(entry.Content.IconTexture, position + iconOffset, Color.White);
+            }
+
+            // Column offsets add up: name at +50, level at +420, count at +530.
+            Vector2 textPosition = position + new Vector2(nameColumnInterval, 12);
+            Fonts.DrawString(spriteBatch, Fonts.GearInfoFont, entry.Content.Name, textPosition, levelColumnInterval - 10, textColor);
+            textPosition.X += levelColumnInterval;
+            spriteBatch.DrawString(Fonts.GearInfoFont, entry.Content.MinimumCharacterLevel.ToString(), textPosition, textColor);
+            textPosition.X += countColumnInterval;
+            spriteBatch.DrawString(Fonts.GearInfoFont, entry.Count.ToString(), textPosition, textColor);
+
+            // In combat an item the current player can use is chosen with "Use".
+            if (isSelected && CombatEngine.IsActive)
+            {
+                selectButtonText = enabled ? "Use" : string.Empty;
+            }
         }
 
         /// <summary>
@@ -76,7 +149,12 @@ namespace InfiniteCave
         /// </summary>
         protected override void DrawSelectedDescription(ContentEntry<Gear> entry)
         {
-            throw new NotImplementedException("[party]");
+            if (string.IsNullOrEmpty(entry.Content.Description))
+            {
+                return;
+            }
+            ScreenManager.SpriteBatch.DrawString(Fonts.DescriptionFont, Fonts.BreakTextIntoLines(entry.Content.Description, 92, 3),
+                descriptionTextPosition, Fonts.DescriptionColor);
         }
 
         /// <summary>
@@ -84,7 +162,27 @@ namespace InfiniteCave
         /// </summary>
         protected override void DrawColumnHeaders()
         {
-            throw new NotImplementedException("[party]");
+            SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
+            Vector2 position = listEntryStartPosition + new Vector2(nameColumnInterval, 0);
+            spriteBatch.DrawString(Fonts.CaptionFont, nameColumnText, position, Fonts.CaptionColor);
+            position.X += levelColumnInterval;
+            spriteBatch.DrawString(Fonts.CaptionFont, levelColumnText, position, Fonts.CaptionColor);
+            position.X += countColumnInterval;
+            spriteBatch.DrawString(Fonts.CaptionFont, countColumnText, position, Fonts.CaptionColor);
+        }
+
+        #endregion
+
+        #region Combat
+
+        /// <summary>
+        /// Whether the entry is an item whose skill the player whose turn it is can use now.
+        /// </summary>
+        private bool IsUsableInCombat(ContentEntry<Gear> entry)
+        {
+            Item item = entry.Content as Item;
+            return item != null && item.ItemSkill != null &&
+                global::InfiniteCave.CombatEngine.IsSkillUsable(global::InfiniteCave.CombatEngine.HighlightedCombatant, item.ItemSkill);
         }
 
         #endregion
