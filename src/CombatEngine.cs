@@ -2838,9 +2838,9 @@ namespace InfiniteCave
             {
                 return;
             }
-            // The combat pass is depth-sorted. Buttons are drawn after it in a second, deferred
-            // pass.
-            SpriteBatch spriteBatch = Session.ScreenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.FrontToBack,BlendState.AlphaBlend);
+            // The combat pass is depth-sorted, depth 0 in front (drawn last). Buttons are drawn
+            // after it in a second, deferred pass.
+            SpriteBatch spriteBatch = Session.ScreenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.BackToFront,BlendState.AlphaBlend);
             singleton.DrawCombatEngine(gameTime);
             spriteBatch.End();
             spriteBatch = Session.ScreenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.Deferred,null);

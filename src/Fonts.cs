@@ -17,7 +17,7 @@ namespace InfiniteCave
         #region Fields
 
         /// <summary>
-        /// How far above its border's depth bordered text is drawn.
+        /// How far behind bordered text its border is drawn.
         /// </summary>
         private const float borderDepthOffset = 0.0001f;
 
@@ -290,8 +290,8 @@ namespace InfiniteCave
 
         /// <summary>
         /// Draws text with a border around the glyphs: the text is drawn borderWidth pixels off in
-        /// eight directions in the border colour, then on top in its own colour. The text sits a
-        /// hair above layerDepth so that a depth-sorted (FrontToBack) batch draws it over its border.
+        /// eight directions in the border colour, then on top in its own colour. The border sits a
+        /// hair behind layerDepth so that a depth-sorted (BackToFront) batch draws the text over it.
         /// </summary>
         public static void DrawBorderedText(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Color color, Color borderColor, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth, int borderWidth)
         {
@@ -305,11 +305,11 @@ namespace InfiniteCave
                     }
 
                     Vector2 offset = new Vector2(x * borderWidth, y * borderWidth);
-                    spriteBatch.DrawString(font, text, position + offset, borderColor, rotation, origin, scale, effects, layerDepth);
+                    spriteBatch.DrawString(font, text, position + offset, borderColor, rotation, origin, scale, effects, Math.Min(1f, layerDepth + borderDepthOffset));
                 }
             }
 
-            spriteBatch.DrawString(font, text, position, color, rotation, origin, scale, effects, Math.Min(1f, layerDepth + borderDepthOffset));
+            spriteBatch.DrawString(font, text, position, color, rotation, origin, scale, effects, layerDepth);
         }
 
         /// <summary>
