@@ -1351,8 +1351,8 @@ namespace InfiniteCave
                 }
             }
             List<Combatant> monsters = new List<Combatant>();
-            // Draws from the pool in random order.
-            while(monsterPool.Count > 0 && monsters.Count <= MaxMonsterCount)
+            // Draws from the pool in random order, at most MaxMonsterCount monsters.
+            while(monsterPool.Count > 0 && monsters.Count < MaxMonsterCount)
             {
                 int index = generator.Next(monsterPool.Count);
                 monsters.Add(monsterPool[index]);
