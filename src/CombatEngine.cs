@@ -1351,8 +1351,8 @@ namespace InfiniteCave
                 }
             }
             List<Combatant> monsters = new List<Combatant>();
-            // Draws from the pool in random order.
-            while(monsterPool.Count > 0 && monsters.Count <= MaxMonsterCount)
+            // Draws from the pool in random order, at most MaxMonsterCount monsters.
+            while(monsterPool.Count > 0 && monsters.Count < MaxMonsterCount)
             {
                 int index = generator.Next(monsterPool.Count);
                 monsters.Add(monsterPool[index]);
@@ -2838,9 +2838,9 @@ namespace InfiniteCave
             {
                 return;
             }
-            // The combat pass is depth-sorted. Buttons are drawn after it in a second, deferred
-            // pass.
-            SpriteBatch spriteBatch = Session.ScreenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.FrontToBack,BlendState.AlphaBlend);
+            // The combat pass is depth-sorted, depth 0 in front (drawn last). Buttons are drawn
+            // after it in a second, deferred pass.
+            SpriteBatch spriteBatch = Session.ScreenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.BackToFront,BlendState.AlphaBlend);
             singleton.DrawCombatEngine(gameTime);
             spriteBatch.End();
             spriteBatch = Session.ScreenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.Deferred,null);
