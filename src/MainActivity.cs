@@ -111,6 +111,8 @@ namespace InfiniteCave
 		protected override void OnCreate(Bundle bundle)
 		{
             Microsoft.AppCenter.AppCenter.Start("APP_CENTER_SECRET", typeof(Analytics), typeof(Crashes));
+            // A crash is written to LittleWatson.txt; the next start sends it (LoadContent).
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) => LittleWatson.ReportException(e.ExceptionObject as Exception, "UnhandledException");
             base.OnCreate(bundle);
 
             // The game's view is added to a frame so that the banner container can later be
