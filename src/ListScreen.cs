@@ -592,8 +592,9 @@ namespace InfiniteCave
 
             if (!string.IsNullOrEmpty(errorString))
             {
-                // The message takes the place of the rows.
-                spriteBatch.DrawString(Fonts.GearInfoFont, errorString, GetRowPosition(0) + new Vector2(0, 12), Fonts.DisplayColor);
+                // The message takes the place of the rows, wrapped to their width.
+                string message = string.Join("\n", Fonts.BreakTextIntoList(errorString, Fonts.GearInfoFont, highlightTexture.Width - 2 * highlightLeftOffset));
+                spriteBatch.DrawString(Fonts.GearInfoFont, message, GetRowPosition(0) + new Vector2(0, 12), Fonts.DisplayColor);
             }
             else
             {
