@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using InfiniteCave.GameData;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -16,6 +18,13 @@ namespace InfiniteCave.Tests
     [Collection("Game")]
     public class LeaderboardTests
     {
+        private readonly GameFixture fixture;
+
+        public LeaderboardTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         [Fact]
         public void PostsReachTheServerAndTheListsRankThemWithTheAskersRowMarked()
         {
@@ -47,6 +56,47 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void ANewGameIsPostedAndANewNameKeepsTheNameRulesAndReachesTheServer()
+        {
+            InfiniteCaveGame.LeaderboardEnabled = true;
+            string oldName = InfiniteCaveGame.LeaderboardName;
+            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
+            try
+            {
+                // The name the tavern's dialog hands to the game (ShowLeaderboardPopup's callback).
+                string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+                InfiniteCaveGame.LeaderboardName = "New" + tag;
+                Session.StartNewSession(start, fixture.Game.Components.OfType<ScreenManager>().Single(), new GameplayScreen(start));
+                WaitFor(() => TestGameServer.Service.Leaderboard.Posts.Any(p => p.Name == "New" + tag && p.GameState == (int)LeaderboardService.GameState.NEW_GAME));
+
+                // At most 16 characters are kept, then only letters, digits, spaces and '-'; each
+                // new name is posted.
+                string name = "Cave-Crawler " + tag.Substring(0, 2);
+                SetLeaderboardName("Sir Bat*Slayer_the-Great!");
+                Assert.Equal("Sir BatSlayert", InfiniteCaveGame.LeaderboardName);
+                WaitForNamePost("Sir BatSlayert");
+                SetLeaderboardName(name);
+                Assert.Equal(name, InfiniteCaveGame.LeaderboardName);
+                WaitForNamePost(name);
+
+                // An empty name, or one with nothing valid, leaves the name as it is.
+                SetLeaderboardName("*!?");
+                SetLeaderboardName("");
+                Assert.Equal(name, InfiniteCaveGame.LeaderboardName);
+
+                // The name is kept in the settings; the player's row carries it.
+                InfiniteCaveGame.LoadSettings();
+                Assert.Equal(name, InfiniteCaveGame.LeaderboardName);
+                Assert.Equal(name, GetList(Session.singleton.originalGuid, true).Single(e => e.User).Name);
+            }
+            finally
+            {
+                SetLeaderboardName(oldName);
+                Session.singleton = null;
+            }
+        }
+
+        [Fact]
         public void ACrashWritesLittleWatsonAndTheNextStartSendsIt()
         {
             string message = "Crash " + Guid.NewGuid();
@@ -66,6 +116,16 @@ namespace InfiniteCave.Tests
             {
                 Assert.False(store.FileExists("LittleWatson.txt"));
             }
+        }
+
+        private static void SetLeaderboardName(string name)
+        {
+            typeof(InfiniteCaveGame).GetMethod("SetLeaderboardName", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(string) }).Invoke(null, new object[] { name });
+        }
+
+        private static void WaitForNamePost(string name)
+        {
+            WaitFor(() => TestGameServer.Service.Leaderboard.Posts.Any(p => p.GameState == (int)LeaderboardService.GameState.SET_NAME && p.Name == name));
         }
 
         private static LeaderboardService.LeaderboardPost Post(Guid guid, string name, int floor, int level)
