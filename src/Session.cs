@@ -837,8 +837,8 @@ namespace InfiniteCave
                             // check gear counts
                             foreach (ContentEntry<Gear> item in singleton.party.Inventory)
                             {
-                                // if same item
-                                if (item.Content == requirement.Content)
+                                // if same item (equal gear: the requirement rebuilds its own object)
+                                if (item.Content.Equals(requirement.Content))
                                     requirement.CompletedCount += item.Count;
                             }
                         }
@@ -1478,6 +1478,10 @@ namespace InfiniteCave
             // check chest and modified entry for null
             if (chest == null || modifiedChestEntry == null)
                 return;
+
+            // the counts are of the generated entries: a freshly loaded chest is generated first
+            if (!chest.Generated)
+                ChestGenerator.GenerateChest(chest);
 
             // loop through each chest entry
             chest.Gold = modifiedChestEntry.Gold;
