@@ -163,7 +163,7 @@ namespace InfiniteCave
 
         /// <summary>
         /// Opens the main menu on request (Back does too outside combat, where combat uses it);
-        /// outside combat, tapping a portrait opens that member's statistics.
+        /// tapping a portrait opens that member's statistics (in combat, with the fight's stats).
         /// </summary>
         public override void HandleInput()
         {
@@ -174,13 +174,17 @@ namespace InfiniteCave
                 return;
             }
 
-            if (!CombatEngine.IsActive && Session.Party != null)
+            if (Session.Party != null)
             {
                 for (int i = 0; i < portraitBoxes.Count && i < Session.Party.Players.Count; i++)
                 {
                     if (portraitBoxes[i].IsTriggered())
                     {
-                        ScreenManager.AddScreen(new StatisticsScreen(Session.Party.Players[i]));
+                        // in combat the statistics compare with the fight's stats and lead to the
+                        // member's status effects
+                        ScreenManager.AddScreen(CombatEngine.IsActive
+                            ? new StatisticsScreen(Session.Party.Combatants[i])
+                            : new StatisticsScreen(Session.Party.Players[i]));
                         break;
                     }
                 }

@@ -101,8 +101,12 @@ namespace InfiniteCave
         {
             if (!CombatEngine.IsActive)
             {
-                // Using gear outside combat: the select button is never labelled there.
-                throw new NotImplementedException("[party]");
+                // outside combat an item is used on a member chosen on PlayerSelectionScreen
+                if (IsUsableOutsideCombat(entry))
+                {
+                    ScreenManager.AddScreen(new PlayerSelectionScreen((Item)entry.Content));
+                }
+                return;
             }
             if (!IsUsableInCombat(entry))
             {
@@ -142,6 +146,13 @@ namespace InfiniteCave
             {
                 selectButtonText = enabled ? "Use" : string.Empty;
             }
+            // Outside combat: "Use" for an item usable there, "Drop" for droppable gear (the
+            // plain inventory only; EquipmentSwapScreen sets its own labels).
+            else if (isSelected && GetType() == typeof(InventoryScreen))
+            {
+                selectButtonText = IsUsableOutsideCombat(entry) ? "Use" : string.Empty;
+                xButtonText = entry.Content.IsDroppable ? "Drop" : string.Empty;
+            }
         }
 
         /// <summary>
@@ -169,6 +180,31 @@ namespace InfiniteCave
             spriteBatch.DrawString(Fonts.CaptionFont, levelColumnText, position, Fonts.CaptionColor);
             position.X += countColumnInterval;
             spriteBatch.DrawString(Fonts.CaptionFont, countColumnText, position, Fonts.CaptionColor);
+        }
+
+        #endregion
+
+        #region Outside Combat
+
+        /// <summary>
+        /// Outside combat, drops one of the selected gear when it may be dropped.
+        /// </summary>
+        protected override void ButtonXPressed(ContentEntry<Gear> entry)
+        {
+            if (CombatEngine.IsActive || GetType() != typeof(InventoryScreen) || !entry.Content.IsDroppable)
+            {
+                return;
+            }
+            Session.Party.RemoveFromInventory(entry.Content, 1);
+        }
+
+        /// <summary>
+        /// Whether the entry is an item whose skill may be used outside combat.
+        /// </summary>
+        private bool IsUsableOutsideCombat(ContentEntry<Gear> entry)
+        {
+            Item item = entry.Content as Item;
+            return item != null && item.ItemSkill != null && item.ItemSkill.UsableOutsideCombat && item.ItemSkill.MainActive != -1;
         }
 
         #endregion
