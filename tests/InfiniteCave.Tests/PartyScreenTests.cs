@@ -1,0 +1,205 @@
+using System;
+using System.Linq;
+using InfiniteCave;
+using InfiniteCave.GameData;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace InfiniteCave.Tests
+{
+    /// <summary>
+    /// The party screens in a new game of the real game, reached as a player does: a portrait
+    /// opens the statistics, and from there the equipment, the inventory and the skills.
+    /// </summary>
+    [Collection("Game")]
+    public class PartyScreenTests : IDisposable
+    {
+        private readonly GameFixture fixture;
+        private readonly ScreenManager screenManager;
+
+        public PartyScreenTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+            screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
+
+            // a new game on a clean stack
+            InputManager.Initialize(screenManager);
+            foreach (GameScreen screen in screenManager.GetScreens())
+            {
+                screenManager.RemoveScreen(screen);
+            }
+            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
+            screenManager.AddScreen(new GameplayScreen(start));
+            Frame();
+
+            // the first quest's dialogue and rewards closed, until the map has the input
+            for (int i = 0; i < 20 && !(Top is GameplayScreen && Session.CurrentQuestIndex == 1 && Session.Quest != null); i++)
+            {
+                if (Top is GameplayScreen)
+                {
+                    Frame();
+                }
+                else
+                {
+                    Press(Keys.Enter);
+                }
+            }
+            Assert.IsType<GameplayScreen>(Top);
+        }
+
+        public void Dispose()
+        {
+            Session.EndSession();
+            foreach (GameScreen screen in screenManager.GetScreens())
+            {
+                screenManager.RemoveScreen(screen);
+            }
+        }
+
+        #region Helpers
+
+        private void Frame(MouseState mouse, params Keys[] keys)
+        {
+            InputManager.Update(mouse, new KeyboardState(keys));
+            screenManager.Update(ScreenTestGame.FrameTime);
+            screenManager.Draw(ScreenTestGame.FrameTime);
+        }
+
+        private void Frame(params Keys[] keys)
+        {
+            Frame(new MouseState(), keys);
+        }
+
+        private void Press(Keys key, int times = 1)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Frame(key);
+                Frame();
+            }
+        }
+
+        private GameScreen Top
+        {
+            get { return screenManager.GetScreens().Last(); }
+        }
+
+        /// <summary>
+        /// Taps the hud portrait of the member at index and returns the statistics it opened.
+        /// </summary>
+        private StatisticsScreen TapPortrait(int index)
+        {
+            Point center = Hud.GetPanelBounds(index, Session.Party.Players.Count).Center;
+            Frame(new MouseState(center.X, center.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            Frame(new MouseState(center.X, center.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            Frame();
+            return Assert.IsType<StatisticsScreen>(Top);
+        }
+
+        private static int CountOf(Gear gear)
+        {
+            ContentEntry<Gear> entry = Session.Party.Inventory.FirstOrDefault(e => gear.Equals(e.Content));
+            return entry == null ? 0 : entry.Count;
+        }
+
+        #endregion
+
+        [Fact]
+        public void EquippingAWeaponOnTheSwapScreenRaisesTheMembersWeaponPower()
+        {
+            // the warrior's weapon taken off into the inventory
+            Player warrior = Session.Party.Players[0];
+            Weapon weapon = warrior.GetEquippedWeapon();
+            warrior.Unequip(weapon);
+            Session.Party.AddToInventory(weapon, 1);
+            Session.RecalculateStats();
+            int powerBefore = Session.Party.partyCalculator[warrior, "[WPP]"];
+
+            // portrait → statistics → equipment (V) → weapon slot (Enter) → equip (Enter)
+            TapPortrait(0);
+            Press(Keys.V);
+            Assert.IsType<EquipmentScreen>(Top);
+            Press(Keys.Enter);
+            Assert.IsType<EquipmentSwapScreen>(Top);
+            Press(Keys.Enter);
+
+            Assert.IsType<EquipmentScreen>(Top);
+            Assert.Same(weapon, warrior.GetEquippedWeapon());
+            Assert.Equal(0, CountOf(weapon));
+            Assert.True(Session.Party.partyCalculator[warrior, "[WPP]"] > powerBefore);
+        }
+
+        [Fact]
+        public void APotionUsedOutsideCombatHealsItsTargetAndIsUsedUp()
+        {
+            Gear potion = GearGenerator.GenerateGear("GearSpaces\\ItemSpaces\\Potions", 1, 0);
+            Assert.IsType<Item>(potion);
+            Session.Party.AddToInventory(potion, 2);
+            Player rogue = Session.Party.Players[2];
+            rogue.CurrentStatus["CHP"] = 1;
+
+            // portrait → statistics → potions (E) → use (Enter) → the third member (Down, Down, Enter)
+            TapPortrait(0);
+            Press(Keys.E);
+            Assert.IsType<InventoryScreen>(Top);
+            Press(Keys.Enter);
+            Assert.IsType<PlayerSelectionScreen>(Top);
+            Press(Keys.Down, 2);
+            Press(Keys.Enter);
+
+            Assert.IsType<InventoryScreen>(Top);
+            Assert.True(rogue.CurrentStatus["CHP"] > 1);
+            Assert.Equal(1, CountOf(potion));
+        }
+
+        [Fact]
+        public void AHealSkillUsedOutsideCombatHealsItsTargetAndPaysItsCost()
+        {
+            Player cleric = Session.Party.Players[3];
+            Player warrior = Session.Party.Players[0];
+            warrior.CurrentStatus["CHP"] = 1;
+
+            // a new cleric has no skill yet: it gains a level in the Heal skill set
+            LevelDescription level = LevelGenerator.GenerateLevelDescriptions(cleric).First(choice => choice.SkillSet.Name == "Heal");
+            LevelGenerator.AddLevel(level, cleric);
+            Session.RecalculateStats();
+            int magicBefore = cleric.CurrentStatus["CMP"];
+
+            // the heal is the first skill the cleric can use outside combat
+            SkillScreen skills;
+            TapPortrait(3);
+            Press(Keys.Enter);
+            skills = Assert.IsType<SkillScreen>(Top);
+            int heal = skills.GetDataList().ToList().FindIndex(skill => skill.UsableOutsideCombat &&
+                Session.Party.IsSkillUsable(Session.Party.Combatants[3], skill));
+            Assert.True(heal >= 0);
+
+            // skills → the heal (Down × heal, Enter) → the warrior (Enter)
+            Press(Keys.Down, heal);
+            Press(Keys.Enter);
+            Assert.IsType<PlayerSelectionScreen>(Top);
+            Press(Keys.Enter);
+
+            Assert.IsType<SkillScreen>(Top);
+            Assert.True(warrior.CurrentStatus["CHP"] > 1);
+            Assert.True(cleric.CurrentStatus["CMP"] < magicBefore);
+        }
+
+        [Fact]
+        public void ADroppedItemLeavesTheInventory()
+        {
+            Gear potion = GearGenerator.GenerateGear("GearSpaces\\ItemSpaces\\Potions", 1, 0);
+            Session.Party.AddToInventory(potion, 1);
+            Assert.True(potion.IsDroppable);
+
+            // portrait → statistics → potions (E) → drop (X)
+            TapPortrait(0);
+            Press(Keys.E);
+            Assert.IsType<InventoryScreen>(Top);
+            Press(Keys.X);
+
+            Assert.Equal(0, CountOf(potion));
+        }
+    }
+}
