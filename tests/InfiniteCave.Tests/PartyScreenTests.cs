@@ -157,12 +157,19 @@ namespace InfiniteCave.Tests
         public void AHealSkillUsedOutsideCombatHealsItsTargetAndPaysItsCost()
         {
             Player cleric = Session.Party.Players[3];
-            Player warrior = Session.Party.Players[0];
-            warrior.CurrentStatus["CHP"] = 1;
+            foreach (Player member in Session.Party.Players)
+            {
+                member.CurrentStatus["CHP"] = 1;
+            }
+            // one fallen member, for a revive
+            Session.Party.Players[2].CurrentStatus["CHP"] = 0;
 
             // a new cleric has no skill yet: it gains a level in the Heal skill set
-            LevelDescription level = LevelGenerator.GenerateLevelDescriptions(cleric).First(choice => choice.SkillSet.Name == "Heal");
-            LevelGenerator.AddLevel(level, cleric);
+            // (levels are added until a skill usable outside combat comes)
+            for (int i = 0; i < 10 && !cleric.Skills.Any(skill => skill.UsableOutsideCombat); i++)
+            {
+                LevelGenerator.AddLevel(LevelGenerator.GenerateLevelDescriptions(cleric).First(choice => choice.SkillSet.Name == "Heal"), cleric);
+            }
             Session.RecalculateStats();
             int magicBefore = cleric.CurrentStatus["CMP"];
 
@@ -175,14 +182,17 @@ namespace InfiniteCave.Tests
                 Session.Party.IsSkillUsable(Session.Party.Combatants[3], skill));
             Assert.True(heal >= 0);
 
-            // skills → the heal (Down × heal, Enter) → the warrior (Enter)
+            // skills → the heal (Down × heal, Enter) → the first member it may be used on (Enter)
             Press(Keys.Down, heal);
             Press(Keys.Enter);
-            Assert.IsType<PlayerSelectionScreen>(Top);
+            PlayerSelectionScreen selection = Assert.IsType<PlayerSelectionScreen>(Top);
+            int target = Session.Party.Combatants.FindIndex(member => selection.CanTarget(member));
+            int healthBefore = Session.Party.Players[target].CurrentStatus["CHP"];
+            Press(Keys.Down, target);
             Press(Keys.Enter);
 
             Assert.IsType<SkillScreen>(Top);
-            Assert.True(warrior.CurrentStatus["CHP"] > 1);
+            Assert.True(Session.Party.Players[target].CurrentStatus["CHP"] > healthBefore);
             Assert.True(cleric.CurrentStatus["CMP"] < magicBefore);
         }
 
