@@ -55,10 +55,8 @@ namespace InfiniteCave
         private Vector2 deletePosition;
         private Vector2 selectPosition;
 
-        // [cloud] puts its "Cloud" button in the free place left of Delete, at
-        // backgroundPosition + (254, 407) (where the cloud screen has its sign-in button), and
-        // opens CloudSaveLoadScreen(mode) from it; a cloud save's bytes load through
-        // new GameplayScreen(byte[]).
+        // the "Cloud" button, left of Delete, where the cloud screen has its sign-in button
+        private Vector2 cloudPosition;
 
         /// <summary>
         /// Where the first row's text starts, and the columns of the floor and the time played.
@@ -71,6 +69,7 @@ namespace InfiniteCave
         private InputBox backBox;
         private InputBox deleteBox;
         private InputBox selectBox;
+        private InputBox cloudBox = new InputBox();
         private List<InputBox> slotBoxes;
 
         #endregion
@@ -96,6 +95,7 @@ namespace InfiniteCave
             AddInputBox(backBox);
             AddInputBox(deleteBox);
             AddInputBox(selectBox);
+            AddInputBox(cloudBox);
             AddInputBox(slotBoxes);
 
             RefreshSaveGameDescriptions();
@@ -172,6 +172,7 @@ namespace InfiniteCave
             backPosition = backgroundPosition + new Vector2(141, 407);
             deletePosition = backgroundPosition + new Vector2(479, 407);
             selectPosition = backgroundPosition + new Vector2(592, 407);
+            cloudPosition = backgroundPosition + new Vector2(254, 407);
 
             Vector2 titleSize = Fonts.HeaderFont.MeasureString(TitleText);
             titleTextPosition = plankPosition + new Vector2(
@@ -191,6 +192,7 @@ namespace InfiniteCave
             backBox.SetBounds(buttonTexture, backPosition);
             deleteBox.SetBounds(buttonTexture, deletePosition);
             selectBox.SetBounds(buttonTexture, selectPosition);
+            cloudBox.SetBounds(buttonTexture, cloudPosition);
 
             for (int i = 0; i < slotBoxes.Count; i++)
             {
@@ -255,6 +257,10 @@ namespace InfiniteCave
             if (InputManager.IsActionTriggered(InputManager.Action.Back) || backBox.IsTriggered())
             {
                 ExitScreen();
+            }
+            else if (cloudBox.IsTriggered())
+            {
+                OpenCloudScreen();
             }
             else if (rowTriggered || selectBox.IsTriggered() || InputManager.IsActionTriggered(InputManager.Action.Ok))
             {
@@ -346,6 +352,18 @@ namespace InfiniteCave
         }
 
         /// <summary>
+        /// Opens the cloud saves in this mode: a cloud save loads like a local one (behind the
+        /// loading screen), and a finished cloud save closes this screen too.
+        /// </summary>
+        private void OpenCloudScreen()
+        {
+            CloudSaveLoadScreen cloudScreen = new CloudSaveLoadScreen(mode);
+            cloudScreen.LoadingSaveGame += gameData => LoadingScreen.Load(ScreenManager, true, new GameplayScreen(gameData));
+            cloudScreen.LoadedSaved += (sender, e) => ExitScreen();
+            ScreenManager.AddScreen(cloudScreen);
+        }
+
+        /// <summary>
         /// Deletes the highlighted save and shows the list without it.
         /// </summary>
         private void ConfirmDeleteAccepted(object sender, EventArgs e)
@@ -407,6 +425,8 @@ namespace InfiniteCave
             // buttons: Delete only on a save, Select on any row
             spriteBatch.Draw(buttonTexture, backPosition, Color.White);
             Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, "Back", backPosition, buttonTexture.Bounds);
+            spriteBatch.Draw(buttonTexture, cloudPosition, Color.White);
+            Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, "Cloud", cloudPosition, buttonTexture.Bounds);
             if (IsSaveSelected)
             {
                 spriteBatch.Draw(buttonTexture, deletePosition, Color.White);
