@@ -398,7 +398,8 @@ namespace InfiniteCave {
     }
 
     public static void StartMultiplayerCombat(MultiplayerConnection.Match match) {
-      instance.StartNewMultiplayerCombat(match);
+      // Called on a socket thread: the combat starts on the game's thread.
+      Game.Activity.RunOnUiThread(() => instance.StartNewMultiplayerCombat(match));
     }
 
     private void StartNewMultiplayerCombat(MultiplayerConnection.Match match) {

@@ -90,6 +90,7 @@ namespace InfiniteCave
             if (Session.IsActive)
             {
                 AddEntry("Save Game", "Save your journey", SaveGameMenuEntrySelected);
+                AddEntry("Multiplayer", "Fight another player's party", (s, e) => { ExitScreen(); InfiniteCaveGame.StartMultiplayerCombat(); });
             }
             AddEntry("Load Game", "Load a saved journey", LoadGameMenuEntrySelected);
 

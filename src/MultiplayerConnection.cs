@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Json;
 using System.IO;
 using InfiniteCave.GameData;
 using System.Threading;
+using Microsoft.Xna.Framework;
 
 namespace InfiniteCave
 {
@@ -14,7 +15,8 @@ namespace InfiniteCave
     /// </summary>
     public class MultiplayerConnection
     {
-        private static string serverIp = "192.168.10.101";
+        // The match server: the MATCH_SERVER setting, else this machine (never the address the code named).
+        private static string serverIp = Environment.GetEnvironmentVariable("MATCH_SERVER") ?? "127.0.0.1";
         private static int MAX_BUFFER_SIZE = 4096;
 
         /// <summary>
@@ -259,7 +261,7 @@ namespace InfiniteCave
                         {
                             TurnChoice choice = incomingMessage.TurnChoice;
                             if (choice != null)
-                                CombatEngine.MultiplayerTurn(choice.SkillChoice, choice.TargetChoice);
+                                Game.Activity.RunOnUiThread(() => CombatEngine.MultiplayerTurn(choice.SkillChoice, choice.TargetChoice));
                         }
                     }
 
