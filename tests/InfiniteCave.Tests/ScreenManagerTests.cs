@@ -175,6 +175,8 @@ namespace InfiniteCave.Tests
                 game.ScreenManager.AddScreen(menu);
                 game.Frame();
 
+                // A session another test left would add its level-up screen after the load.
+                Session.EndSession();
                 LoadingScreen.Load(game.ScreenManager, true, next);
                 for (int i = 0; i < 40 && next.Loads == 0; i++)
                 {
