@@ -355,10 +355,11 @@ namespace InfiniteCave
                             MediaPlayer.Stop();
                         }
 
-                        // The old Song is removed from the library before the new one
-                        // loads. It is not disposed: the content manager keeps it, and a later
-                        // AddMusic for the same name gets that same Song back.
+                        // The old Song is removed from the library and unloaded (disposed) before
+                        // the new one loads, so a later AddMusic for the same name loads it again
+                        // (the content manager keys it by the path with the platform's separator).
                         RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
+                        audioManager.game.Content.UnloadAsset(System.IO.Path.Combine("Audio", "Music", musicNameToCue(audioManager.musicCue.Name)));
                         audioManager.musicCue = null;
                     }
 
@@ -445,6 +446,7 @@ namespace InfiniteCave
                         }
 
                         RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
+                        audioManager.game.Content.UnloadAsset(System.IO.Path.Combine("Audio", "Music", musicNameToCue(audioManager.musicCue.Name)));
                         audioManager.musicCue = null;
                     }
 
@@ -501,6 +503,7 @@ namespace InfiniteCave
                     MediaPlayer.Stop();
 
                     RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
+                    audioManager.game.Content.UnloadAsset(System.IO.Path.Combine("Audio", "Music", musicNameToCue(audioManager.musicCue.Name)));
                     audioManager.musicCue = null;
                 }
             }

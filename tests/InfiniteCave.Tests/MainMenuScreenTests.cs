@@ -10,8 +10,17 @@ namespace InfiniteCave.Tests
     [Collection("Game")]
     public class MainMenuScreenTests
     {
-        // Entry order: Audio, Help, Credits, Website, Controls, Gear Filter, (Remove Ads), Exit.
-        private const int HelpEntry = 1;
+        // Entry order: the game's entries (Back to Game or Continue, New Game, Save Game, Load
+        // Game), then Audio, Help, Credits, Website, Controls, Gear Filter, (Remove Ads), Exit.
+        private static int GameEntries
+        {
+            get { return Session.IsActive ? 4 : Session.AutoSave != null ? 3 : 2; }
+        }
+
+        private static int HelpEntry
+        {
+            get { return GameEntries + 1; }
+        }
 
         [Fact]
         public void TheCursorKeysMoveTheHighlightAndOkChoosesTheEntry()
@@ -21,6 +30,10 @@ namespace InfiniteCave.Tests
                 game.ScreenManager.AddScreen(new MainMenuScreen());
                 game.Frame();
 
+                for (int i = 0; i < GameEntries; i++)
+                {
+                    game.Press(Keys.Down);
+                }
                 game.Press(Keys.Down);
                 game.Press(Keys.Down);
                 game.Press(Keys.Up);
@@ -67,7 +80,7 @@ namespace InfiniteCave.Tests
 
                 // The scroll-down arrow is the last box.
                 InputBox scrollDown = menu.InputBoxes[menu.InputBoxes.Count - 1];
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < last + 1 - 6; i++)
                 {
                     game.Tap(scrollDown);
                 }

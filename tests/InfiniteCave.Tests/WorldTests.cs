@@ -1,0 +1,249 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using InfiniteCave.GameData;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace InfiniteCave.Tests
+{
+    /// <summary>
+    /// A session in the real game, started and driven as the main menu and the player drive it:
+    /// new game, walking, portals to the cave floors, and the save slots.
+    /// </summary>
+    [Collection("Game")]
+    public class WorldTests : IDisposable
+    {
+        private static readonly GameTime frameTime = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
+
+        private readonly GameFixture fixture;
+        private readonly ScreenManager screenManager;
+
+        public WorldTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+            screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
+
+            // no banner stand-in here (there is no activity)
+            InfiniteCaveGame.AdEnabled = false;
+        }
+
+        /// <summary>
+        /// Ends the test's session, which also stops its music before the game is disposed.
+        /// </summary>
+        public void Dispose()
+        {
+            Session.EndSession();
+        }
+
+        #region Driving the game
+
+        /// <summary>
+        /// Runs one frame of the screens with the given keys held.
+        /// </summary>
+        private void Frame(params Keys[] keys)
+        {
+            InputManager.Update(new MouseState(), new KeyboardState(keys));
+            screenManager.Update(frameTime);
+            screenManager.Draw(frameTime);
+        }
+
+        /// <summary>
+        /// Presses a key for one frame and releases it in the next.
+        /// </summary>
+        private void Press(Keys key)
+        {
+            Frame(key);
+            Frame();
+        }
+
+        /// <summary>
+        /// MonoGame's queue of work other threads hand to the game's thread (a floor generated on
+        /// its own thread loads its chest textures through it); the game loop runs it each frame.
+        /// </summary>
+        private static readonly MethodInfo runGameThreadWork =
+            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
+        /// <summary>
+        /// Runs frames until the condition holds (floors generate on their own thread).
+        /// </summary>
+        private void RunUntil(Func<bool> condition)
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
+                runGameThreadWork.Invoke(null, null);
+                Frame();
+                Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>
+        /// Starts a new game from the main game description, as the main menu does.
+        /// </summary>
+        private void StartNewGame()
+        {
+            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
+            LoadingScreen.Load(screenManager, true, new GameplayScreen(start));
+            RunUntil(() => Session.Party != null && screenManager.GetScreens().Any(screen => screen is GameplayScreen));
+        }
+
+        /// <summary>
+        /// Holds a movement key for a number of frames, through the tile engine.
+        /// </summary>
+        private void Walk(Keys key, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                InputManager.Update(new MouseState(), new KeyboardState(key));
+                TileEngine.Update(frameTime);
+            }
+
+            // let go: the leader comes to rest on its tile
+            InputManager.Update(new MouseState(), new KeyboardState());
+            for (int i = 0; i < 20; i++)
+            {
+                TileEngine.Update(frameTime);
+            }
+        }
+
+        /// <summary>
+        /// The screen of a type on top of the others of the stack, if any.
+        /// </summary>
+        private T TopScreenOf<T>() where T : GameScreen
+        {
+            return screenManager.GetScreens().OfType<T>().LastOrDefault();
+        }
+
+        #endregion
+
+        [Fact]
+        public void ANewGameHasTheFourPlayersOnTheTown()
+        {
+            StartNewGame();
+
+            Assert.Equal(new[] { "Warrior", "Mage", "Rogue", "Cleric" }, Session.Party.Players.Select(player => player.AssetName.Substring(player.AssetName.LastIndexOf('\\') + 1)));
+            Assert.EndsWith("Town", TileEngine.Map.AssetName);
+            Assert.Equal(TileEngine.Map.SpawnMapPosition, TileEngine.PartyLeaderPosition.TilePosition);
+        }
+
+        [Fact]
+        public void WallsStopThePartyInTheMiddleOfItsTile()
+        {
+            StartNewGame();
+
+            // from the town's spawn (7, 5) one tile down, where the grass is open to the left as
+            // far as the town wall at x = 0
+            Walk(Keys.Down, 17);
+            Assert.Equal(new Point(7, 6), TileEngine.PartyLeaderPosition.TilePosition);
+            Walk(Keys.Left, 150);
+            Assert.Equal(new Point(1, 6), TileEngine.PartyLeaderPosition.TilePosition);
+            Assert.Equal(Vector2.Zero, TileEngine.PartyLeaderPosition.TileOffset);
+
+            // up the wall's side to the building wall at y = 2
+            Walk(Keys.Up, 150);
+            Assert.Equal(new Point(1, 3), TileEngine.PartyLeaderPosition.TilePosition);
+            Assert.Equal(Vector2.Zero, TileEngine.PartyLeaderPosition.TileOffset);
+        }
+
+        [Fact]
+        public void ThePortalsLeadDownToFloorTwoAndItIsTheDeepestFloor()
+        {
+            StartNewGame();
+
+            // down the road onto the cave entrance at (7, 8): the loading box generates floor 1
+            Walk(Keys.Down, 50);
+            Assert.NotNull(TopScreenOf<LoadingBoxScreen>());
+            RunUntil(() => TileEngine.Map.AssetName == "LVL1" && TopScreenOf<LoadingBoxScreen>() == null);
+
+            // the party stands on the entrance; the exit leads to floor 2
+            Point exit = TileEngine.Map.PortalEntries.Single(entry => entry.ContentName == "Exit").MapPosition;
+            Assert.True(Session.EncounterTile(exit));
+            RunUntil(() => TileEngine.Map.AssetName == "LVL2");
+
+            Assert.Equal(2, Session.singleton.deepestFloor);
+            Assert.Equal(TileEngine.Map.FindPortal("Entrance").LandingMapPosition, TileEngine.PartyLeaderPosition.TilePosition);
+
+            // the floor's town portal leads back to town, whose portal lists the floors reached
+            Point townPortal = TileEngine.Map.PortalEntries.Single(entry => entry.ContentName == "TownPortal").MapPosition;
+            Session.EncounterTile(townPortal);
+            Assert.EndsWith("Town", TileEngine.Map.AssetName);
+            Assert.Equal(2, Session.singleton.deepestPortalFloor);
+
+            Session.EncounterTile(TileEngine.Map.PortalEntries.Single(entry => entry.ContentName == "P2").MapPosition);
+            Frame();
+            Assert.NotNull(TopScreenOf<PortalScreen>());
+        }
+
+        [Fact]
+        public void ASlotIsSavedLoadedAndDeletedWithAnEmptiedChestStillGone()
+        {
+            StartNewGame();
+
+            // the town's chest is emptied, then the game saved into a new slot
+            MapEntry<Chest> chest = TileEngine.Map.ChestEntries.Single();
+            Session.RemoveChest(chest);
+            Session.Party.PartyGold = 1234;
+            string[] filesBefore = SaveGameFiles();
+            screenManager.AddScreen(new SaveLoadScreen(SaveLoadScreen.SaveLoadScreenMode.Save));
+            Frame();
+            SelectSlot(Session.MaximumSaveGameDescriptions);
+            Press(Keys.Enter);
+            string saved = SaveGameFiles().Except(filesBefore).Single();
+
+            // the game changes, then the slot is loaded (confirmed over the running game)
+            Session.Party.PartyGold = 5;
+            screenManager.AddScreen(new SaveLoadScreen(SaveLoadScreen.SaveLoadScreenMode.Load));
+            Frame();
+            GameplayScreen before = TopScreenOf<GameplayScreen>();
+            SelectSlot(Array.IndexOf(SaveGameFiles(), saved));
+            Press(Keys.Enter);
+            Press(Keys.Enter);
+            RunUntil(() => Session.Party != null && TopScreenOf<GameplayScreen>() != null && TopScreenOf<GameplayScreen>() != before);
+
+            Assert.Equal(1234, Session.Party.PartyGold);
+            Assert.Equal(4, Session.Party.Players.Count);
+            Assert.Empty(TileEngine.Map.ChestEntries);
+
+            // the slot is deleted (confirmed)
+            screenManager.AddScreen(new SaveLoadScreen(SaveLoadScreen.SaveLoadScreenMode.Load));
+            Frame();
+            SelectSlot(Array.IndexOf(SaveGameFiles(), saved));
+            Press(Keys.X);
+            Press(Keys.Enter);
+            Assert.Equal(filesBefore, SaveGameFiles());
+            Assert.False(InfiniteCaveGame.GetIsolatedStorage().FileExists(saved));
+        }
+
+        /// <summary>
+        /// Moves the highlight of the save screen on top to a row (past the last row: the last
+        /// one).
+        /// </summary>
+        private void SelectSlot(int row)
+        {
+            for (int i = 0; i < Session.MaximumSaveGameDescriptions; i++)
+            {
+                Press(Keys.Up);
+            }
+            for (int i = 0; i < row; i++)
+            {
+                Press(Keys.Down);
+            }
+        }
+
+        /// <summary>
+        /// The file names of the saves on the device, in the save screen's order.
+        /// </summary>
+        private static string[] SaveGameFiles()
+        {
+            Session.RefreshSaveGameDescriptions();
+            return Session.SaveGameDescriptions.Select(description => description.FileName)
+                .OrderBy(name => int.Parse(name.Substring("SaveGame".Length, name.Length - "SaveGame.json".Length)))
+                .ToArray();
+        }
+    }
+}
