@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using InfiniteCave;
 using InfiniteCave.GameData;
 using Microsoft.Xna.Framework;
@@ -22,6 +23,14 @@ namespace InfiniteCave.Tests
         private TimeSpan totalTime;
 
         /// <summary>
+        /// The game's audio manager, set aside while the fights run without music: MonoGame stops
+        /// its sound system for the whole process when another test's game is disposed, and a
+        /// song played after that throws.
+        /// </summary>
+        private static readonly FieldInfo audioManagerField = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
+        private readonly object audioManager;
+
+        /// <summary>
         /// Centres of the five action buttons on the right, top to bottom: Attack, Skill (Spell for
         /// magic users), Item, Defend, Flee.
         /// </summary>
@@ -35,6 +44,9 @@ namespace InfiniteCave.Tests
         {
             this.fixture = fixture;
             screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
+
+            audioManager = audioManagerField.GetValue(null);
+            audioManagerField.SetValue(null, null);
 
             // A new game on a clean stack, with the first quest (which asks for nothing) completed
             // and its dialogues closed, until the second quest has started.
@@ -69,6 +81,7 @@ namespace InfiniteCave.Tests
             {
                 screenManager.RemoveScreen(screen);
             }
+            audioManagerField.SetValue(null, audioManager);
         }
 
         #region Helpers
