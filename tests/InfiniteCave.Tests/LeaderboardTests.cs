@@ -61,12 +61,19 @@ namespace InfiniteCave.Tests
             InfiniteCaveGame.LeaderboardEnabled = true;
             string oldName = InfiniteCaveGame.LeaderboardName;
             GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
+
+            // The session plays no music: MonoGame stops its sound system for the whole process
+            // when another test's game is disposed, and a queued song then throws.
+            FieldInfo audio = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
+            object audioManager = audio.GetValue(null);
+            audio.SetValue(null, null);
             try
             {
                 // The name the tavern's dialog hands to the game (ShowLeaderboardPopup's callback).
                 string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
                 InfiniteCaveGame.LeaderboardName = "New" + tag;
-                Session.StartNewSession(start, fixture.Game.Components.OfType<ScreenManager>().Single(), new GameplayScreen(start));
+                ScreenManager screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
+                Session.StartNewSession(start, screenManager, new GameplayScreen(start) { ScreenManager = screenManager });
                 WaitFor(() => TestGameServer.Service.Leaderboard.Posts.Any(p => p.Name == "New" + tag && p.GameState == (int)LeaderboardService.GameState.NEW_GAME));
 
                 // At most 16 characters are kept, then only letters, digits, spaces and '-'; each
@@ -92,7 +99,8 @@ namespace InfiniteCave.Tests
             finally
             {
                 SetLeaderboardName(oldName);
-                Session.singleton = null;
+                Session.EndSession();
+                audio.SetValue(null, audioManager);
             }
         }
 
