@@ -268,12 +268,17 @@ namespace InfiniteCave.Tests
         [Fact]
         public void ASkillPaysItsCostAndAppliesItsEffect()
         {
-            // The mage's first level brings a spell of one of its skill sets.
+            // The mage's levels bring spells of its skill sets: the first one aimed at one enemy.
             Player mage = Session.Party.Players.Single(player => player.CharacterClass.Name == "Mage");
-            mage.CharacterLevel = 2;
-            List<LevelDescription> choices = LevelGenerator.GenerateLevelDescriptions(mage);
-            LevelDescription choice = choices.First(c => c.NewSkill.MainActive != -1 && c.NewSkill.GetMainActive().TargetTypes.Count == 1);
-            LevelGenerator.AddLevel(choice, mage);
+            LevelDescription choice = null;
+            for (int level = 2; choice == null && level < 40; level++)
+            {
+                mage.CharacterLevel = level;
+                List<LevelDescription> choices = LevelGenerator.GenerateLevelDescriptions(mage);
+                choice = choices.FirstOrDefault(c => c.NewSkill.MainActive != -1
+                    && c.NewSkill.GetMainActive().TargetTypes.Count == 1 && c.NewSkill.GetMainActive().TargetTypes[0].Contains("!= [PTY]"));
+                LevelGenerator.AddLevel(choice ?? choices[0], mage);
+            }
             Session.RecalculateStats();
             Skill spell = choice.NewSkill;
 
@@ -286,6 +291,10 @@ namespace InfiniteCave.Tests
             // The spell book hands the spell to the fight, which aims it at a monster.
             Tap(SkillButton);
             SkillScreen skillScreen = Assert.IsType<SkillScreen>(Top);
+            for (int i = skillScreen.GetDataList().IndexOf(spell); i > 0; i--)
+            {
+                Press(Keys.Down);
+            }
             Press(Keys.Enter);
             Assert.True(skillScreen.IsExiting);
             Assert.Same(spell, CombatEngine.GetSkill().BaseSkill);

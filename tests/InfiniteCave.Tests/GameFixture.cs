@@ -2,6 +2,9 @@ using System;
 using Microsoft.Xna.Framework.Content;
 using Xunit;
 
+// The game keeps its state in statics (the session, the calculator's random), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace InfiniteCave.Tests
 {
     /// <summary>
