@@ -16,12 +16,8 @@ namespace InfiniteCave.Tests
     /// item, flee, then victory with its rewards and level-up, and defeat with its autosave.
     /// </summary>
     [Collection("Game")]
-    public class CombatTests : IDisposable
+    public class CombatTests : GameSessionTest
     {
-        private readonly GameFixture fixture;
-        private readonly ScreenManager screenManager;
-        private TimeSpan totalTime;
-
         /// <summary>
         /// The game's audio manager, set aside while the fights run without music: MonoGame stops
         /// its sound system for the whole process when another test's game is disposed, and a
@@ -40,91 +36,24 @@ namespace InfiniteCave.Tests
         private static readonly Point DefendButton = new Point(744, 246);
         private static readonly Point FleeButton = new Point(744, 309);
 
-        public CombatTests(GameFixture fixture)
+        public CombatTests(GameFixture fixture) : base(fixture)
         {
-            this.fixture = fixture;
-            screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
-
             audioManager = audioManagerField.GetValue(null);
             audioManagerField.SetValue(null, null);
 
-            // A new game on a clean stack, with the first quest (which asks for nothing) completed
-            // and its dialogues closed, until the second quest has started.
-            InputManager.Initialize(screenManager);
-            CombatEngine.ClearCombat();
-            foreach (GameScreen screen in screenManager.GetScreens())
-            {
-                screenManager.RemoveScreen(screen);
-            }
-            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
-            screenManager.AddScreen(new GameplayScreen(start));
-            Frame();
-            for (int i = 0; i < 20 && !(Top is GameplayScreen && Session.CurrentQuestIndex == 1 && Session.Quest != null); i++)
-            {
-                if (Top is GameplayScreen)
-                {
-                    Frame();
-                }
-                else
-                {
-                    Press(Keys.Enter);
-                }
-            }
-            Assert.IsType<GameplayScreen>(Top);
+            // A new game with the first quest (which asks for nothing) completed and its dialogues
+            // closed, until the second quest has started.
+            AddNewGame();
+            SettleInTown();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            CombatEngine.ClearCombat();
-            Session.EndSession();
-            foreach (GameScreen screen in screenManager.GetScreens())
-            {
-                screenManager.RemoveScreen(screen);
-            }
+            base.Dispose();
             audioManagerField.SetValue(null, audioManager);
         }
 
         #region Helpers
-
-        private GameScreen Top
-        {
-            get { return screenManager.GetScreens().Last(); }
-        }
-
-        /// <summary>
-        /// Runs one 1/60 s frame with the given mouse and keys.
-        /// </summary>
-        private void Frame(MouseState mouse, params Keys[] keys)
-        {
-            totalTime += TimeSpan.FromSeconds(1.0 / 60);
-            GameTime gameTime = new GameTime(totalTime, TimeSpan.FromSeconds(1.0 / 60));
-            InputManager.Update(mouse, new KeyboardState(keys));
-            screenManager.Update(gameTime);
-            screenManager.Draw(gameTime);
-        }
-
-        private void Frame(params Keys[] keys)
-        {
-            Frame(new MouseState(), keys);
-        }
-
-        /// <summary>
-        /// Presses a key for one frame and releases it in the next.
-        /// </summary>
-        private void Press(Keys key)
-        {
-            Frame(key);
-            Frame();
-        }
-
-        /// <summary>
-        /// Touches a point for one frame and lifts in the next.
-        /// </summary>
-        private void Tap(Point point)
-        {
-            Frame(new MouseState(point.X, point.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
-            Frame(new MouseState(point.X, point.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
-        }
 
         /// <summary>
         /// Whether a player waits for an action on the fight's screen.

@@ -14,61 +14,15 @@ namespace InfiniteCave.Tests
     /// player NPC, the quest NPC with the quest line, and the rewards screen.
     /// </summary>
     [Collection("Game")]
-    public class EncounterTests : IDisposable
+    public class EncounterTests : GameSessionTest
     {
-        private readonly GameFixture fixture;
-        private readonly ScreenManager screenManager;
-
-        public EncounterTests(GameFixture fixture)
+        public EncounterTests(GameFixture fixture) : base(fixture)
         {
-            this.fixture = fixture;
-            screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
-
-            // A new game on a clean stack, run until its first quest has started.
-            InputManager.Initialize(screenManager);
-            foreach (GameScreen screen in screenManager.GetScreens())
-            {
-                screenManager.RemoveScreen(screen);
-            }
-            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
-            screenManager.AddScreen(new GameplayScreen(start));
-            Frame();
-        }
-
-        public void Dispose()
-        {
-            Session.EndSession();
-            foreach (GameScreen screen in screenManager.GetScreens())
-            {
-                screenManager.RemoveScreen(screen);
-            }
+            // A new game, run until its first quest has started.
+            AddNewGame();
         }
 
         #region Helpers
-
-        /// <summary>
-        /// Runs one frame with the given keys held.
-        /// </summary>
-        private void Frame(params Keys[] keys)
-        {
-            InputManager.Update(new MouseState(), new KeyboardState(keys));
-            screenManager.Update(ScreenTestGame.FrameTime);
-            screenManager.Draw(ScreenTestGame.FrameTime);
-        }
-
-        /// <summary>
-        /// Presses a key for one frame and releases it in the next.
-        /// </summary>
-        private void Press(Keys key)
-        {
-            Frame(key);
-            Frame();
-        }
-
-        private GameScreen Top
-        {
-            get { return screenManager.GetScreens().Last(); }
-        }
 
         /// <summary>
         /// Steps on the tile of the town's first entry of a kind and returns the screen it opened.
@@ -78,26 +32,6 @@ namespace InfiniteCave.Tests
             Assert.True(Session.EncounterTile(mapPosition));
             Frame();
             return Assert.IsType<T>(Top);
-        }
-
-        /// <summary>
-        /// Lets the new game's first quest, which has no requirement, complete: its dialogue and
-        /// its rewards are closed with Enter, until the second quest has started.
-        /// </summary>
-        private void SettleInTown()
-        {
-            for (int i = 0; i < 20 && !(Top is GameplayScreen && Session.CurrentQuestIndex == 1 && Session.Quest != null); i++)
-            {
-                if (Top is GameplayScreen)
-                {
-                    Frame();
-                }
-                else
-                {
-                    Press(Keys.Enter);
-                }
-            }
-            Assert.IsType<GameplayScreen>(Top);
         }
 
         private static int CountInInventory(Gear gear)

@@ -13,86 +13,23 @@ namespace InfiniteCave.Tests
     /// opens the statistics, and from there the equipment, the inventory and the skills.
     /// </summary>
     [Collection("Game")]
-    public class PartyScreenTests : IDisposable
+    public class PartyScreenTests : GameSessionTest
     {
-        private readonly GameFixture fixture;
-        private readonly ScreenManager screenManager;
-
-        public PartyScreenTests(GameFixture fixture)
+        public PartyScreenTests(GameFixture fixture) : base(fixture)
         {
-            this.fixture = fixture;
-            screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
-
-            // a new game on a clean stack
-            InputManager.Initialize(screenManager);
-            foreach (GameScreen screen in screenManager.GetScreens())
-            {
-                screenManager.RemoveScreen(screen);
-            }
-            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
-            screenManager.AddScreen(new GameplayScreen(start));
-            Frame();
-
-            // the first quest's dialogue and rewards closed, until the map has the input
-            for (int i = 0; i < 20 && !(Top is GameplayScreen && Session.CurrentQuestIndex == 1 && Session.Quest != null); i++)
-            {
-                if (Top is GameplayScreen)
-                {
-                    Frame();
-                }
-                else
-                {
-                    Press(Keys.Enter);
-                }
-            }
-            Assert.IsType<GameplayScreen>(Top);
-        }
-
-        public void Dispose()
-        {
-            Session.EndSession();
-            foreach (GameScreen screen in screenManager.GetScreens())
-            {
-                screenManager.RemoveScreen(screen);
-            }
+            // a new game, with the first quest's dialogue and rewards closed
+            AddNewGame();
+            SettleInTown();
         }
 
         #region Helpers
-
-        private void Frame(MouseState mouse, params Keys[] keys)
-        {
-            InputManager.Update(mouse, new KeyboardState(keys));
-            screenManager.Update(ScreenTestGame.FrameTime);
-            screenManager.Draw(ScreenTestGame.FrameTime);
-        }
-
-        private void Frame(params Keys[] keys)
-        {
-            Frame(new MouseState(), keys);
-        }
-
-        private void Press(Keys key, int times = 1)
-        {
-            for (int i = 0; i < times; i++)
-            {
-                Frame(key);
-                Frame();
-            }
-        }
-
-        private GameScreen Top
-        {
-            get { return screenManager.GetScreens().Last(); }
-        }
 
         /// <summary>
         /// Taps the hud portrait of the member at index and returns the statistics it opened.
         /// </summary>
         private StatisticsScreen TapPortrait(int index)
         {
-            Point center = Hud.GetPanelBounds(index, Session.Party.Players.Count).Center;
-            Frame(new MouseState(center.X, center.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
-            Frame(new MouseState(center.X, center.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            Tap(Hud.GetPanelBounds(index, Session.Party.Players.Count).Center);
             Frame();
             return Assert.IsType<StatisticsScreen>(Top);
         }

@@ -15,50 +15,15 @@ namespace InfiniteCave.Tests
     /// new game, walking, portals to the cave floors, and the save slots.
     /// </summary>
     [Collection("Game")]
-    public class WorldTests : IDisposable
+    public class WorldTests : GameSessionTest
     {
-        private static readonly GameTime frameTime = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
-
-        private readonly GameFixture fixture;
-        private readonly ScreenManager screenManager;
-
-        public WorldTests(GameFixture fixture)
+        public WorldTests(GameFixture fixture) : base(fixture)
         {
-            this.fixture = fixture;
-            screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
-
             // no banner stand-in here (there is no activity)
             InfiniteCaveGame.AdEnabled = false;
         }
 
-        /// <summary>
-        /// Ends the test's session, which also stops its music before the game is disposed.
-        /// </summary>
-        public void Dispose()
-        {
-            Session.EndSession();
-        }
-
         #region Driving the game
-
-        /// <summary>
-        /// Runs one frame of the screens with the given keys held.
-        /// </summary>
-        private void Frame(params Keys[] keys)
-        {
-            InputManager.Update(new MouseState(), new KeyboardState(keys));
-            screenManager.Update(frameTime);
-            screenManager.Draw(frameTime);
-        }
-
-        /// <summary>
-        /// Presses a key for one frame and releases it in the next.
-        /// </summary>
-        private void Press(Keys key)
-        {
-            Frame(key);
-            Frame();
-        }
 
         /// <summary>
         /// MonoGame's queue of work other threads hand to the game's thread (a floor generated on
@@ -100,14 +65,14 @@ namespace InfiniteCave.Tests
             for (int i = 0; i < frames; i++)
             {
                 InputManager.Update(new MouseState(), new KeyboardState(key));
-                TileEngine.Update(frameTime);
+                TileEngine.Update(ScreenTestGame.FrameTime);
             }
 
             // let go: the leader comes to rest on its tile
             InputManager.Update(new MouseState(), new KeyboardState());
             for (int i = 0; i < 20; i++)
             {
-                TileEngine.Update(frameTime);
+                TileEngine.Update(ScreenTestGame.FrameTime);
             }
         }
 
