@@ -29,14 +29,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public SkillSpace BenefitSpace
         {
-            get
-            {
-                if (benefitSpace == null && !string.IsNullOrEmpty(BenefitSpaceContentName))
-                {
-                    benefitSpace = GearGenerator.ContentManager.Load<SkillSpace>(BenefitSpaceContentName);
-                }
-                return benefitSpace;
-            }
+            get { return LazyContent.Load(ref benefitSpace, BenefitSpaceContentName); }
             set { benefitSpace = value; }
         }
 
@@ -54,14 +47,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Benefit Curse
         {
-            get
-            {
-                if (curse == null && !string.IsNullOrEmpty(CurseContentName))
-                {
-                    curse = GearGenerator.ContentManager.Load<Benefit>(CurseContentName);
-                }
-                return curse;
-            }
+            get { return LazyContent.Load(ref curse, CurseContentName); }
             set { curse = value; }
         }
 

@@ -75,14 +75,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Texture2D ShadowTexture
         {
-            get
-            {
-                if (shadowTexture == null && !string.IsNullOrEmpty(ShadowTextureName))
-                {
-                    shadowTexture = GearGenerator.ContentManager.Load<Texture2D>(ShadowTextureName);
-                }
-                return shadowTexture;
-            }
+            get { return LazyContent.Load(ref shadowTexture, ShadowTextureName); }
             set { shadowTexture = value; }
         }
 

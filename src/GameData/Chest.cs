@@ -36,14 +36,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Texture2D Texture
         {
-            get
-            {
-                if (texture == null && !string.IsNullOrEmpty(TextureName))
-                {
-                    texture = GearGenerator.ContentManager.Load<Texture2D>(TextureName);
-                }
-                return texture;
-            }
+            get { return LazyContent.Load(ref texture, TextureName); }
             set { texture = value; }
         }
 

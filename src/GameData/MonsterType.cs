@@ -63,14 +63,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public CharacterClass CharacterClass
         {
-            get
-            {
-                if (characterClass == null && !string.IsNullOrEmpty(CharacterClassContentName))
-                {
-                    characterClass = GearGenerator.ContentManager.Load<CharacterClass>(CharacterClassContentName);
-                }
-                return characterClass;
-            }
+            get { return LazyContent.Load(ref characterClass, CharacterClassContentName); }
             set { characterClass = value; }
         }
 

@@ -46,14 +46,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Texture2D ActivePortraitTexture
         {
-            get
-            {
-                if (activePortraitTexture == null && !string.IsNullOrEmpty(ActivePortraitTextureName))
-                {
-                    activePortraitTexture = GearGenerator.ContentManager.Load<Texture2D>(ActivePortraitTextureName);
-                }
-                return activePortraitTexture;
-            }
+            get { return LazyContent.Load(ref activePortraitTexture, ActivePortraitTextureName); }
             set { activePortraitTexture = value; }
         }
 
@@ -71,14 +64,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Texture2D InactivePortraitTexture
         {
-            get
-            {
-                if (inactivePortraitTexture == null && !string.IsNullOrEmpty(InactivePortraitTextureName))
-                {
-                    inactivePortraitTexture = GearGenerator.ContentManager.Load<Texture2D>(InactivePortraitTextureName);
-                }
-                return inactivePortraitTexture;
-            }
+            get { return LazyContent.Load(ref inactivePortraitTexture, InactivePortraitTextureName); }
             set { inactivePortraitTexture = value; }
         }
 
@@ -96,14 +82,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Texture2D UnselectablePortraitTexture
         {
-            get
-            {
-                if (unselectablePortraitTexture == null && !string.IsNullOrEmpty(UnselectablePortraitTextureName))
-                {
-                    unselectablePortraitTexture = GearGenerator.ContentManager.Load<Texture2D>(UnselectablePortraitTextureName);
-                }
-                return unselectablePortraitTexture;
-            }
+            get { return LazyContent.Load(ref unselectablePortraitTexture, UnselectablePortraitTextureName); }
             set { unselectablePortraitTexture = value; }
         }
 

@@ -30,14 +30,7 @@ namespace InfiniteCave.GameData
         [ContentSerializerIgnore]
         public Texture2D ShopkeeperTexture
         {
-            get
-            {
-                if (shopkeeperTexture == null && !string.IsNullOrEmpty(ShopkeeperTextureName))
-                {
-                    shopkeeperTexture = GearGenerator.ContentManager.Load<Texture2D>(ShopkeeperTextureName);
-                }
-                return shopkeeperTexture;
-            }
+            get { return LazyContent.Load(ref shopkeeperTexture, ShopkeeperTextureName); }
             set { shopkeeperTexture = value; }
         }
 
