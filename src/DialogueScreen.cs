@@ -111,15 +111,7 @@ namespace InfiniteCave
                 textLines = Fonts.BreakTextIntoList(DialogueText, Fonts.DescriptionFont, textWidth);
             }
 
-            SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
-            Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
-
-            if (!ScreenManager.FadedoutTextureDrawn)
-            {
-                ScreenManager.FadedoutTextureDrawn = true;
-                spriteBatch.Draw(fadeTexture, display, Color.White);
-            }
-            spriteBatch.Draw(backgroundTexture, display, Color.White);
+            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
 
             // The title is centred on the plank.
             spriteBatch.Draw(plankTexture, plankPosition, Color.White);

@@ -255,15 +255,7 @@ namespace InfiniteCave
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
-            Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
-
-            if (!ScreenManager.FadedoutTextureDrawn)
-            {
-                ScreenManager.FadedoutTextureDrawn = true;
-                spriteBatch.Draw(fadeTexture, display, Color.White);
-            }
-            spriteBatch.Draw(backgroundTexture, display, Color.White);
+            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
 
             // The rows, the one under the cursor highlighted.
             Vector2 position = textPosition;

@@ -121,15 +121,7 @@ namespace InfiniteCave
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
-            Rectangle display = InfiniteCaveGame.DISPLAY_RECTANGLE;
-
-            if (!ScreenManager.FadedoutTextureDrawn)
-            {
-                ScreenManager.FadedoutTextureDrawn = true;
-                spriteBatch.Draw(fadeTexture, display, Color.White);
-            }
-            spriteBatch.Draw(backgroundTexture, display, Color.White);
+            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
 
             // The name on the plank, the portrait and the words beside it.
             spriteBatch.Draw(plankTexture, plankPosition, Color.White);

@@ -341,6 +341,22 @@ namespace InfiniteCave
         }
 
         /// <summary>
+        /// Begins the shared sprite batch for a full-screen page over the screens below it: the
+        /// fade, drawn once a frame by the first page or popup, then the page's background.
+        /// </summary>
+        public SpriteBatch BeginPage(Texture2D fadeTexture, Texture2D backgroundTexture)
+        {
+            SpriteBatch spriteBatch = GetAndBeginSpriteBatchNoScale();
+            if (!FadedoutTextureDrawn)
+            {
+                FadedoutTextureDrawn = true;
+                spriteBatch.Draw(fadeTexture, InfiniteCaveGame.DISPLAY_RECTANGLE, Color.White);
+            }
+            spriteBatch.Draw(backgroundTexture, InfiniteCaveGame.DISPLAY_RECTANGLE, Color.White);
+            return spriteBatch;
+        }
+
+        /// <summary>
         /// Recomputes the letterbox rectangle: the largest 800x480-shaped rectangle that fits the
         /// back buffer above the ad banner (InfiniteCaveGame.AdSize pixels at the bottom), centred
         /// in that area.
