@@ -262,18 +262,7 @@ namespace InfiniteCave
             string description = entry == goldEntry ?
                 "Gold coins." :
                 entry.Content.Description;
-            if (string.IsNullOrEmpty(description))
-            {
-                return;
-            }
-
-            SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            Vector2 linePosition = descriptionTextPosition;
-            foreach (string line in Fonts.BreakTextIntoList(description, Fonts.DescriptionFont, 620))
-            {
-                spriteBatch.DrawString(Fonts.DescriptionFont, line, linePosition, Fonts.DescriptionColor);
-                linePosition.Y += Fonts.DescriptionFont.LineSpacing;
-            }
+            DrawDescription(description);
         }
 
         /// <summary>

@@ -259,6 +259,24 @@ namespace InfiniteCave
         protected abstract void DrawSelectedDescription(T entry);
 
         /// <summary>
+        /// Draws a description wrapped into lines below the list; nothing when it is empty.
+        /// </summary>
+        protected void DrawDescription(string description)
+        {
+            if (string.IsNullOrEmpty(description))
+            {
+                return;
+            }
+
+            Vector2 linePosition = descriptionTextPosition;
+            foreach (string line in Fonts.BreakTextIntoList(description, Fonts.DescriptionFont, 620))
+            {
+                ScreenManager.SpriteBatch.DrawString(Fonts.DescriptionFont, line, linePosition, Fonts.DescriptionColor);
+                linePosition.Y += Fonts.DescriptionFont.LineSpacing;
+            }
+        }
+
+        /// <summary>
         /// Draws the column headers.
         /// </summary>
         protected abstract void DrawColumnHeaders();
