@@ -145,6 +145,28 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void LeavingTheGameAutosavesItAndContinueLoadsTheAutosave()
+        {
+            StartNewGame();
+            Session.Party.PartyGold = 4321;
+
+            // Leaving the app makes MonoGame's platform inactive, which runs OnDeactivated.
+            object platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fixture.Game);
+            PropertyInfo isActive = platform.GetType().GetProperty("IsActive");
+            isActive.SetValue(platform, false);
+            isActive.SetValue(platform, true);
+            Session.Party.PartyGold = 5;
+
+            // Continue, the main menu's first entry without a running game, loads the autosave.
+            Session.EndSession();
+            screenManager.AddScreen(new MainMenuScreen());
+            Frame();
+            Press(Keys.Enter);
+            RunUntil(() => Session.Party != null && TopScreenOf<GameplayScreen>() != null);
+            Assert.Equal(4321, Session.Party.PartyGold);
+        }
+
+        [Fact]
         public void ASlotIsSavedLoadedAndDeletedWithAnEmptiedChestStillGone()
         {
             StartNewGame();

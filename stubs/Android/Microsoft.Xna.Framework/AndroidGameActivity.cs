@@ -13,5 +13,15 @@ namespace Microsoft.Xna.Framework
         }
 
         internal static AndroidGameActivity Current { get; private set; }
+
+        /// <summary>
+        /// As on Android, the game of a paused activity is no longer active: its OnDeactivated
+        /// runs (leaving the app, or finishing it).
+        /// </summary>
+        protected override void OnPause()
+        {
+            base.OnPause();
+            GameThread.DeactivateGame();
+        }
     }
 }

@@ -116,6 +116,23 @@ namespace Microsoft.Xna.Framework
             }
         }
 
+        /// <summary>
+        /// Makes the attached game inactive, as MonoGame Android does when its activity pauses,
+        /// so the game's Deactivated event and OnDeactivated run. MonoGame keeps that setter
+        /// internal (GamePlatform.IsActive, checked on DesktopGL 3.8.1.303).
+        /// </summary>
+        internal static void DeactivateGame()
+        {
+            Game game = attachedGame;
+            if (game == null)
+            {
+                return;
+            }
+
+            object platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+            platform.GetType().GetProperty("IsActive").SetValue(platform, false);
+        }
+
         private static void Detach(object sender, EventArgs e)
         {
             lock (gate)
