@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -148,10 +149,12 @@ namespace InfiniteCave
             SpriteBatch spriteBatch = screenManager.GetAndBeginSpriteBatchNoScale(SpriteSortMode.Deferred, null);
 
             // the strip and each member's panel
+            // in a fight its own players: a multiplayer fight's are made for it
+            List<Player> players = CombatEngine.IsActive ? CombatEngine.Players.Select(combatant => combatant.Character).OfType<Player>().ToList() : party.Players;
             spriteBatch.Draw(fadeTexture, StripBounds, Color.White);
-            for (int i = 0; i < party.Players.Count; i++)
+            for (int i = 0; i < players.Count; i++)
             {
-                DrawPlayer(spriteBatch, party.Players[i], GetPanelBounds(i, party.Players.Count));
+                DrawPlayer(spriteBatch, players[i], GetPanelBounds(i, players.Count));
             }
 
             // the action text of a fight, centred at the top between combat's button columns
