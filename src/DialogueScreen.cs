@@ -19,7 +19,7 @@ namespace InfiniteCave
         private Texture2D plankTexture;
         private Texture2D buttonTexture;
         private Vector2 plankPosition;
-        private InputBox continueBox;
+        protected InputBox continueBox;
 
         /// <summary>
         /// DialogueText as last wrapped, and its lines.
@@ -27,7 +27,7 @@ namespace InfiniteCave
         private string wrappedText;
         private List<string> textLines = new List<string>();
 
-        private readonly Vector2 continuePosition = new Vector2(669, 437);
+        protected readonly Vector2 continuePosition = new Vector2(669, 437);
         private readonly Vector2 textPosition = new Vector2(120, 120);
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace InfiniteCave
         private const int textWidth = 560;
         private const int maximumLines = 14;
 
-        private const string continueText = "Continue";
+        protected const string continueText = "Continue";
 
         #endregion
 
@@ -111,12 +111,7 @@ namespace InfiniteCave
                 textLines = Fonts.BreakTextIntoList(DialogueText, Fonts.DescriptionFont, textWidth);
             }
 
-            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
-
-            // The title is centred on the plank.
-            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
-            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, TitleText, plankPosition, plankTexture.Bounds);
-            spriteBatch.DrawString(Fonts.HeaderFont, TitleText, titlePosition, Fonts.TitleColor);
+            SpriteBatch spriteBatch = BeginDialogue();
 
             Vector2 linePosition = textPosition;
             for (int i = 0; i < textLines.Count && i < maximumLines; i++)
@@ -128,11 +123,40 @@ namespace InfiniteCave
             // The button is shown only while the dialogue has the focus.
             if (IsActive)
             {
-                spriteBatch.Draw(buttonTexture, continuePosition, Color.White);
-                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, continueText, continuePosition, buttonTexture.Bounds);
+                DrawButton(spriteBatch, continueText, continuePosition);
             }
 
             spriteBatch.End();
+        }
+
+        /// <summary>
+        /// Begins the page and draws the title centred on the plank; the caller draws the rest
+        /// and ends the sprite batch.
+        /// </summary>
+        protected SpriteBatch BeginDialogue()
+        {
+            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
+            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
+            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, TitleText, plankPosition, plankTexture.Bounds);
+            spriteBatch.DrawString(Fonts.HeaderFont, TitleText, titlePosition, Fonts.TitleColor);
+            return spriteBatch;
+        }
+
+        /// <summary>
+        /// Places a button's input box at a position on the dialogue's button texture.
+        /// </summary>
+        protected void SetButtonBounds(InputBox box, Vector2 position)
+        {
+            box.SetBounds(buttonTexture, position);
+        }
+
+        /// <summary>
+        /// Draws a dialogue button with its label.
+        /// </summary>
+        protected void DrawButton(SpriteBatch spriteBatch, string text, Vector2 position)
+        {
+            spriteBatch.Draw(buttonTexture, position, Color.White);
+            Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, text, position, buttonTexture.Bounds);
         }
 
         #endregion

@@ -16,11 +16,6 @@ namespace InfiniteCave
     {
         #region Fields
 
-        private Texture2D fadeTexture;
-        private Texture2D backgroundTexture;
-        private Texture2D plankTexture;
-        private Texture2D buttonTexture;
-        private Vector2 plankPosition;
         private InputBox declineBox;
         private InputBox joinBox;
 
@@ -88,15 +83,9 @@ namespace InfiniteCave
         /// </summary>
         public override void LoadContent()
         {
-            ContentManager content = ScreenManager.Game.Content;
-            fadeTexture = content.Load<Texture2D>("Textures\\GameScreens\\FadeScreen");
-            backgroundTexture = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
-            plankTexture = content.Load<Texture2D>("Textures\\MainMenu\\MainMenuPlank03");
-            buttonTexture = content.Load<Texture2D>("Textures\\Buttons\\PhoneButton");
-
-            plankPosition = new Vector2((InfiniteCaveGame.DISPLAY_WIDTH - plankTexture.Width) / 2, 38);
-            declineBox.SetBounds(buttonTexture, declinePosition);
-            joinBox.SetBounds(buttonTexture, joinPosition);
+            base.LoadContent();
+            SetButtonBounds(declineBox, declinePosition);
+            SetButtonBounds(joinBox, joinPosition);
         }
 
         /// <summary>
@@ -121,12 +110,8 @@ namespace InfiniteCave
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
-
             // The name on the plank, the portrait and the words beside it.
-            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
-            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, TitleText, plankPosition, plankTexture.Bounds);
-            spriteBatch.DrawString(Fonts.HeaderFont, TitleText, titlePosition, Fonts.TitleColor);
+            SpriteBatch spriteBatch = BeginDialogue();
 
             Texture2D portrait = mapEntry.Content.ActivePortraitTexture;
             if (portrait != null)
@@ -144,10 +129,8 @@ namespace InfiniteCave
             // The buttons show only while the dialogue has the focus.
             if (IsActive)
             {
-                spriteBatch.Draw(buttonTexture, declinePosition, Color.White);
-                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, declineText, declinePosition, buttonTexture.Bounds);
-                spriteBatch.Draw(buttonTexture, joinPosition, Color.White);
-                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, joinText, joinPosition, buttonTexture.Bounds);
+                DrawButton(spriteBatch, declineText, declinePosition);
+                DrawButton(spriteBatch, joinText, joinPosition);
             }
 
             spriteBatch.End();

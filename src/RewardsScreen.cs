@@ -14,7 +14,7 @@ namespace InfiniteCave
     /// calls GiveRewards before saving. Players whose experience took them up a level choose
     /// their levels on the LevelUpScreen that opens when this screen closes.
     /// </summary>
-    class RewardsScreen : GameScreen
+    class RewardsScreen : DialogueScreen
     {
         /// <summary>
         /// What the rewards were earned by.
@@ -37,14 +37,6 @@ namespace InfiniteCave
         /// </summary>
         private bool rewardsGiven;
 
-        private Texture2D fadeTexture;
-        private Texture2D backgroundTexture;
-        private Texture2D plankTexture;
-        private Texture2D buttonTexture;
-        private Vector2 plankPosition;
-        private InputBox continueBox;
-
-        private readonly Vector2 continuePosition = new Vector2(669, 437);
         private readonly Vector2 textPosition = new Vector2(120, 120);
         private readonly Vector2 gearPosition = new Vector2(120, 220);
 
@@ -53,8 +45,6 @@ namespace InfiniteCave
         /// </summary>
         private const int maximumGearRows = 5;
         private const int gearRowSpacing = 38;
-
-        private const string continueText = "Continue";
 
         #endregion
 
@@ -69,10 +59,7 @@ namespace InfiniteCave
             this.experience = experience;
             this.gold = gold;
             this.gear = gear ?? new List<Gear>();
-
-            IsPopup = true;
-            continueBox = new InputBox();
-            AddInputBox(continueBox);
+            TitleText = mode == RewardScreenMode.Quest ? "Quest Rewards" : "Victory";
         }
 
         #endregion
@@ -168,21 +155,6 @@ namespace InfiniteCave
         #region GameScreen Overrides
 
         /// <summary>
-        /// Loads the rewards textures.
-        /// </summary>
-        public override void LoadContent()
-        {
-            ContentManager content = ScreenManager.Game.Content;
-            fadeTexture = content.Load<Texture2D>("Textures\\GameScreens\\FadeScreen");
-            backgroundTexture = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
-            plankTexture = content.Load<Texture2D>("Textures\\MainMenu\\MainMenuPlank03");
-            buttonTexture = content.Load<Texture2D>("Textures\\Buttons\\PhoneButton");
-
-            plankPosition = new Vector2((InfiniteCaveGame.DISPLAY_WIDTH - plankTexture.Width) / 2, 38);
-            continueBox.SetBounds(buttonTexture, continuePosition);
-        }
-
-        /// <summary>
         /// Closes the screen, giving the rewards.
         /// </summary>
         public override void HandleInput()
@@ -200,13 +172,8 @@ namespace InfiniteCave
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            SpriteBatch spriteBatch = ScreenManager.BeginPage(fadeTexture, backgroundTexture);
-
             // The title on its plank.
-            string title = mode == RewardScreenMode.Quest ? "Quest Rewards" : "Victory";
-            spriteBatch.Draw(plankTexture, plankPosition, Color.White);
-            Vector2 titlePosition = Fonts.GetCenterPositionInButton(Fonts.HeaderFont, title, plankPosition, plankTexture.Bounds);
-            spriteBatch.DrawString(Fonts.HeaderFont, title, titlePosition, Fonts.TitleColor);
+            SpriteBatch spriteBatch = BeginDialogue();
 
             // Experience and gold, then the gear with its icons.
             Vector2 linePosition = textPosition;
@@ -234,8 +201,7 @@ namespace InfiniteCave
             // The button shows only while the screen has the focus.
             if (IsActive)
             {
-                spriteBatch.Draw(buttonTexture, continuePosition, Color.White);
-                Fonts.DrawCenteredText(spriteBatch, Fonts.ButtonNamesFont, continueText, continuePosition, buttonTexture.Bounds);
+                DrawButton(spriteBatch, continueText, continuePosition);
             }
 
             spriteBatch.End();
