@@ -156,6 +156,15 @@ namespace InfiniteCave
                 }
             }
 
+            // a save that could not be read ends the session, back at the main menu with a message
+            if (!Session.singleton.loadedSuccesfully)
+            {
+                Session.EndSession();
+                ScreenManager.AddScreen(new MainMenuScreen());
+                ScreenManager.AddScreen(new MessageBoxScreen("Alert", "The saved game could not be loaded.", "OK"));
+                return;
+            }
+
             UpdateInputBoxes();
 
             base.LoadContent();

@@ -167,6 +167,30 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void ADamagedAutosaveLeavesTheGameAtTheMainMenuWithAMessage()
+        {
+            StartNewGame();
+            Session.SaveSession(null, autoSave: true);
+            Session.EndSession();
+
+            // the autosave is cut short, then Continue
+            using (var stream = InfiniteCaveGame.GetIsolatedStorage().OpenFile(Session.AutoSave.FileName, System.IO.FileMode.Open))
+            {
+                stream.SetLength(stream.Length / 2);
+            }
+            screenManager.AddScreen(new MainMenuScreen());
+            Frame();
+            Press(Keys.Enter);
+            RunUntil(() => Top is MessageBoxScreen);
+            Frame();
+            Frame();
+
+            Assert.False(Session.IsActive);
+            Assert.Single(screenManager.GetScreens().OfType<MainMenuScreen>());
+            Assert.Equal("The saved game could not be loaded.", typeof(MessageBoxScreen).GetField("message", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Top));
+        }
+
+        [Fact]
         public void ASlotIsSavedLoadedAndDeletedWithAnEmptiedChestStillGone()
         {
             StartNewGame();
