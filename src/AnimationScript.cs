@@ -325,15 +325,10 @@ namespace InfiniteCave
                     case "SetDeath":
                         bool death = bool.Parse(elements[2]);
                         output.Add(string.Format("{0} {1}", combatants[Int32.Parse(elements[1])].Name, death ? "has fallen." : "regains consciousness."));
-                        if (death)
-                        {
-                            Combatant actor = combatants[Int32.Parse(elements[1])];
-                            // Inside this branch death is always true, so the animation chosen is
-                            // always "Die".
-                            actor.DefaultAnimationName = death ? "Die" : "Idle";
-                            actor.CombatSprite.PlayAnimation(actor.DefaultAnimationName);
-                            actor.CombatSprite.AdvanceToEnd();
-                        }
+                        Combatant actor = combatants[Int32.Parse(elements[1])];
+                        actor.DefaultAnimationName = death ? "Die" : "Idle";
+                        actor.CombatSprite.PlayAnimation(actor.DefaultAnimationName);
+                        actor.CombatSprite.AdvanceToEnd();
                         break;
                     case "StatusAnimation":
                         if (elements.Length > 4)

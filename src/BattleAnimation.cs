@@ -171,9 +171,7 @@ namespace InfiniteCave
         {
             animation = (AnimatingSprite)SkillAnimations[animationNumber].Clone();
             animation.PlayAnimation(subAnimation);
-            // This reads the instance field color, which this constructor never sets, so it holds
-            // its default value.
-            animation.Color = color;
+            animation.Color = Color.White;
             finished = false;
             currentLocation = position;
             type = AnimationType.OVERLAY;

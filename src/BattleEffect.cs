@@ -131,7 +131,7 @@ namespace InfiniteCave
 			}
 			else if (targetList.StartsWith("TargetType:"))
 			{
-				string targetExpression = targetList.Substring("TargetType: ".Length);
+				string targetExpression = targetList.Substring("TargetType:".Length).TrimStart();
 				for (int c = 0; c < CombatEngine.StatCalculator.Combatants.Count; c++)
 				{
 					// "$target" is rewritten to the stat calculator's name for the combatant, e.g.

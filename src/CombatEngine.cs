@@ -538,11 +538,11 @@ namespace InfiniteCave
             }
             else if (inequality == "meq")
             {
-                return -(value - stat) / rate;
+                return (value - stat) / rate;
             }
             else if (inequality == "more")
             {
-                return -(value + 1 - stat) / rate;
+                return (value + 1 - stat) / rate;
             }
             throw new Exception("Inequality " + inequality + " not recognized.");
         }
@@ -900,10 +900,10 @@ namespace InfiniteCave
         }
         public static void RunStoredMove()
         {
-            if (singleton.storedSkills.Count > 0)
+            // While a skill is still running, the front move waits in place, so the moves keep
+            // their order and it is retried later rather than lost.
+            if (singleton.storedSkills.Count > 0 && singleton.currentSkill == null)
             {
-                // If a skill is still running, MultiplayerTurn appends the move again before the
-                // front copy is removed, so the move is retried later rather than lost.
                 MultiplayerTurn(singleton.storedSkills[0], singleton.storedTargets[0]);
                 singleton.storedSkills.RemoveAt(0);
                 singleton.storedTargets.RemoveAt(0);
@@ -1211,6 +1211,10 @@ namespace InfiniteCave
             if (delayType != DelayType.NoDelay)
             {
                 currentDelay += elapsedMilliseconds;
+                if (currentDelay < totalDelay[delayType])
+                {
+                    return;
+                }
                 currentDelay = 0;
                 switch (delayType)
                 {
@@ -1431,7 +1435,7 @@ namespace InfiniteCave
                 }
             }
             List<Combatant> monsters = new List<Combatant>();
-            while (monsterPool.Count > 0 && monsters.Count <= MaxMonsterCount)
+            while (monsterPool.Count > 0 && monsters.Count < MaxMonsterCount)
             {
                 int index = Session.Random.Next(monsterPool.Count);
                 monsters.Add(monsterPool[index]);
@@ -1663,8 +1667,8 @@ namespace InfiniteCave
                         perferredTargets.Add(players[i]);
                         playerBoxes.Add(new InputBox());
                         // i = 0 sits at PlayerBounds[1] and the last entry at PlayerBounds[0].
-                        // With three players, the middle one sits at (563.5, 250).
-                        players[i].Position = players[i].OriginalPosition = i * 1.0f / (players.Count - 1) * PlayerBounds[0] + (players.Count - 1.0f - i) / (players.Count - 1) * PlayerBounds[1];
+                        // With three players, the middle one sits at (563.5, 250), as a lone one does.
+                        players[i].Position = players[i].OriginalPosition = players.Count == 1 ? (PlayerBounds[0] + PlayerBounds[1]) / 2 : i * 1.0f / (players.Count - 1) * PlayerBounds[0] + (players.Count - 1.0f - i) / (players.Count - 1) * PlayerBounds[1];
                     }
                 };
             Action b = () =>
@@ -1675,7 +1679,7 @@ namespace InfiniteCave
                         statusAnimations.AddCombatant(monsters[i]);
                         statCalculator.AddCombatant(monsters[i]);
                         monsterBoxes.Add(new InputBox());
-                        monsters[i].Position = monsters[i].OriginalPosition = i * 1.0f / (monsters.Count - 1) * MonsterBounds[0] + (monsters.Count - 1.0f - i) / (monsters.Count - 1) * MonsterBounds[1];
+                        monsters[i].Position = monsters[i].OriginalPosition = monsters.Count == 1 ? (MonsterBounds[0] + MonsterBounds[1]) / 2 : i * 1.0f / (monsters.Count - 1) * MonsterBounds[0] + (monsters.Count - 1.0f - i) / (monsters.Count - 1) * MonsterBounds[1];
                     }
                 };
             if(firstPlayer)

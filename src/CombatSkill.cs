@@ -241,19 +241,19 @@ namespace InfiniteCave
         public string CurrentTargetType()
         {
             // Indexes with Count - 1, so at least one target must already be set.
-            return baseSkill.GetMainActive().TargetTypes[targets.Count - 1];
+            return baseActiveSkill.TargetTypes[targets.Count - 1];
         }
 
         public string NextTargetType()
         {
             // Type of the level about to be added. It is only valid while FinishedTargets is
             // false, otherwise the index is out of range.
-            return baseSkill.GetMainActive().TargetTypes[targets.Count];
+            return baseActiveSkill.TargetTypes[targets.Count];
         }
 
         public int TotalTargets()
         {
-            return baseSkill.GetMainActive().TargetTypes.Count;
+            return baseActiveSkill.TargetTypes.Count;
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace InfiniteCave
         /// <returns>Whether there are more combatants to target.</returns>
         public bool FinishedTargets()
         {
-            return targets.Count == baseSkill.GetMainActive().TargetTypes.Count;
+            return targets.Count == baseActiveSkill.TargetTypes.Count;
         }
 
         public void Update(GameTime gameTime)

@@ -739,7 +739,7 @@ namespace InfiniteCave
                                     {
                                         formatted += sorter.Invoke(mainEffect) + "|";
                                     }
-                                    formatted.Substring(0, formatted.Length - 1);
+                                    formatted = formatted.Substring(0, formatted.Length - 1);
                                     selectionList.Add(formatted);
                                 }
                             }
@@ -1172,7 +1172,7 @@ namespace InfiniteCave
                                 foreach (BattleEffect be in battleEffects)
                                 {
                                     // The last effect in list order with the given name is chosen.
-                                    if (be.MainTarget != null || be.MainTarget == keyTarget)
+                                    if (keyTarget == null || be.MainTarget == keyTarget)
                                     {
                                         if (line_values["Name"] == be.Name)
                                         {
@@ -1378,7 +1378,7 @@ namespace InfiniteCave
                                         {
                                             if (threads[t][j].StartsWith("Wait") && !threads[t][j].StartsWith("WaitTime"))
                                             {
-                                                threads[t][j] = "Wait," + (int.Parse(threads[t][j].Substring(5)) + 3);
+                                                threads[t][j] = "Wait," + (int.Parse(threads[t][j].Substring(5)) + 2);
                                             }
                                         }
                                         break;

@@ -72,7 +72,7 @@ namespace InfiniteCave
                     }
                     {
                         float baseMovement = Math.Max((float)Math.Min(gameTime.ElapsedGameTime.TotalSeconds,
-                            (status.StartTime - gameTime.ElapsedGameTime).TotalSeconds-.2), 0);
+                            (gameTime.TotalGameTime - status.StartTime).TotalSeconds-.2), 0);
                         float heightMovement = baseMovement * 40;
                         status.Height += heightMovement;
                         // Every entry except the newest is kept at least one scaled text height

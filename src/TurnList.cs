@@ -38,12 +38,16 @@ namespace InfiniteCave {
 				//Find how many iterations need to pass until the next turn we're going to take
 				int min = int.MaxValue;
 				for (int i = 0; i < combatants.Count; i++) {
-					// Dead combatants and those with SPD 0 are skipped. Integer division gives the
-					// number of whole ticks until each one is ready. If every combatant is
-					// skipped, min stays at int.MaxValue.
-					if (!combatants[i].IsDeadOrDying && calc[combatants[i], "SPD"] != 0 && min > (DISCRETE_MAX_TIME - allTIM[i])/calc[combatants[i], "SPD"]) {
-						min = (DISCRETE_MAX_TIME - allTIM[i])/calc[combatants[i], "SPD"];
+					// Dead combatants and those with SPD 0 are skipped. Rounding down gives the
+					// number of whole ticks until each one is ready, negative once it is past the
+					// maximum. If every combatant is skipped, min stays at int.MaxValue.
+					if (!combatants[i].IsDeadOrDying && calc[combatants[i], "SPD"] != 0 && min > (int)Math.Floor((double)(DISCRETE_MAX_TIME - allTIM[i])/calc[combatants[i], "SPD"])) {
+						min = (int)Math.Floor((double)(DISCRETE_MAX_TIME - allTIM[i])/calc[combatants[i], "SPD"]);
 					}
+				}
+				// No one can act, so no turn is expected (as NextEvent says of no event).
+				if (min == int.MaxValue) {
+					return int.MaxValue;
 				}
 				// When some combatant's TIM is already past the maximum, the division is negative.
 				// Clamping to -1 makes min+1 zero, so no time passes.

@@ -263,8 +263,9 @@ namespace InfiniteCave.Tests
             WalkIntoFight(FloorCombat(100));
             Combatant player = TurnOf(p => true);
 
+            // The attempt and the escape each pause (0.7 s and 1 s) before the fight ends.
             Tap(FleeButton);
-            Assert.True(RunUntil(() => !CombatEngine.IsActive, 10));
+            Assert.True(RunUntil(() => !CombatEngine.IsActive, 120));
 
             // Back on the map, with the fight's status kept.
             Frame();
@@ -348,6 +349,121 @@ namespace InfiniteCave.Tests
             Assert.True(RunUntil(() => Top is GameplayScreen && Session.IsActive && Session.Party != party, 600));
             Assert.Equal(33, Session.Party.Players[0].CurrentStatus["CHP"]);
             Assert.All(Session.Party.Players, player => Assert.True(player.CurrentStatus["CHP"] > 0));
+        }
+
+        #endregion
+
+        #region The rules a fight rests on
+
+        /// <summary>
+        /// Runs a skill of the given script for the user through the skill calculator, as the
+        /// fight does, without animating.
+        /// </summary>
+        private static CombatSkill Calculate(Combatant user, List<BattleEffect> battleEffects, params string[] script)
+        {
+            CombatSkill skill = new CombatSkill(new ActiveSkill { SkillScript = script.ToList(), OriginSkill = new Skill() }) { User = user };
+            SkillCalculator.CalculateSkill(battleEffects, skill, CombatEngine.StatCalculator, new List<ReactiveEffect>(), new List<BattleEffect>(), false, 1);
+            return skill;
+        }
+
+        [Fact]
+        public void ALoneMonsterStandsBetweenTheMonsterBounds()
+        {
+            RandomCombat randomCombat = FloorCombat();
+            randomCombat.MonsterCountRange = new Int32Range(1, 1);
+            WalkIntoFight(randomCombat);
+
+            Assert.Equal(new Vector2(246, 250), Assert.Single(CombatEngine.Monsters).Position);
+        }
+
+        [Fact]
+        public void SetEffectChangesTheNamedEffectOnItsTargetOnly()
+        {
+            WalkIntoFight(FloorCombat());
+            Combatant user = CombatEngine.Players[0];
+            BattleEffect usersMark = new BattleEffect { Name = "Mark", MainTarget = user, BaseEffect = new SkillEffect(), LookupValues = new Dictionary<string, double>() };
+            BattleEffect othersMark = new BattleEffect { Name = "Mark", MainTarget = CombatEngine.Players[1], BaseEffect = new SkillEffect(), LookupValues = new Dictionary<string, double>() };
+
+            Calculate(user, new List<BattleEffect> { usersMark, othersMark }, "Apply:'SetEffect' Name:'Mark' Target:'Self' Lookup:'Power:5'");
+            Assert.Equal(5, usersMark.LookupValues["Power"]);
+            Assert.Empty(othersMark.LookupValues);
+        }
+
+        [Fact]
+        public void AHealRevivesAFallenMemberAndItsAnimationsStillPlay()
+        {
+            WalkIntoFight(FloorCombat());
+            Combatant fallen = CombatEngine.Players[0];
+            fallen.CurrentStatus["CHP"] = 0;
+            fallen.IsDeadOrDying = true;
+
+            // The wait after the heal waits for its own animation, after the revival's commands.
+            AnimationScript script = Calculate(fallen, new List<BattleEffect>(),
+                "Apply:'StatDelta' Target:'Self' Stat:'CHP' Amount:'10'", "Animate:'Idle' Combatants:'Self' Wait").AnimationScript;
+            Assert.False(fallen.IsDeadOrDying);
+            GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+            int frames = 0;
+            while (!script.Update(frame) && ++frames < 1000)
+            {
+            }
+            Assert.True(frames < 1000);
+            Assert.Equal("Idle", fallen.DefaultAnimationName);
+
+            // The log of a fall and a revival stands the member up again; an overlay is drawn.
+            fallen.DefaultAnimationName = "Die";
+            List<string> log = new AnimationScript(new List<List<string>> { new List<string> { "SetDeath,0,true", "SetDeath,0,false" } },
+                new List<Combatant> { fallen }).GenerateTextOutput();
+            Assert.Equal(2, log.Count);
+            Assert.Equal("Idle", fallen.DefaultAnimationName);
+            Assert.Equal(Color.White, new BattleAnimation(0, 0, Vector2.Zero).animation.Color);
+        }
+
+        [Fact]
+        public void AnOpponentsStoredMovesKeepTheirOrderWhileASkillRuns()
+        {
+            WalkIntoFight(FloorCombat());
+            TurnOf(player => true);
+            Tap(AttackButton);
+            Assert.NotNull(CombatEngine.GetSkill());
+
+            CombatEngine.MultiplayerTurn(0, 0);
+            CombatEngine.MultiplayerTurn(1, 0);
+            CombatEngine.RunStoredMove();
+            object engine = typeof(CombatEngine).GetField("singleton", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(new List<int> { 0, 1 }, typeof(CombatEngine).GetField("storedSkills", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine));
+        }
+
+        [Fact]
+        public void NoTurnIsPredictedWhenNoOneCanAct()
+        {
+            WalkIntoFight(FloorCombat());
+            List<Combatant> combatants = CombatEngine.StatCalculator.Combatants;
+            TurnList turnList = new TurnList(combatants, 1);
+            combatants.ForEach(combatant => combatant.IsDeadOrDying = true);
+
+            Assert.Equal(int.MaxValue, turnList.Update(CombatEngine.StatCalculator, combatants));
+            Assert.Null(turnList.CurrentTurn());
+        }
+
+        [Fact]
+        public void ASkillTargetsAsItsOwnActivePartSays()
+        {
+            ActiveSkill second = new ActiveSkill { TargetTypes = { "1", "1" } };
+            Skill skill = new Skill { ActiveSkills = { new ActiveSkill { TargetTypes = { "1" } }, second }, MainActive = 0 };
+            second.OriginSkill = skill;
+
+            CombatSkill combatSkill = new CombatSkill(second);
+            combatSkill.NextTarget(null);
+            Assert.False(combatSkill.FinishedTargets());
+            Assert.Equal(2, combatSkill.TotalTargets());
+        }
+
+        [Fact]
+        public void AStatRisingTowardsAThresholdMeetsItLater()
+        {
+            // 10 rising by 5 a turn reaches 20 or more in 2 turns, more than 20 in 2.2.
+            Assert.Equal(2, CombatEngine.TimeUntilMet(10, "meq", 20, 5));
+            Assert.Equal(2.2, CombatEngine.TimeUntilMet(10, "more", 20, 5), 9);
         }
 
         #endregion
