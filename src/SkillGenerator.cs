@@ -55,8 +55,8 @@ namespace InfiniteCave{
                         weights[j] += space.WeightScalars[c][j];
                     }else if(space.Stickyness[c] < 0){
                         for(int k = 0; k < weights.Count; k++){
-                            if(j != k && (object)skillFrags[k] != (object)space.MaxLevels[k]){
-                                weights[k] += space.WeightScalars[j][c];
+                            if(j != k && frags[k] != space.MaxLevels[c][k]){
+                                weights[k] += space.WeightScalars[c][k];
                             }
                         }
                     }

@@ -96,6 +96,21 @@ namespace InfiniteCave.Tests
             Assert.Equal(leveled.Skills.Select(skill => skill.Basis), rebuilt.Skills.Select(skill => skill.Basis));
         }
 
+        [Fact]
+        public void ANegativeStickynessRaisesTheOtherFragmentsButNoneOverItsMaxLevel()
+        {
+            SkillSpace space = MakeSkillSpace("Spread");
+            space.Stickyness = new double[] { -1 };
+            space.WeightScalars = new[] { new double[] { 1, 1, 1, 1 } };
+            space.MaxLevels = new[] { new List<int> { 1, 1, 1, 1 } };
+            for (int seed = 0; seed < 20; seed++)
+            {
+                List<int> levels = SkillGenerator.GenerateBasis(space, seed).Levels[0];
+                Assert.Equal(3, levels.Sum());
+                Assert.All(levels, level => Assert.InRange(level, 0, 1));
+            }
+        }
+
         /// <summary>
         /// Calculated stats with the given maxima (MHP, MMP, MEN).
         /// </summary>
