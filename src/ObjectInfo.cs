@@ -448,11 +448,11 @@ namespace InfiniteCave
                                 if (list.Count > target)
                                 {
                                     list.RemoveAt(target);
-                                    // Only a removal at the current target moves it back one
-                                    // place. Removing a lower index leaves target pointing one
-                                    // element further along. Removing index 0 while it is targeted
-                                    // leaves target at -1.
-                                    if (handler.target == target)
+                                    // A removal at or below the current target moves it back one
+                                    // place, so it keeps the element it pointed at (or the one
+                                    // before a removed target). Removing index 0 while it is
+                                    // targeted keeps target 0, the element after it.
+                                    if (handler.target >= target && handler.target > 0)
                                     {
                                         handler.target--;
                                     }

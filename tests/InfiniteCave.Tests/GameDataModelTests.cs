@@ -111,6 +111,25 @@ namespace InfiniteCave.Tests
             }
         }
 
+        [Fact]
+        public void AScriptRemovingAListEntryKeepsEditingTheEntryItHadSelected()
+        {
+            SkillSpace space = MakeSkillSpace("Edit");
+            space.HasActive = true;
+            space.Constants.Add(new SkillSpace.SkillFragment
+            {
+                SkillCreationScript = new List<string>
+                {
+                    "ActiveSkills Target 0",
+                    "TargetTypes Target", "TargetTypes Set a", "TargetTypes Target", "TargetTypes Set b",
+                    "TargetTypes Remove 0", "TargetTypes Set c",
+                    "TargetTypes Target", "TargetTypes Set d", "TargetTypes Target 0", "TargetTypes Remove 0", "TargetTypes Set e"
+                }
+            });
+            Skill skill = SkillGenerator.GenerateSkill(null, space, "Edit", 1);
+            Assert.Equal(new[] { "e" }, skill.ActiveSkills[0].TargetTypes);
+        }
+
         /// <summary>
         /// Calculated stats with the given maxima (MHP, MMP, MEN).
         /// </summary>
