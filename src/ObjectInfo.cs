@@ -392,7 +392,9 @@ namespace InfiniteCave
                 new ObjectInfo()
                 {
                     basic = true,
-                    generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(new List<ObjectHandler>(), parent)),
+                    // An existing list keeps its entries, each wrapped with the list's parent as a
+                    // Target adds them.
+                    generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original == null ? new List<ObjectHandler>() : ((System.Collections.IEnumerable)original).Cast<object>().Select(entry => GetObjectInfo(entry.GetType()).generate(entry, parent)).ToList(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
                         // Element compilation is delegated per entry. The subtype's info comes
                         // from handler.subType, so it has to be set for every list handler before
