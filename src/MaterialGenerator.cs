@@ -82,18 +82,18 @@ namespace InfiniteCave
             // that level.
             if (materialDesc.AllNames.Count < level)
             {
-                // This restarts at 0 and appends a full 'level' entries even when some already
-                // exist. Every pass uses the requested level for its eligibility tests.
-                for (int generateL = 0; generateL < level; generateL++)
+                // This continues after the names already held, and each pass tests eligibility at
+                // the level of the name it adds (generateL + 1).
+                for (int generateL = materialDesc.AllNames.Count; generateL < level; generateL++)
                 {
                     double pressure = Double.MaxValue;
                     int pick = -1;
 
                     for (int m = 0; m < materialDesc.Material.BaseMaterials.Count; m++)
                     {
-                        if (materialDesc.Material[m].MinLevel <= level)
+                        if (materialDesc.Material[m].MinLevel <= generateL + 1)
                         {
-                            if (materialDesc.Material[m].MaxLevel == -1 || materialDesc.Material[m].MaxLevel >= level)
+                            if (materialDesc.Material[m].MaxLevel == -1 || materialDesc.Material[m].MaxLevel >= generateL + 1)
                             {
                                 // Pick the eligible material whose power needs the least scaled
                                 // rise to reach 1. Example: power 0.4 with Scalar 2 gives
@@ -114,9 +114,9 @@ namespace InfiniteCave
                         {
                             for (int i = 0; i < materialDesc.Material.Count; i++)
                             {
-                                if (materialDesc.Material[i].MinLevel <= level)
+                                if (materialDesc.Material[i].MinLevel <= generateL + 1)
                                 {
-                                    if (materialDesc.Material[i].MaxLevel == -1 || materialDesc.Material[i].MaxLevel >= level)
+                                    if (materialDesc.Material[i].MaxLevel == -1 || materialDesc.Material[i].MaxLevel >= generateL + 1)
                                     {
                                         if (i != materialDesc.LastPick)
                                         {

@@ -73,6 +73,20 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void EachLevelsMaterialNameIsOneThatLevelAllows()
+        {
+            foreach (string name in new[] { "Metal", "Wood", "Cloth" })
+            {
+                Material material = fixture.Content.Load<Material>("GearSpaces\\EquipmentSpaces\\Materials\\" + name);
+                for (int level = 1; level <= 25; level++)
+                {
+                    string picked = MaterialGenerator.GetMaterialName(name, level).MaterialName;
+                    Assert.Contains(material.BaseMaterials, m => m.Name == picked && m.MinLevel <= level && (m.MaxLevel == -1 || m.MaxLevel >= level));
+                }
+            }
+        }
+
+        [Fact]
         public void EverySkillSpaceGeneratesSkillsThatCompile()
         {
             string[] classes = { "Warrior", "Mage", "Rogue", "Cleric" };
