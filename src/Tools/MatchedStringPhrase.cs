@@ -251,7 +251,7 @@ namespace InfiniteCave.Tools
 
                         // If no alternative matched any word, highestMatchVal is 0, so the gap is
                         // added as a new alternative unless a perfect match was found.
-                        if (highestMatchVal != 0)
+                        if (highestMatchVal != 0 && !hasPerfectMatch)
                         {
                             thisInternal[0].internalStrings[highestMatchIndex][0].AddMatchableString(buildString);
                         }
@@ -374,8 +374,8 @@ namespace InfiniteCave.Tools
                         }
                         else
                         {
-                            matchedStr[i][j].lastMatchX = matchedStr[i][j + 1].lastMatchX;
-                            matchedStr[i][j].lastMatchY = matchedStr[i][j + 1].lastMatchY;
+                            matchedStr[i][j].lastMatchX = matchedStr[i + 1][j + 1].lastMatchX;
+                            matchedStr[i][j].lastMatchY = matchedStr[i + 1][j + 1].lastMatchY;
                         }
                         matchedStr[i][j].isMatch = true;
                     }

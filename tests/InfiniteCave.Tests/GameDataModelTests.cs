@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using InfiniteCave.GameData;
+using InfiniteCave.Tools;
 using Xunit;
 
 namespace InfiniteCave.Tests
 {
     /// <summary>
     /// Rules of the game data model that no content is needed for: levels rebuilt from their seed,
-    /// the live status, map copies, sprite playback and gear skills.
+    /// the live status, map copies, sprite playback, gear skills and merged name phrases.
     /// </summary>
     public class GameDataModelTests
     {
@@ -128,6 +129,21 @@ namespace InfiniteCave.Tests
             });
             Skill skill = SkillGenerator.GenerateSkill(null, space, "Edit", 1);
             Assert.Equal(new[] { "e" }, skill.ActiveSkills[0].TargetTypes);
+        }
+
+        [Fact]
+        public void MergedPhrasesUseEachWordOnceAndAFullyMatchedGapAddsNothing()
+        {
+            MatchedStringPhrase phrase = new MatchedStringPhrase("red cap", false);
+            phrase.AddMatchableString("red hot red cap");
+            Assert.Equal("red {hot red|} cap", phrase.ToString());
+
+            phrase = new MatchedStringPhrase("s d e", false);
+            phrase.AddMatchableString("s b f d e");
+            phrase.AddMatchableString("s f f c e");
+            string merged = phrase.ToString();
+            phrase.AddMatchableString("s f f e");
+            Assert.Equal(merged, phrase.ToString());
         }
 
         /// <summary>
