@@ -303,8 +303,8 @@ namespace InfiniteCave
         /// (integer division) and three times the ladder distance. Each whole level costs
         /// StepsPerLevel times a factor, and the factor is multiplied by UNDER_LEVEL_EXP_RATIO
         /// after every level. The remainder adds a fraction. Example, if StepsPerLevel gave 20 and
-        /// the ratio were 2: 50 steps is 1 level with 30 left; 30 is not above 40, so 30/20 * 2 = 3
-        /// more, for 4.0. level and down are not read here.
+        /// the ratio were 2: 50 steps is 1 level with 30 left; 30 is not above 40, so 30/40 = 0.75
+        /// more, for 1.75. level and down are not read here.
         /// </summary>
         private static double CalculateMapLevelIncrease(int level, double mapLevel, bool down, Cave c)
         {
@@ -323,7 +323,7 @@ namespace InfiniteCave
                 }
                 else
                 {
-                    levelIncrease += (double)(tmpSteps / Balance.StepsPerLevel((int)(mapLevel + levelIncrease))) * UnderLevelExpr;
+                    levelIncrease += (double)(tmpSteps / (Balance.StepsPerLevel((int)(mapLevel + levelIncrease)) * UnderLevelExpr));
                     tmpSteps = 0;
                 }
             }
@@ -407,6 +407,7 @@ namespace InfiniteCave
             }
             else
             {
+                map.MapLevel = mapLevel;
             }
             // Must run before the portal, chests and barrels are placed, while closestDistance and
             // totalSize come only from the carve.

@@ -139,6 +139,22 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void AFloorGainsNoMoreLevelsThanItsStepsPayForAndKeepsTheLevelItIsGiven()
+        {
+            for (int seed = 1; seed <= 30; seed++)
+            {
+                Cave cave = Cave.generateCreepingCave(new Random(seed));
+                cave.calculateLength();
+                double steps = Math.Min(cave.totalSize / 7, cave.closestDistance * 3);
+                Assert.InRange(MapGenerator.GenerateMapLevelIncrease(3, 2.5, true, seed), 0, steps / Balance.StepsPerLevel(2));
+            }
+
+            Map floor = MapGenerator.GenerateMap(3, 2.5, false, fixture.Content, 5);
+            Assert.Equal(2.5, floor.MapLevel);
+            Assert.Equal(MapGenerator.GenerateMapLevelIncrease(3, 2.5, false, 5), floor.MapLevelIncrease);
+        }
+
+        [Fact]
         public void ChestsAndStoresAreFilledWithGear()
         {
             Chest chest = new Chest { Gold = 200, Seed = 4, MinLevel = 1, MaxLevel = 3 };
