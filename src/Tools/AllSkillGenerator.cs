@@ -138,9 +138,9 @@ namespace InfiniteCave.Tools
 
             // The count is the product of the list sizes; for example, sizes 3, 2 and 4 give 24
             // skills.
-            int totalCombinations = allCombinations[0].Count;
+            int totalCombinations = 1;
 
-            for (int i = 1; i < allCombinations.Length; i++)
+            for (int i = 0; i < allCombinations.Length; i++)
             {
                 totalCombinations *= allCombinations[i].Count;
             }
