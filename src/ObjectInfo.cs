@@ -392,7 +392,9 @@ namespace InfiniteCave
                 new ObjectInfo()
                 {
                     basic = true,
-                    generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(new List<ObjectHandler>(), parent)),
+                    // An existing list keeps its entries, each wrapped with the list's parent as a
+                    // Target adds them.
+                    generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original == null ? new List<ObjectHandler>() : ((System.Collections.IEnumerable)original).Cast<object>().Select(entry => GetObjectInfo(entry.GetType()).generate(entry, parent)).ToList(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
                         // Element compilation is delegated per entry. The subtype's info comes
                         // from handler.subType, so it has to be set for every list handler before
@@ -448,11 +450,11 @@ namespace InfiniteCave
                                 if (list.Count > target)
                                 {
                                     list.RemoveAt(target);
-                                    // Only a removal at the current target moves it back one
-                                    // place. Removing a lower index leaves target pointing one
-                                    // element further along. Removing index 0 while it is targeted
-                                    // leaves target at -1.
-                                    if (handler.target == target)
+                                    // A removal at or below the current target moves it back one
+                                    // place, so it keeps the element it pointed at (or the one
+                                    // before a removed target). Removing index 0 while it is
+                                    // targeted keeps target 0, the element after it.
+                                    if (handler.target >= target && handler.target > 0)
                                     {
                                         handler.target--;
                                     }

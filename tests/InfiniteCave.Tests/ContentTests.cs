@@ -73,6 +73,20 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void EachLevelsMaterialNameIsOneThatLevelAllows()
+        {
+            foreach (string name in new[] { "Metal", "Wood", "Cloth" })
+            {
+                Material material = fixture.Content.Load<Material>("GearSpaces\\EquipmentSpaces\\Materials\\" + name);
+                for (int level = 1; level <= 25; level++)
+                {
+                    string picked = MaterialGenerator.GetMaterialName(name, level).MaterialName;
+                    Assert.Contains(material.BaseMaterials, m => m.Name == picked && m.MinLevel <= level && (m.MaxLevel == -1 || m.MaxLevel >= level));
+                }
+            }
+        }
+
+        [Fact]
         public void EverySkillSpaceGeneratesSkillsThatCompile()
         {
             string[] classes = { "Warrior", "Mage", "Rogue", "Cleric" };
@@ -122,6 +136,22 @@ namespace InfiniteCave.Tests
                 Assert.NotNull(floor.Texture);
                 mapLevel = floor.MapLevel;
             }
+        }
+
+        [Fact]
+        public void AFloorGainsNoMoreLevelsThanItsStepsPayForAndKeepsTheLevelItIsGiven()
+        {
+            for (int seed = 1; seed <= 30; seed++)
+            {
+                Cave cave = Cave.generateCreepingCave(new Random(seed));
+                cave.calculateLength();
+                double steps = Math.Min(cave.totalSize / 7, cave.closestDistance * 3);
+                Assert.InRange(MapGenerator.GenerateMapLevelIncrease(3, 2.5, true, seed), 0, steps / Balance.StepsPerLevel(2));
+            }
+
+            Map floor = MapGenerator.GenerateMap(3, 2.5, false, fixture.Content, 5);
+            Assert.Equal(2.5, floor.MapLevel);
+            Assert.Equal(MapGenerator.GenerateMapLevelIncrease(3, 2.5, false, 5), floor.MapLevelIncrease);
         }
 
         [Fact]

@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using InfiniteCave.GameData;
+using InfiniteCave.Tools;
 using Xunit;
 
 namespace InfiniteCave.Tests
 {
     /// <summary>
     /// Rules of the game data model that no content is needed for: levels rebuilt from their seed,
-    /// the live status, map copies, sprite playback and gear skills.
+    /// the live status, map copies, sprite playback, gear skills and merged name phrases.
     /// </summary>
     public class GameDataModelTests
     {
@@ -94,6 +95,55 @@ namespace InfiniteCave.Tests
             Assert.Equal(expected, rebuilt.GetBaseStatistics());
             Assert.Equal(leveled.Skills.Select(skill => skill.Name + skill.Level), rebuilt.Skills.Select(skill => skill.Name + skill.Level));
             Assert.Equal(leveled.Skills.Select(skill => skill.Basis), rebuilt.Skills.Select(skill => skill.Basis));
+        }
+
+        [Fact]
+        public void ANegativeStickynessRaisesTheOtherFragmentsButNoneOverItsMaxLevel()
+        {
+            SkillSpace space = MakeSkillSpace("Spread");
+            space.Stickyness = new double[] { -1 };
+            space.WeightScalars = new[] { new double[] { 1, 1, 1, 1 } };
+            space.MaxLevels = new[] { new List<int> { 1, 1, 1, 1 } };
+            for (int seed = 0; seed < 20; seed++)
+            {
+                List<int> levels = SkillGenerator.GenerateBasis(space, seed).Levels[0];
+                Assert.Equal(3, levels.Sum());
+                Assert.All(levels, level => Assert.InRange(level, 0, 1));
+            }
+        }
+
+        [Fact]
+        public void AScriptRemovingAListEntryKeepsEditingTheEntryItHadSelected()
+        {
+            SkillSpace space = MakeSkillSpace("Edit");
+            space.HasActive = true;
+            space.Constants.Add(new SkillSpace.SkillFragment
+            {
+                SkillCreationScript = new List<string>
+                {
+                    "ActiveSkills Target 0",
+                    "TargetTypes Target", "TargetTypes Set a", "TargetTypes Target", "TargetTypes Set b",
+                    "TargetTypes Remove 0", "TargetTypes Set c",
+                    "TargetTypes Target", "TargetTypes Set d", "TargetTypes Target 0", "TargetTypes Remove 0", "TargetTypes Set e"
+                }
+            });
+            Skill skill = SkillGenerator.GenerateSkill(null, space, "Edit", 1);
+            Assert.Equal(new[] { "e" }, skill.ActiveSkills[0].TargetTypes);
+        }
+
+        [Fact]
+        public void MergedPhrasesUseEachWordOnceAndAFullyMatchedGapAddsNothing()
+        {
+            MatchedStringPhrase phrase = new MatchedStringPhrase("red cap", false);
+            phrase.AddMatchableString("red hot red cap");
+            Assert.Equal("red {hot red|} cap", phrase.ToString());
+
+            phrase = new MatchedStringPhrase("s d e", false);
+            phrase.AddMatchableString("s b f d e");
+            phrase.AddMatchableString("s f f c e");
+            string merged = phrase.ToString();
+            phrase.AddMatchableString("s f f e");
+            Assert.Equal(merged, phrase.ToString());
         }
 
         /// <summary>
