@@ -217,8 +217,8 @@ namespace InfiniteCave
                 // opens the exact name itself.
                 if (file.Contains("AudioSettings.json"))
                 {
-                    // Loaded settings set the fields directly and do not touch MediaPlayer or
-                    // MasterVolume, so the saved volume is not applied to playback here.
+                    // Loaded settings set the fields and apply the saved volume to MediaPlayer
+                    // and MasterVolume.
                     audioManager.LoadAudioSettings();
                 }
             }
@@ -561,6 +561,9 @@ namespace InfiniteCave
                             // Any failure is reported and the current values are kept, so a
                             // corrupt file falls back to the defaults.
                             audioManager.volume = settings.Volume;
+                            // The saved volume is applied to playback as the Volume setter does.
+                            MediaPlayer.Volume = audioManager.volume * 0.04f;
+                            SoundEffect.MasterVolume = audioManager.volume * 0.09f;
                         }
                     }
                 }

@@ -1,5 +1,8 @@
+using System.Reflection;
 using InfiniteCave;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace InfiniteCave.Tests
@@ -64,6 +67,32 @@ namespace InfiniteCave.Tests
                 game.Frame();
                 game.Press(Keys.Escape);
                 Assert.Same(menu, game.TopScreen);
+            }
+        }
+
+        [Fact]
+        public void TheVolumeSavedByTheAudioScreenIsPlayedAtTheNextStart()
+        {
+            FieldInfo field = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
+            object audioManager = field.GetValue(null);
+            try
+            {
+                using (ScreenTestGame game = new ScreenTestGame().Start())
+                {
+                    // The audio screen's arrows set and save the volume; the next start reads it.
+                    AudioManager.Initialize(game);
+                    AudioManager.Volume = 8;
+                    AudioManager.Initialize(game);
+
+                    Assert.Equal(8, AudioManager.Volume);
+                    Assert.Equal(8 * 0.04f, MediaPlayer.Volume, 3);
+                    Assert.Equal(8 * 0.09f, SoundEffect.MasterVolume, 3);
+                }
+            }
+            finally
+            {
+                AudioManager.Volume = 5;
+                field.SetValue(null, audioManager);
             }
         }
 
