@@ -385,7 +385,7 @@ namespace InfiniteCave {
 
     public static void SetAdSize(int adSize, int apperantWindowSize) {
       var height = instance.graphics.GraphicsDevice.Viewport.Height;
-      AdSize = instance.graphics.GraphicsDevice.Viewport.Height / apperantWindowSize * adSize;
+      AdSize = instance.graphics.GraphicsDevice.Viewport.Height * adSize / apperantWindowSize;
     }
 
     public static void StartMultiplayerCombat() {

@@ -230,6 +230,22 @@ namespace InfiniteCave.Tests
             Assert.False(InfiniteCaveGame.GetIsolatedStorage().FileExists(saved));
         }
 
+        [Fact]
+        public void ABannerOnAWindowReportedTallerThanTheViewportTakesItsShareOfTheViewport()
+        {
+            // a 50 pixel banner on a window reported twice the viewport's height takes 25 pixels
+            int height = fixture.Game.GraphicsDevice.Viewport.Height;
+            try
+            {
+                InfiniteCaveGame.SetAdSize(50, height * 2);
+                Assert.Equal(25, InfiniteCaveGame.AdSize);
+            }
+            finally
+            {
+                InfiniteCaveGame.AdSize = 0;
+            }
+        }
+
         /// <summary>
         /// Moves the highlight of the save screen on top to a row (past the last row: the last
         /// one).
