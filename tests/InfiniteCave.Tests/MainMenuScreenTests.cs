@@ -13,6 +13,13 @@ namespace InfiniteCave.Tests
     [Collection("Game")]
     public class MainMenuScreenTests
     {
+        private readonly GameFixture fixture;
+
+        public MainMenuScreenTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         // Entry order: the game's entries (Back to Game or Continue, New Game, Save Game, Load
         // Game), then Audio, Help, Credits, Website, Controls, Gear Filter, (Remove Ads), Exit.
         private static int GameEntries
@@ -75,24 +82,22 @@ namespace InfiniteCave.Tests
         {
             FieldInfo field = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
             object audioManager = field.GetValue(null);
+            int volume = AudioManager.Volume;
             try
             {
-                using (ScreenTestGame game = new ScreenTestGame().Start())
-                {
-                    // The audio screen's arrows set and save the volume; the next start reads it.
-                    AudioManager.Initialize(game);
-                    AudioManager.Volume = 8;
-                    AudioManager.Initialize(game);
+                // The audio screen's arrows set and save the volume; the next start reads it.
+                AudioManager.Volume = 8;
+                AudioManager.Initialize(fixture.Game);
 
-                    Assert.Equal(8, AudioManager.Volume);
-                    Assert.Equal(8 * 0.04f, MediaPlayer.Volume, 3);
-                    Assert.Equal(8 * 0.09f, SoundEffect.MasterVolume, 3);
-                }
+                Assert.Equal(8, AudioManager.Volume);
+                Assert.Equal(8 * 0.04f, MediaPlayer.Volume, 3);
+                Assert.Equal(8 * 0.09f, SoundEffect.MasterVolume, 3);
             }
             finally
             {
-                AudioManager.Volume = 5;
+                fixture.Game.Components.Remove((AudioManager)field.GetValue(null));
                 field.SetValue(null, audioManager);
+                AudioManager.Volume = volume;
             }
         }
 
