@@ -173,7 +173,8 @@ namespace InfiniteCave
             MediaPlayer.Volume = 0.2f;
             SoundEffect.MasterVolume = 0.45f;
 
-            // Populate sound library
+            // Populate sound library; GetCue reaches this manager through the static field
+            audioManager = this;
             foreach (string cue in sounds)
             {
                 // Loads every listed effect up front, so later PlayCue calls for these names never
@@ -496,11 +497,14 @@ namespace InfiniteCave
             if (audioManager != null)
             {
                 audioManager.musicCueNameStack.Clear();
-                // The Song is released only when the game controls playback and music is on.
-                // Otherwise musicCue stays set even though the stack is cleared.
-                if (audioManager.musicCue != null && MediaPlayer.GameHasControl && audioManager.playingMusic)
+                // The player is stopped only when the game controls playback and music is on; the
+                // Song is released either way, so turning music on later plays nothing.
+                if (audioManager.musicCue != null)
                 {
-                    MediaPlayer.Stop();
+                    if (MediaPlayer.GameHasControl && audioManager.playingMusic)
+                    {
+                        MediaPlayer.Stop();
+                    }
 
                     RemoveMusic(musicNameToCue(audioManager.musicCue.Name));
                     audioManager.game.Content.UnloadAsset(System.IO.Path.Combine("Audio", "Music", musicNameToCue(audioManager.musicCue.Name)));
@@ -541,7 +545,7 @@ namespace InfiniteCave
         /// </summary>
         private void LoadAudioSettings()
         {
-            IsolatedStorageFile isolatedStorage = InfiniteCaveGame.GetIsolatedStorage();
+            using IsolatedStorageFile isolatedStorage = InfiniteCaveGame.GetIsolatedStorage();
 
             try
             {
@@ -579,7 +583,7 @@ namespace InfiniteCave
         /// </summary>
         private void SaveAudioSettings()
         {
-            IsolatedStorageFile isolatedStorage = InfiniteCaveGame.GetIsolatedStorage();
+            using IsolatedStorageFile isolatedStorage = InfiniteCaveGame.GetIsolatedStorage();
 
             try
             {
