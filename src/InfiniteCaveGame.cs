@@ -89,7 +89,7 @@ namespace InfiniteCave {
     }
 
     static void SaveSettings() {
-      IsolatedStorageFile storage = GetIsolatedStorage();
+      using IsolatedStorageFile storage = GetIsolatedStorage();
 
       try {
         using (var isoStream = storage.CreateFile("GameSettings.json")) {
@@ -142,7 +142,7 @@ namespace InfiniteCave {
     }
 
     public static bool LoadSettings() {
-      IsolatedStorageFile storage = GetIsolatedStorage();
+      using IsolatedStorageFile storage = GetIsolatedStorage();
       bool hasFile = false;
       try {
         if (storage.FileExists("GameSettings.json")) {
