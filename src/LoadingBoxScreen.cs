@@ -64,7 +64,7 @@ namespace InfiniteCave
 			backgroundPosition = new Vector2(((titleSafe.Width - backgroundTexture.Width) / 2), (titleSafe.Height - backgroundTexture.Height) / 2);
 			loadingBlackTextureDestination = new Rectangle(titleSafe.X, titleSafe.Y, titleSafe.Width, titleSafe.Height);
 
-			confirmPosition.X = backgroundPosition.X + ((backgroundTexture.Width - (Fonts.HeaderFont.MeasureString("Confirmation")).X) / 2);
+			confirmPosition.X = backgroundPosition.X + ((backgroundTexture.Width - (Fonts.HeaderFont.MeasureString(title)).X) / 2);
 			confirmPosition.Y = backgroundPosition.Y + 31;
 
 			// Wraps the message for the dialog. Done here, after fonts are available, and the
@@ -103,8 +103,8 @@ namespace InfiniteCave
 		public override void Draw(GameTime gameTime)
 		{
 			SpriteBatch spriteBatch = ScreenManager.GetAndBeginSpriteBatchNoScale();
-			// The shared flag makes the full-screen fade draw at most once, even across several
-			// popups. Whoever sets it is also responsible for clearing it.
+			// The shared flag makes the full-screen fade draw at most once a frame, even across
+			// several popups. ScreenManager.Draw clears it before each frame.
 			if (!ScreenManager.FadedoutTextureDrawn)
 			{
 				ScreenManager.FadedoutTextureDrawn = true;
