@@ -973,8 +973,8 @@ namespace InfiniteCave
                     mapLocation.TilePositionX = mapEntry.MapPosition.X;
                     mapLocation.TilePositionY = mapEntry.MapPosition.Y;
 
-                    // add to removed map chest list
-                    singleton.removedMapChests.Add(mapLocation);
+                    // add to removed quest chest list
+                    singleton.removedQuestChests.Add(mapLocation);
                 }
             }
         }
