@@ -89,7 +89,7 @@ namespace InfiniteCave {
     }
 
     static void SaveSettings() {
-      IsolatedStorageFile storage = GetIsolatedStorage();
+      using IsolatedStorageFile storage = GetIsolatedStorage();
 
       try {
         using (var isoStream = storage.CreateFile("GameSettings.json")) {
@@ -142,7 +142,7 @@ namespace InfiniteCave {
     }
 
     public static bool LoadSettings() {
-      IsolatedStorageFile storage = GetIsolatedStorage();
+      using IsolatedStorageFile storage = GetIsolatedStorage();
       bool hasFile = false;
       try {
         if (storage.FileExists("GameSettings.json")) {
@@ -385,7 +385,7 @@ namespace InfiniteCave {
 
     public static void SetAdSize(int adSize, int apperantWindowSize) {
       var height = instance.graphics.GraphicsDevice.Viewport.Height;
-      AdSize = instance.graphics.GraphicsDevice.Viewport.Height / apperantWindowSize * adSize;
+      AdSize = instance.graphics.GraphicsDevice.Viewport.Height * adSize / apperantWindowSize;
     }
 
     public static void StartMultiplayerCombat() {

@@ -1,5 +1,8 @@
+using System.Reflection;
 using InfiniteCave;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace InfiniteCave.Tests
@@ -10,6 +13,13 @@ namespace InfiniteCave.Tests
     [Collection("Game")]
     public class MainMenuScreenTests
     {
+        private readonly GameFixture fixture;
+
+        public MainMenuScreenTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         // Entry order: the game's entries (Back to Game or Continue, New Game, Save Game, Load
         // Game), then Audio, Help, Credits, Website, Controls, Gear Filter, (Remove Ads), Exit.
         private static int GameEntries
@@ -64,6 +74,30 @@ namespace InfiniteCave.Tests
                 game.Frame();
                 game.Press(Keys.Escape);
                 Assert.Same(menu, game.TopScreen);
+            }
+        }
+
+        [Fact]
+        public void TheVolumeSavedByTheAudioScreenIsPlayedAtTheNextStart()
+        {
+            FieldInfo field = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
+            object audioManager = field.GetValue(null);
+            int volume = AudioManager.Volume;
+            try
+            {
+                // The audio screen's arrows set and save the volume; the next start reads it.
+                AudioManager.Volume = 8;
+                AudioManager.Initialize(fixture.Game);
+
+                Assert.Equal(8, AudioManager.Volume);
+                Assert.Equal(8 * 0.04f, MediaPlayer.Volume, 3);
+                Assert.Equal(8 * 0.09f, SoundEffect.MasterVolume, 3);
+            }
+            finally
+            {
+                fixture.Game.Components.Remove((AudioManager)field.GetValue(null));
+                field.SetValue(null, audioManager);
+                AudioManager.Volume = volume;
             }
         }
 
