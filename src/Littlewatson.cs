@@ -72,11 +72,26 @@ namespace InfiniteCave
                         request.Method = "POST";
                         request.BeginGetRequestStream((getRequestStreamResult) =>
                         {
-                            using (StreamWriter requestWriter = new StreamWriter(request.EndGetRequestStream(getRequestStreamResult)))
+                            try
                             {
-                                requestWriter.WriteLine(contents);
+                                using (StreamWriter requestWriter = new StreamWriter(request.EndGetRequestStream(getRequestStreamResult)))
+                                {
+                                    requestWriter.WriteLine(contents);
+                                }
+                                request.BeginGetResponse((result) =>
+                                {
+                                    try
+                                    {
+                                        request.EndGetResponse(result).Close();
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
+                                }, null);
                             }
-                            request.BeginGetResponse((result) => { }, null);
+                            catch (Exception)
+                            {
+                            }
 
                         }, null);
                     }
