@@ -107,7 +107,7 @@ namespace InfiniteCave
             SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
             socketEventArg.RemoteEndPoint = dnsEndPoint;
             // After connect is finished, sends the party.
-            socketEventArg.Completed += ((s, e) =>
+            EventHandler<SocketAsyncEventArgs> connected = ((s, e) =>
             {
                 var status = e.SocketError.ToString();
                 if (e.SocketError == SocketError.Success)
@@ -116,7 +116,11 @@ namespace InfiniteCave
 
                 }
             });
-            _socket.ConnectAsync(socketEventArg);
+            socketEventArg.Completed += connected;
+            if (!_socket.ConnectAsync(socketEventArg))
+            {
+                connected(_socket, socketEventArg);
+            }
         }
 
         /// <summary>
@@ -156,8 +160,8 @@ namespace InfiniteCave
                         LevelingOrder = p.LevelingOrder.Levels.ToArray(),
                         EquipmentList = equipment
                     };
-                    Get();
                 }
+                Get();
 
                 Message msg = new Message()
                 {
@@ -226,16 +230,17 @@ namespace InfiniteCave
         /// <summary>
         /// Starts a receive loop. Each completed receive must hold exactly one whole JSON Message
         /// of at most 4096 bytes. A message split across receives, or several messages in one
-        /// receive, will not deserialize.
+        /// receive, will not deserialize and is passed over.
         /// </summary>
         public void Get()
         {
             SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
             socketEventArg.RemoteEndPoint = _socket.RemoteEndPoint;
             socketEventArg.SetBuffer(new byte[MAX_BUFFER_SIZE], 0, MAX_BUFFER_SIZE);
-            socketEventArg.Completed += ((s, e) =>
+            EventHandler<SocketAsyncEventArgs> received = null;
+            received = ((s, e) =>
             {
-                if (e.SocketError == SocketError.Success)
+                if (e.SocketError == SocketError.Success && e.BytesTransferred > 0)
                 {
                     char[] responseChars = new char[e.BytesTransferred];
                     for (int i = 0; i < e.BytesTransferred; i++)
@@ -250,7 +255,14 @@ namespace InfiniteCave
                     // longer message in the reused buffer is not parsed.
                     stream1.Write(e.Buffer, e.Offset, e.BytesTransferred);
                     stream1.Position = 0;
-                    Message incomingMessage = (Message)ser.ReadObject(stream1);
+                    Message incomingMessage = null;
+                    try
+                    {
+                        incomingMessage = (Message)ser.ReadObject(stream1);
+                    }
+                    catch (SerializationException)
+                    {
+                    }
                     if (incomingMessage != null)
                     {
                         if (incomingMessage.MessageType == MessageType.MATCH)
@@ -266,11 +278,19 @@ namespace InfiniteCave
                     }
 
                     // Reuses the same event args and buffer for the next receive. After any socket
-                    // error the loop ends, because this line is reached only on success.
-                    _socket.ReceiveAsync(socketEventArg); //Continue receiving 
+                    // error, or when the server closes the connection, the loop ends, because this
+                    // line is reached only on success with data.
+                    if (!_socket.ReceiveAsync(socketEventArg)) //Continue receiving 
+                    {
+                        received(_socket, socketEventArg);
+                    }
                 }
             });
-            _socket.ReceiveAsync(socketEventArg);
+            socketEventArg.Completed += received;
+            if (!_socket.ReceiveAsync(socketEventArg))
+            {
+                received(_socket, socketEventArg);
+            }
             
         }
 

@@ -2,8 +2,8 @@
 // TCP (port 6374). It pairs two connecting games, answers each CONNECT with MATCH (the same seed,
 // opposite FirstPlayer, both parties: the game's own first) and passes each TURN to the other game.
 // Messages are bare JSON objects with no framing, and the client reads one whole message per
-// receive and loses one that arrives while it is still handling the last: so each message goes out
-// in one write, spaced from the one before, and a connection is never closed by the server.
+// receive and passes over two that arrive in one receive: so each message goes out in one write,
+// spaced from the one before, and a connection is never closed by the server.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
