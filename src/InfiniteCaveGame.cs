@@ -221,7 +221,7 @@ namespace InfiniteCave {
 
     public static void SetLeaderboard(bool leaderboardEnabled) {
       LeaderboardSet = true;
-      LeaderboardEnabled = !LeaderboardEnabled;
+      LeaderboardEnabled = leaderboardEnabled;
       InfiniteCaveGame.SaveSettings();
       if (LeaderboardEnabled) {
         InfiniteCave.Session.SubmitLeaderboardPost(LeaderboardService.GameState.LEADERBOARD_ENABLED);
@@ -559,7 +559,7 @@ namespace InfiniteCave {
       newPlayer.LoadSkills(true);
 
 
-      for (int i = 1; i < newPlayer.CharacterLevel; ++i) {
+      for (int i = 1 + newPlayer.LevelingOrder.Levels.Count; i < newPlayer.CharacterLevel; ++i) {
         newPlayer.LevelingOrder.AddLevel(rand.Next(3));
       }
       for (int j = 0; j < player.EquipmentList.Length; ++j) {

@@ -105,6 +105,34 @@ namespace InfiniteCave.Tests
         }
 
         [Fact]
+        public void SettingTheLeaderboardOnOrOffSetsIt()
+        {
+            bool enabled = InfiniteCaveGame.LeaderboardEnabled;
+            GameStartDescription start = fixture.Content.Load<GameStartDescription>("MainGameDescription");
+            FieldInfo audio = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
+            object audioManager = audio.GetValue(null);
+            audio.SetValue(null, null);
+            try
+            {
+                // In a game, as the tavern sets it.
+                ScreenManager screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
+                Session.StartNewSession(start, screenManager, new GameplayScreen(start) { ScreenManager = screenManager });
+                InfiniteCaveGame.SetLeaderboard(true);
+                InfiniteCaveGame.SetLeaderboard(true);
+                Assert.True(InfiniteCaveGame.LeaderboardEnabled);
+                InfiniteCaveGame.SetLeaderboard(false);
+                InfiniteCaveGame.SetLeaderboard(false);
+                Assert.False(InfiniteCaveGame.LeaderboardEnabled);
+            }
+            finally
+            {
+                InfiniteCaveGame.LeaderboardEnabled = enabled;
+                Session.EndSession();
+                audio.SetValue(null, audioManager);
+            }
+        }
+
+        [Fact]
         public void ACrashWritesLittleWatsonAndTheNextStartSendsIt()
         {
             string message = "Crash " + Guid.NewGuid();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Json;
@@ -12,8 +14,16 @@ namespace InfiniteCave.Tests
     /// The match exchange against the stand-in match server, in MultiplayerConnection's own
     /// messages and serializer: two games' CONNECT, the MATCH each gets, and a TURN passed on.
     /// </summary>
+    [Collection("Game")]
     public class MultiplayerTests
     {
+        private readonly GameFixture fixture;
+
+        public MultiplayerTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         [Fact]
         public void TwoGamesArePairedAndTheirTurnsPassed()
         {
@@ -48,6 +58,72 @@ namespace InfiniteCave.Tests
                 Assert.Equal(MultiplayerConnection.MessageType.TURN, turn.MessageType);
                 Assert.Equal(2, turn.TurnChoice.SkillChoice);
                 Assert.Equal(3, turn.TurnChoice.TargetChoice);
+            }
+        }
+
+        /// <summary>
+        /// The game's own connection, from the main menu's Multiplayer: a message that comes in two
+        /// receives is passed over, and the MATCH after it starts a fight whose characters have
+        /// the leveling orders that were sent.
+        /// </summary>
+        [Fact]
+        public void AMatchAfterASplitMessageStartsTheFightWithTheSentLevels()
+        {
+            // Without music: a song queued after another test's game was disposed throws.
+            FieldInfo audio = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
+            object audioManager = audio.GetValue(null);
+            audio.SetValue(null, null);
+            ScreenManager screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
+            // The activity and its view, as its OnCreate makes them: the match is handed to the
+            // game's thread.
+            new Android.Views.View(new Microsoft.Xna.Framework.AndroidGameActivity());
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 6374);
+            listener.Start();
+            // The ad stand-in is not running in the tests, so the banner is left alone.
+            bool adEnabled = InfiniteCaveGame.AdEnabled;
+            InfiniteCaveGame.AdEnabled = true;
+            try
+            {
+                GameData.GameStartDescription start = fixture.Content.Load<GameData.GameStartDescription>("MainGameDescription");
+                Session.StartNewSession(start, screenManager, new GameplayScreen(start) { ScreenManager = screenManager });
+                InfiniteCaveGame.StartMultiplayerCombat();
+                using (Socket server = listener.AcceptSocket())
+                {
+                    server.ReceiveTimeout = 5000;
+                    MultiplayerConnection.Message connect = Receive(server);
+                    Assert.Equal(MultiplayerConnection.MessageType.CONNECT, connect.MessageType);
+                    MultiplayerConnection.Character[] party = connect.Party;
+                    foreach (MultiplayerConnection.Character character in party)
+                    {
+                        character.LevelingOrder = new[] { 0, 1, 2 };
+                    }
+                    MultiplayerConnection.Message match = new MultiplayerConnection.Message { MessageType = MultiplayerConnection.MessageType.MATCH, Match = new MultiplayerConnection.Match { Seed = 5, FirstPlayer = true, Players = new[] { party, party } } };
+                    MemoryStream stream = new MemoryStream();
+                    new DataContractJsonSerializer(typeof(MultiplayerConnection.Message)).WriteObject(stream, match);
+                    byte[] bytes = stream.ToArray();
+                    server.Send(bytes, 0, 20, SocketFlags.None);
+                    System.Threading.Thread.Sleep(300);
+                    server.Send(bytes, 20, bytes.Length - 20, SocketFlags.None);
+                    System.Threading.Thread.Sleep(300);
+                    server.Send(bytes);
+
+                    DateTime end = DateTime.Now.AddSeconds(10);
+                    while (!CombatEngine.IsActive && DateTime.Now < end)
+                    {
+                        fixture.Game.RunOneFrame();
+                    }
+                    Assert.True(CombatEngine.IsActive);
+                    Assert.All(CombatEngine.Players, c => Assert.Equal(new[] { 0, 1, 2 }, ((CombatantPlayer)c).Player.LevelingOrder.Levels));
+                    Assert.All(CombatEngine.Monsters, c => Assert.Equal(new[] { 0, 1, 2 }, ((CombatantMonster)c).Monster.LevelingOrder.Levels));
+                }
+            }
+            finally
+            {
+                listener.Stop();
+                InfiniteCaveGame.AdEnabled = adEnabled;
+                CombatEngine.ClearCombat();
+                Session.EndSession();
+                audio.SetValue(null, audioManager);
             }
         }
 
