@@ -169,7 +169,7 @@ namespace InfiniteCave
 
             lineBorderPosition = backgroundPosition + new Vector2(125, 380);
 
-            titleTextPosition = backgroundPosition + new Vector2(
+            titleTextPosition = new Vector2(
                 plankPosition.X + ((plankTexture.Width - Fonts.HeaderFont.MeasureString("Cloud Load").X) / 2),
                 plankPosition.Y + ((plankTexture.Height - (Fonts.HeaderFont.MeasureString("Cloud Load").Y * 5/4)) / 2));
 
@@ -492,12 +492,14 @@ namespace InfiniteCave
                             else
                             {
                                 errorScreen = new MessageBoxScreen("Error", "Error saving game", "Okay");
+                                Game.Activity.RunOnUiThread(() => ScreenManager.AddScreen(errorScreen));
                                 InfiniteCaveGame.SendErrorEvent("", null);
                             }
                         }
                         else
                         {
                             errorScreen = new MessageBoxScreen("Error", "Error saving game", "Okay");
+                            Game.Activity.RunOnUiThread(() => ScreenManager.AddScreen(errorScreen));
                             InfiniteCaveGame.SendErrorEvent("", null);
                         }
                     });

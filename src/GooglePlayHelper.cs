@@ -315,7 +315,7 @@ namespace InfiniteCave
                     GamesClass.Snapshots.ResolveConflict(client, conflictId, conflictSnapshot)
                     .SetResultCallback(new GooglePlaySaveGameDescriptionsCallback(this, saveGameDescriptions));
                 }
-                else if (statusCode == GamesStatusCodes.StatusSnapshotContentsUnavailable || statusCode == GamesStatusCodes.StatusSnapshotFolderUnavailable)
+                else
                 {
                     CloudState = CloudState.ERROR;
                     InfiniteCaveGame.SendErrorEvent("googlePlaySaveDescriptionCode:" + statusCode, null);
@@ -362,9 +362,10 @@ namespace InfiniteCave
 
                     if (delete)
                     {
-                        // Deletes through the metadata without closing the opened snapshot, and
-                        // raises no event on success.
+                        // Deletes through the metadata, then closes the opened snapshot; raises no
+                        // event on success.
                         GamesClass.Snapshots.Delete(client, snapshot.Metadata);
+                        GamesClass.Snapshots.DiscardAndClose(client, snapshot);
                         return;
                     }
 

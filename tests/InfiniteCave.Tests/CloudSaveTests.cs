@@ -84,6 +84,18 @@ namespace InfiniteCave.Tests
         }
 
         /// <summary>
+        /// A descriptions snapshot that cannot be created ends the download in the error state.
+        /// </summary>
+        [Fact]
+        public void ListThatCannotBeCreatedEndsInError()
+        {
+            // a folder where the list's file would be
+            Directory.CreateDirectory(Path.Combine(folder, "SaveGameDescriptions.data"));
+            helper.Connect();
+            Assert.Equal(CloudState.ERROR, helper.CloudState);
+        }
+
+        /// <summary>
         /// Loading a snapshot that is not there gives the helper's not-found error; deleting one
         /// gives none.
         /// </summary>
