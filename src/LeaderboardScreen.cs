@@ -122,6 +122,7 @@ namespace InfiniteCave
             }
             else
             {
+                this.errorString = null;
                 UpdateListBoxes();
                 updateSelectedIndex();
             }
@@ -146,6 +147,7 @@ namespace InfiniteCave
             }
             else
             {
+                this.errorString = null;
                 UpdateListBoxes();
                 updateSelectedIndex();
             }

@@ -59,7 +59,8 @@ namespace InfiniteCave
                     {
                         try
                         {
-                            Stream responseStream = httpWebRequest.EndGetResponse(result).GetResponseStream();
+                            using WebResponse response = httpWebRequest.EndGetResponse(result);
+                            Stream responseStream = response.GetResponseStream();
                             DataContractJsonSerializer dataContractJsonSerializer = new DataContractJsonSerializer(typeof(LeaderboardService.LeaderboardEndpointData));
                             using (MemoryStream memoryStream = new MemoryStream(new byte[1000]))
                             {
@@ -96,7 +97,9 @@ namespace InfiniteCave
                                         }
                                         if (instance.sendDataOnReconnect != null)
                                         {
-                                            LeaderboardService.SubmitData(instance.sendDataOnReconnect, InfiniteCaveGame.Version);
+                                            LeaderboardService.LeaderboardPost storedPost = instance.sendDataOnReconnect;
+                                            instance.sendDataOnReconnect = null;
+                                            LeaderboardService.SubmitData(storedPost, InfiniteCaveGame.Version);
                                         }
                                     }
                                 }
@@ -183,6 +186,18 @@ namespace InfiniteCave
                                  LeaderboardService.instance.updateLeaderboard = true;
                                  httpWebRequest.BeginGetResponse(new AsyncCallback((result) =>
                                 {
+                                    try
+                                    {
+                                        httpWebRequest.EndGetResponse(result).Close();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        InfiniteCaveGame.SendErrorEvent("LeaderboardSubmitDataResponse", ex);
+                                        LeaderboardService.instance.endpointRequestError = true;
+                                        LeaderboardService.instance.leaderboardText = "There was an error accessing the leaderboard. Try again later.";
+                                        LeaderboardService.instance.errorTime = DateTime.Now;
+                                        LeaderboardService.instance.sendDataOnReconnect = post;
+                                    }
                                 }), null);
                              }
                              catch (Exception ex)
@@ -266,7 +281,8 @@ namespace InfiniteCave
                         {
                             try
                             {
-                                Stream responseStream = httpWebRequest.EndGetResponse(result).GetResponseStream();
+                                using WebResponse response = httpWebRequest.EndGetResponse(result);
+                                Stream responseStream = response.GetResponseStream();
                                 DataContractJsonSerializer dataContractJsonSerializer = new DataContractJsonSerializer(typeof(LeaderboardEntry[]));
                                 LeaderboardEntry[] entries = (LeaderboardEntry[])dataContractJsonSerializer.ReadObject(responseStream);
                                 if (callback != null)
@@ -343,6 +359,14 @@ namespace InfiniteCave
                             LeaderboardService.instance.updateLeaderboard = true;
                             httpWebRequest.BeginGetResponse(new AsyncCallback((result) =>
                             {
+                                try
+                                {
+                                    httpWebRequest.EndGetResponse(result).Close();
+                                }
+                                catch (Exception ex)
+                                {
+                                    InfiniteCaveGame.SendErrorEvent("LeaderboardReportPlayerResponse", ex);
+                                }
                             }), null);
                         }
                         catch (Exception ex)
