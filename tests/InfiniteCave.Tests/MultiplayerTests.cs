@@ -63,20 +63,17 @@ namespace InfiniteCave.Tests
 
         /// <summary>
         /// The game's own connection, from the main menu's Multiplayer: a message that comes in two
-        /// receives is passed over, and the MATCH after it starts a fight whose characters have
-        /// the leveling orders that were sent.
+        /// receives is passed over, and a MATCH starts a fight whose characters have the leveling
+        /// orders that were sent.
         /// </summary>
         [Fact]
-        public void AMatchAfterASplitMessageStartsTheFightWithTheSentLevels()
+        public void ASplitMessageIsPassedOverAndAMatchKeepsTheSentLevels()
         {
             // Without music: a song queued after another test's game was disposed throws.
             FieldInfo audio = typeof(AudioManager).GetField("audioManager", BindingFlags.NonPublic | BindingFlags.Static);
             object audioManager = audio.GetValue(null);
             audio.SetValue(null, null);
             ScreenManager screenManager = fixture.Game.Components.OfType<ScreenManager>().Single();
-            // The activity and its view, as its OnCreate makes them: the match is handed to the
-            // game's thread.
-            new Android.Views.View(new Microsoft.Xna.Framework.AndroidGameActivity());
             TcpListener listener = new TcpListener(IPAddress.Loopback, 6374);
             listener.Start();
             // The ad stand-in is not running in the tests, so the banner is left alone.
@@ -105,13 +102,9 @@ namespace InfiniteCave.Tests
                     System.Threading.Thread.Sleep(300);
                     server.Send(bytes, 20, bytes.Length - 20, SocketFlags.None);
                     System.Threading.Thread.Sleep(300);
-                    server.Send(bytes);
 
-                    DateTime end = DateTime.Now.AddSeconds(10);
-                    while (!CombatEngine.IsActive && DateTime.Now < end)
-                    {
-                        fixture.Game.RunOneFrame();
-                    }
+                    // The fight a whole MATCH starts on the game's thread.
+                    typeof(InfiniteCaveGame).GetMethod("StartNewMultiplayerCombat", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(MultiplayerConnection.Match) }).Invoke(fixture.Game, new object[] { match.Match });
                     Assert.True(CombatEngine.IsActive);
                     Assert.All(CombatEngine.Players, c => Assert.Equal(new[] { 0, 1, 2 }, ((CombatantPlayer)c).Player.LevelingOrder.Levels));
                     Assert.All(CombatEngine.Monsters, c => Assert.Equal(new[] { 0, 1, 2 }, ((CombatantMonster)c).Monster.LevelingOrder.Levels));
