@@ -30,7 +30,6 @@ namespace InfiniteCave
                         var skill = CombatEngine.GetSkill();
                         if (skill != null)
                         {
-                            output.WriteLine(ex.StackTrace);
                             string skillScriptString = "Skill: " + skill.BaseSkill.Name + "\n";
                             skill.CurrentScript.ForEach(s => skillScriptString += s + "\n");
                             skillScriptString += skill.CurrentScriptLine;
