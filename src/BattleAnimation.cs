@@ -46,7 +46,7 @@ namespace InfiniteCave
         public Texture2D staticTexture;
 
         //A counter mainly for Character Animations to fade
-        public double startTime;
+        public double elapsedTime;
 
         //The color of a character message
         public Color color;
@@ -81,7 +81,7 @@ namespace InfiniteCave
             finished = false;
             type = AnimationType.WAIT;
             millisecondsWait = milliseconds;
-            startTime = 0;
+            elapsedTime = 0;
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace InfiniteCave
             type = AnimationType.CHARACTER_MESSAGE;
             this.color = color;
             this.scalar = scalar;
-            startTime = 0;
+            elapsedTime = 0;
         }
 
         #endregion Constructors
@@ -299,18 +299,18 @@ namespace InfiniteCave
                     finished = true;
                     break;
                 case AnimationType.CHARACTER_MESSAGE:
-                    startTime += elapsed;
+                    elapsedTime += elapsed;
                     // Character messages last a little over one second of elapsed game time.
-                    if (startTime > 1)
+                    if (elapsedTime > 1)
                     {
                         finished = true;
                     }
                     break;
                 case AnimationType.WAIT:
-                    startTime += elapsed;
-                    // startTime holds seconds here, so it is scaled to milliseconds before
+                    elapsedTime += elapsed;
+                    // elapsedTime holds seconds here, so it is scaled to milliseconds before
                     // comparing with millisecondsWait.
-                    if(startTime*1000 > millisecondsWait)
+                    if(elapsedTime*1000 > millisecondsWait)
                     {
                         finished = true;
                     }

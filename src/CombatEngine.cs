@@ -108,14 +108,14 @@ namespace InfiniteCave
         /// as its strings, since DrawButtons indexes it. Old boxes leave InputScreen before
         /// replacement so they stop taking input. buttonTexture must already be loaded.
         /// </summary>
-        public void UpdateButtonInputBoxes(string[] newLeftBoxStrings, bool[] newLeftBoxesDiabled,
-            string[] newRightBoxStrings, bool[] newRightBoxesDiabled)
+        public void UpdateButtonInputBoxes(string[] newLeftBoxStrings, bool[] newLeftBoxesDisabled,
+            string[] newRightBoxStrings, bool[] newRightBoxesDisabled)
         {
             boxHighlighted = false;
             leftBoxStrings = newLeftBoxStrings;
             rightBoxStrings = newRightBoxStrings;
-            leftBoxesDisabled = newLeftBoxesDiabled;
-            rightBoxesDisabled = newRightBoxesDiabled;
+            leftBoxesDisabled = newLeftBoxesDisabled;
+            rightBoxesDisabled = newRightBoxesDisabled;
             InputScreen.Remove(leftBoxes);
             leftBoxes = new List<InputBox>();
             if (leftBoxStrings != null)
@@ -157,9 +157,9 @@ namespace InfiniteCave
                 i++;
             }
         }
-        private void UpdateCombatantBoxes(InputBox box, Combatant player)
+        private void UpdateCombatantBoxes(InputBox box, Combatant combatant)
         {
-            box.bounds = player.getBounds();
+            box.bounds = combatant.getBounds();
         }
         /// <summary>
         /// With no active combat this throws NullReferenceException, unlike Players and Monsters,
@@ -367,7 +367,7 @@ namespace InfiniteCave
                     {
                         // MonsterPartyCalculator is recalculated only in StartNewCombat, so this
                         // reads the speed as it stood when combat began.
-                        BSPD = singleton.MonsterPartyCalculator[(Character)b.MainTarget.Character, "[SPD]"];
+                        BSPD = singleton.MonsterPartyCalculator[b.MainTarget.Character, "[SPD]"];
                     }
                     else
                     {
@@ -578,7 +578,7 @@ namespace InfiniteCave
                     } 
                     else if(b.BaseEffect.UseOriginalSpeed)
                     {
-                        BSPD = singleton.MonsterPartyCalculator[(Character)b.MainTarget.Character, "[SPD]"];
+                        BSPD = singleton.MonsterPartyCalculator[b.MainTarget.Character, "[SPD]"];
                     }
                     else
                     {
@@ -600,8 +600,7 @@ namespace InfiniteCave
                         {
                             string statusAnimationName = "-" + b.Name;
                             statusAnimations.AddAnimation(b.MainTarget, statusAnimationName, 1f, Color.White);
-                            string log = string.Format("{0}: {1}", b.MainTarget.Name, statusAnimationName);
-                            CombatLog.Add(log);
+                            CombatLog.Add(string.Format("{0}: {1}", b.MainTarget.Name, statusAnimationName));
                         }
                     }
                 }
@@ -1638,7 +1637,7 @@ namespace InfiniteCave
             }
         }
         /// <summary>
-        /// The order of a and b fixes the order of statCalculator.Combatants and perferredTargets.
+        /// The order of addPlayers and addMonsters fixes the order of statCalculator.Combatants and preferredTargets.
         /// "c" index expressions and recorded turn choices depend on that order, so both sides of a
         /// replay need the same firstPlayer.
         /// </summary>
@@ -1656,26 +1655,26 @@ namespace InfiniteCave
             this.monsters = monsters;
             this.fleeThreshold = fleeThreshold;
             this.firstPlayer = true;
-            perferredTargets = new List<Combatant>();
+            preferredTargets = new List<Combatant>();
             statusAnimations = new StatusAnimations();
-            Action a = () =>
+            Action addPlayers = () =>
                 {
                     for (int i = 0; i < players.Count; i++)
                     {
                         statCalculator.AddCombatant(players[i]);
                         statusAnimations.AddCombatant(players[i]);
-                        perferredTargets.Add(players[i]);
+                        preferredTargets.Add(players[i]);
                         playerBoxes.Add(new InputBox());
                         // i = 0 sits at PlayerBounds[1] and the last entry at PlayerBounds[0].
                         // With three players, the middle one sits at (563.5, 250), as a lone one does.
                         players[i].Position = players[i].OriginalPosition = players.Count == 1 ? (PlayerBounds[0] + PlayerBounds[1]) / 2 : i * 1.0f / (players.Count - 1) * PlayerBounds[0] + (players.Count - 1.0f - i) / (players.Count - 1) * PlayerBounds[1];
                     }
                 };
-            Action b = () =>
+            Action addMonsters = () =>
                 {
                     for (int i = 0; i < monsters.Count; i++)
                     {
-                        perferredTargets.Add(monsters[i]);
+                        preferredTargets.Add(monsters[i]);
                         statusAnimations.AddCombatant(monsters[i]);
                         statCalculator.AddCombatant(monsters[i]);
                         monsterBoxes.Add(new InputBox());
@@ -1684,13 +1683,13 @@ namespace InfiniteCave
                 };
             if(firstPlayer)
             {
-                a();
-                b();
+                addPlayers();
+                addMonsters();
             }
             else
             {
-                b();
-                a();
+                addMonsters();
+                addPlayers();
             }
             // Without a session, no sprites, button texture or music are loaded.
             if (Session.singleton != null)
@@ -1848,7 +1847,7 @@ namespace InfiniteCave
             }
         }
 
-        List<Combatant> perferredTargets;
+        List<Combatant> preferredTargets;
         int minResponsePriority = 0;
         int minResponsePriorityLastEffect = -1;
         int minResponsePriorityLastEffectSubEffect = -1;
@@ -1860,11 +1859,11 @@ namespace InfiniteCave
         {
             statCalculator.CurrentCombatant = highlightedCombatant;
             GeneratePossibleTargets(type);
-            for (int i = 0; i < perferredTargets.Count; i++)
+            for (int i = 0; i < preferredTargets.Count; i++)
             {
-                if (PossibleTargets.Contains(perferredTargets[i]))
+                if (PossibleTargets.Contains(preferredTargets[i]))
                 {
-                    return perferredTargets[i];
+                    return preferredTargets[i];
                 }
             }
             return PossibleTargets[0];
@@ -1905,8 +1904,7 @@ namespace InfiniteCave
                         SkillCalculator.CalculateSkill(battleEffects, currentSkill, statCalculator, reactiveEffects, dispelledEffects, animateCombat, randomSeed.Next());
                         if (!animateCombat)
                         {
-                            List<string> animationText = currentSkill.AnimationScript.GenerateTextOutput();
-                            CombatLog.AddRange(animationText);
+                            CombatLog.AddRange(currentSkill.AnimationScript.GenerateTextOutput());
                             if (!animateCombat)
                             {
                                 currentSkill.AnimationScript = null;
@@ -2181,7 +2179,7 @@ namespace InfiniteCave
                             }
                             else
                             {
-                                if ((string)reactionValues["SkillEffect"] != reactive.appliedEffect.Name)
+                                if (reactionValues["SkillEffect"] != reactive.appliedEffect.Name)
                                 {
                                     return false;
                                 }
@@ -2484,12 +2482,12 @@ namespace InfiniteCave
                     Player player = highlightedCombatant.Character as Player;
                     // Returns true when the pinned button should be disabled: the skill is missing
                     // or unusable.
-                    Func<string, bool> isPinnedSkillUsuable = (string skillName) =>
+                    Func<string, bool> isPinnedSkillUnusable = (string skillName) =>
                         {
                             Skill pinnedSkill = player.Skills.Find(s => s.Name == skillName);
                             return pinnedSkill == null || !CombatEngine.IsSkillUsable(highlightedCombatant, pinnedSkill);
                         };
-                    bool[] leftDisabled = player.PinnedSkills.Select<string, bool>(pinnedSkill => isPinnedSkillUsuable(pinnedSkill)).ToArray();
+                    bool[] leftDisabled = player.PinnedSkills.Select<string, bool>(pinnedSkill => isPinnedSkillUnusable(pinnedSkill)).ToArray();
                     string[] rightStrings = highlightedCombatant.Character.CharacterClass.MagicUser ? magicActionList : actionList;
                     // Only Attack can be disabled. The other four actions are always enabled.
                     bool[] rightDisabled = new bool[] { !IsSkillUsable(highlightedCombatant, Skill.BaseSkills[0]), false, false, false, false };
@@ -2544,7 +2542,7 @@ namespace InfiniteCave
                     potentiallyHasTargets = false;
                 }
                 bool[] leftDisabled = monsterNames.Select<string, bool>(monster => false).ToArray();
-                bool[] rightDisabled = playerNames.Select<string, bool>(monster => false).ToArray();
+                bool[] rightDisabled = playerNames.Select<string, bool>(player => false).ToArray();
                 UpdateButtonInputBoxes(monsterNames.ToArray(), leftDisabled, playerNames.ToArray(), rightDisabled);
                 targetInputBoxesUpdated = true;
                 PossibleActionTargets = CombatEngine.PossibleTargets;
@@ -2708,8 +2706,8 @@ namespace InfiniteCave
                 {
                     // The chosen target moves to the front, so DefaultTarget offers it first next
                     // time.
-                    perferredTargets.Remove(target); // Move to front of list
-                    perferredTargets.Insert(0, target);
+                    preferredTargets.Remove(target); // Move to front of list
+                    preferredTargets.Insert(0, target);
                     currentSkill.SetTarget(target);
                 }
                 targetInputBoxesUpdated = false;

@@ -184,7 +184,7 @@ namespace InfiniteCave
         /// <summary>
         /// Begins a new CombatSkill using the skill of the given item.
         /// </summary>
-        public CombatSkill(Item item) : this(((Gear)item).ItemSkill.GetMainActive())
+        public CombatSkill(Item item) : this(item.ItemSkill.GetMainActive())
         {
             usedItem = item;
         }

@@ -57,8 +57,6 @@ namespace InfiniteCave
 
         public bool Update(GameTime gameTime)
         {
-            float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
-
             foreach(Combatant c in statusAnimations.Keys)
             {
                 for (int a = 0; a < statusAnimations[c].Count; a++)
