@@ -26,8 +26,8 @@ namespace InfiniteCave
             Random r = new Random(c.Seed);
             // Counts rolls the chest could not afford, not items bought; the loop stops after five
             // of them.
-            int numberOfItems = 5;
-            while (numberOfItems > 0)
+            int failedRollsLeft = 5;
+            while (failedRollsLeft > 0)
             {
                 //decide what item
                 int costItem = r.Next(Math.Max(c.Gold + 15, 40));
@@ -50,10 +50,8 @@ namespace InfiniteCave
                         // The second argument grows with the rolled cost and with MinLevel capped
                         // at 10: cost 40 at MinLevel 4 gives 40 * (0.0125 + 0.005) = 0.7.
                         int binomialCount = GeneratorHelper.Binomial(level, costItem * (magicCost + magicStepDiff * Math.Min(c.MinLevel, 10)), r);
-                        int es = GeneratorHelper.WeightedPick(ChestGeneratorInfo.EquipmentSpacesWeights, r);
-                        int bonusType;
-                        bonusType = r.Next();
-                        generatedItem = GearGenerator.GenerateGear(ChestGeneratorInfo.EquipmentSpaces[es], level, bonusType, binomialCount);
+                        int equipmentSpace = GeneratorHelper.WeightedPick(ChestGeneratorInfo.EquipmentSpacesWeights, r);
+                        generatedItem = GearGenerator.GenerateGear(ChestGeneratorInfo.EquipmentSpaces[equipmentSpace], level, r.Next(), binomialCount);
                     }
                     else
                     {
@@ -89,12 +87,12 @@ namespace InfiniteCave
                 }
                 else
                 {
-                    numberOfItems--;
+                    failedRollsLeft--;
                 }
             }
 
             //adjust gold
-            c.Gold = (int)(((double)c.Gold)*Math.Pow(1.1, c.MaxLevel));
+            c.Gold = (int)(c.Gold*Math.Pow(1.1, c.MaxLevel));
 
             //copy over the original entries
             c.OriginalEntries = c.Entries.Select(entry => entry.Clone()).ToList();

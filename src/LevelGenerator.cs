@@ -105,13 +105,12 @@ namespace InfiniteCave
 				// another's.
 				Random r2 = new Random(r.Next());
 				r2.Next();
-				LevelDescription ld = new LevelDescription()
+				result.Add(new LevelDescription()
 				{
 					SkillSet = ss,
 					StatIncreases = ss.StatLevel.CalculateStatLevel(r2.Next()),
 					NewSkill = GenerateNewSkill(ss, r2.Next(), c, currentSkills[ss], characterLevel, totalSkills)
-				};
-				result.Add(ld);
+				});
 			}
 
 			return result;
@@ -199,19 +198,19 @@ namespace InfiniteCave
 				}
 
 				// while there is a duplicate skill basis (e.g. a skill shared among all skill spaces) get a new one.
-				SkillSpace currentSkill;
-				SkillBasis s2;
+				SkillSpace skillSpace;
+				SkillBasis basis;
 				do
 				{
-					currentSkill = skillSpaces[GeneratorHelper.WeightedPick(weights, r)];
+					skillSpace = skillSpaces[GeneratorHelper.WeightedPick(weights, r)];
 					// while this particular basis is in the previous bases.
 					do
 					{
-						s2 = SkillGenerator.GenerateBasis(currentSkill, r.Next());
-					} while (skillBases[currentSkill].Contains(s2));
+						basis = SkillGenerator.GenerateBasis(skillSpace, r.Next());
+					} while (skillBases[skillSpace].Contains(basis));
 
-					if (currentSkill.SkillNameSpaces.Length == 0)
-						skillName = currentSkill.Name;
+					if (skillSpace.SkillNameSpaces.Length == 0)
+						skillName = skillSpace.Name;
 					else
 					{
 						// Up to five names are tried; if all clash with an existing skill name,
@@ -219,7 +218,7 @@ namespace InfiniteCave
 						int iterations = 5;
 						do
 						{
-							skillName = SkillGenerator.GenerateName(s2, currentSkill, r.Next());
+							skillName = SkillGenerator.GenerateName(basis, skillSpace, r.Next());
 							iterations--;
 						} while (c.Skills.Where(skill => skill.Name == skillName).GetEnumerator().MoveNext() && iterations != 0);
 						if (c.Skills.Where(skill => skill.Name == skillName).GetEnumerator().MoveNext())
@@ -230,7 +229,7 @@ namespace InfiniteCave
 
 				// New skills start at level 0, which AddLevel treats as an addition rather than a
 				// replacement.
-				return SkillGenerator.GenerateSkill(s2, currentSkill, skillName, 0);
+				return SkillGenerator.GenerateSkill(basis, skillSpace, skillName, 0);
 			}
 			else
 			{

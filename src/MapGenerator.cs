@@ -323,7 +323,7 @@ namespace InfiniteCave
                 }
                 else
                 {
-                    levelIncrease += (double)(tmpSteps / (Balance.StepsPerLevel((int)(mapLevel + levelIncrease)) * UnderLevelExpr));
+                    levelIncrease += tmpSteps / (Balance.StepsPerLevel((int)(mapLevel + levelIncrease)) * UnderLevelExpr);
                     tmpSteps = 0;
                 }
             }

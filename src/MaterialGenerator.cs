@@ -69,8 +69,7 @@ namespace InfiniteCave
             MaterialGenerationDescription materialDesc;
             if (!LoadedMaterials.ContainsKey(materialName))
             {
-                GameData.Material m = ContentManager.Load<GameData.Material>("GearSpaces\\EquipmentSpaces\\Materials\\" + materialName);
-                materialDesc = new MaterialGenerationDescription(m);
+                materialDesc = new MaterialGenerationDescription(ContentManager.Load<GameData.Material>("GearSpaces\\EquipmentSpaces\\Materials\\" + materialName));
                 LoadedMaterials.Add(materialName, materialDesc);
             }
             else

@@ -41,8 +41,7 @@ namespace InfiniteCave
             }
 
             Random rnd = new Random(seed);
-            int t = GeneratorHelper.WeightedPick(MonsterWeights, rnd);
-            MonsterType type = MonsterType.MonsterTypes[t];
+            MonsterType type = MonsterType.MonsterTypes[GeneratorHelper.WeightedPick(MonsterWeights, rnd)];
 
             // The race index selects both a name and a sprite, so RaceNames and CharacterSprites
             // must line up by index.

@@ -11,17 +11,17 @@ namespace InfiniteCave
     public class ObjectHandler
     {
         public ObjectHandler parent;
-        public object o;
+        public object wrappedObject;
         public List<string> data;
         public ObjectHandler[] attributes;
         public int target;
         public Type subType;
 
-        public ObjectHandler(object o, ObjectHandler parent)
+        public ObjectHandler(object wrappedObject, ObjectHandler parent)
         {
-            ObjectInfo info = ObjectInfo.GetObjectInfo(o.GetType());
+            ObjectInfo info = ObjectInfo.GetObjectInfo(wrappedObject.GetType());
 
-            this.o = o;
+            this.wrappedObject = wrappedObject;
             this.parent = parent;
             this.data = null;
 
@@ -34,27 +34,27 @@ namespace InfiniteCave
         public ObjectHandler Apply(string attribute, string action, string value)
         {
             // IndexOf returns -1 for an unknown attribute name, so indexing throws.
-            return attributes[ObjectInfo.GetObjectInfo(o.GetType()).attributes.IndexOf(attribute)].Apply(action, value);
+            return attributes[ObjectInfo.GetObjectInfo(wrappedObject.GetType()).attributes.IndexOf(attribute)].Apply(action, value);
         }
 
         public ObjectHandler Apply(string action, string value)
         {
-            return ObjectInfo.GetObjectInfo(o.GetType()).apply(this, action, value);
+            return ObjectInfo.GetObjectInfo(wrappedObject.GetType()).apply(this, action, value);
         }
 
         public object CompileAndGetAttribute(string attribute)
         {
-            ObjectHandler attributeHandler = attributes[ObjectInfo.GetObjectInfo(o.GetType()).attributes.IndexOf(attribute)];
+            ObjectHandler attributeHandler = attributes[ObjectInfo.GetObjectInfo(wrappedObject.GetType()).attributes.IndexOf(attribute)];
 
             // Only the named attribute is compiled before its object is returned.
-            ObjectInfo.GetObjectInfo(attributeHandler.o.GetType()).compile(attributeHandler);
+            ObjectInfo.GetObjectInfo(attributeHandler.wrappedObject.GetType()).compile(attributeHandler);
 
-            return attributeHandler.o;
+            return attributeHandler.wrappedObject;
         }
 
         public void Compile()
         {
-            ObjectInfo.GetObjectInfo(o.GetType()).compile(this);
+            ObjectInfo.GetObjectInfo(wrappedObject.GetType()).compile(this);
         }
 
         void GenerateHandlers(List<Type> types)

@@ -13,7 +13,7 @@ namespace InfiniteCave
         /// handler. apply returns a child handler when the edit moves into a nested object,
         /// otherwise null.
         /// </summary>
-        public delegate ObjectHandler ObjectGenerate(object o, ObjectHandler parent);
+        public delegate ObjectHandler ObjectGenerate(object original, ObjectHandler parent);
         public delegate void ObjectCompile(ObjectHandler handler);
         public delegate ObjectHandler ObjectApply(ObjectHandler handler, string action, string value);
 
@@ -36,7 +36,7 @@ namespace InfiniteCave
                 List<T> generatedList = new List<T>();
                 foreach (var entry in newList)
                 {
-                    generatedList.Add((T)entry.o);
+                    generatedList.Add((T)entry.wrappedObject);
                 }
 
                 return generatedList;
@@ -119,7 +119,7 @@ namespace InfiniteCave
                     attributeTypes = new List<Type> { typeof(string), typeof(string), typeof(bool), typeof(List<ActiveSkill>), typeof(List<SkillEffect>) },
                     generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original ?? new Skill(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
-                        var skill = (Skill)handler.o;
+                        var skill = (Skill)handler.wrappedObject;
                         skill.Description = (string)handler.CompileAndGetAttribute("Description");
                         skill.Tags = (string)handler.CompileAndGetAttribute("Tags");
                         skill.UsableOutsideCombat = (bool)handler.CompileAndGetAttribute("UsableOutsideCombat");
@@ -143,12 +143,12 @@ namespace InfiniteCave
                         object generated = original ?? new ActiveSkill();
                         if(original == null)
                         {
-                            ((ActiveSkill)generated).OriginSkill = (Skill)parent.o;
+                            ((ActiveSkill)generated).OriginSkill = (Skill)parent.wrappedObject;
                         }
                         return new ObjectHandler(generated, parent);
                     },
                     compile = (ObjectHandler handler) => {
-                        var skill = (ActiveSkill)handler.o;
+                        var skill = (ActiveSkill)handler.wrappedObject;
                         skill.Name = (string)handler.CompileAndGetAttribute("Name");
                         skill.Description = (string)handler.CompileAndGetAttribute("Description");
                         skill.ActionText = (string)handler.CompileAndGetAttribute("ActionText");
@@ -173,12 +173,12 @@ namespace InfiniteCave
                         object generated = original ?? new SkillEffect();
                         if (original == null)
                         {
-                            ((SkillEffect)generated).OriginSkill = (Skill)parent.o;
+                            ((SkillEffect)generated).OriginSkill = (Skill)parent.wrappedObject;
                         }
                         return new ObjectHandler(generated, parent);
                     },
                     compile = (ObjectHandler handler) => {
-                        var effect = (SkillEffect)handler.o;
+                        var effect = (SkillEffect)handler.wrappedObject;
                         effect.Name = (string)handler.CompileAndGetAttribute("Name");
                         effect.HasBattleDescription = (bool)handler.CompileAndGetAttribute("HasBattleDescription");
                         effect.Description = (string)handler.CompileAndGetAttribute("Description");
@@ -202,7 +202,7 @@ namespace InfiniteCave
                     attributeTypes = new List<Type> { typeof(string), typeof(int), typeof(List<string>), typeof(string) },
                     generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original ?? new ResponseEffect(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
-                        var response = (ResponseEffect)handler.o;
+                        var response = (ResponseEffect)handler.wrappedObject;
                         response.Name = (string)handler.CompileAndGetAttribute("Name");
                         // These casts expect the attribute handler to hold a boxed int. A handler
                         // holding any other type throws InvalidCastException.
@@ -222,7 +222,7 @@ namespace InfiniteCave
                     attributeTypes = new List<Type> { typeof(string), typeof(string), typeof(int), typeof(string), typeof(List<string>), typeof(List<string>) },
                     generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original ?? new SkillModifier(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
-                        var mod = (SkillModifier)handler.o;
+                        var mod = (SkillModifier)handler.wrappedObject;
                         mod.Name = (string)handler.CompileAndGetAttribute("Name");
                         mod.Targets = (string)handler.CompileAndGetAttribute("Targets");
                         mod.Priority = (int)handler.CompileAndGetAttribute("Priority");
@@ -242,7 +242,7 @@ namespace InfiniteCave
                     attributeTypes = new List<Type> { typeof(string), typeof(int), typeof(string), typeof(List<string>) },
                     generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original ?? new StatEffect(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
-                        var effect = (StatEffect)handler.o;
+                        var effect = (StatEffect)handler.wrappedObject;
                         effect.Name = (string)handler.CompileAndGetAttribute("Name");
                         effect.Priority = (int)handler.CompileAndGetAttribute("Priority");
                         effect.Targets = (string)handler.CompileAndGetAttribute("Targets");
@@ -260,7 +260,7 @@ namespace InfiniteCave
                     attributeTypes = new List<Type> { typeof(string), typeof(string), typeof(string), typeof(List<string>) },
                     generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original ?? new DeltaEffect(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
-                        var delta = (DeltaEffect)handler.o;
+                        var delta = (DeltaEffect)handler.wrappedObject;
                         delta.Name = (string)handler.CompileAndGetAttribute("Name");
                         delta.Targets = (string)handler.CompileAndGetAttribute("Targets");
                         delta.Rate = (string)handler.CompileAndGetAttribute("Rate");
@@ -278,7 +278,7 @@ namespace InfiniteCave
                     attributeTypes = new List<Type> { typeof(string), typeof(string), typeof(string), typeof(string), typeof(bool) },
                     generate = new ObjectGenerate((object original, ObjectHandler parent) => new ObjectHandler(original ?? new ControlEffect(), parent)),
                     compile = new ObjectCompile((ObjectHandler handler) => {
-                        var effect = (ControlEffect)handler.o;
+                        var effect = (ControlEffect)handler.wrappedObject;
                         effect.Name = (string)handler.CompileAndGetAttribute("Name");
                         effect.Targets = (string)handler.CompileAndGetAttribute("Targets");
                         effect.TargetRestriction = (string)handler.CompileAndGetAttribute("TargetRestriction");
@@ -301,10 +301,10 @@ namespace InfiniteCave
                         // compiles to "abcd".
                         if (handler.data != null)
                         {
-                            handler.o = "";
+                            handler.wrappedObject = "";
                             foreach (var entry in handler.data)
                             {
-                                handler.o += entry;
+                                handler.wrappedObject += entry;
                             }
                         }
                     }),
@@ -316,7 +316,7 @@ namespace InfiniteCave
                         if (handler.data == null)
                         {
                             handler.data = new List<string>();
-                            handler.data.Add((string)handler.o);
+                            handler.data.Add((string)handler.wrappedObject);
                         }
                         switch (action)
                         {
@@ -355,7 +355,7 @@ namespace InfiniteCave
                             // An unparsable value leaves parsedValue false, so bad input sets the
                             // flag to false instead of throwing.
                             bool.TryParse(value, out bool parsedValue);
-                            handler.o = parsedValue;
+                            handler.wrappedObject = parsedValue;
                         }
                         return null;
                     })
@@ -374,10 +374,10 @@ namespace InfiniteCave
                             case "Set":
                                 // int.Parse throws on non-numeric or out-of-range text. Add uses
                                 // unchecked addition, so it can wrap past int.MaxValue.
-                                handler.o = int.Parse(value);
+                                handler.wrappedObject = int.Parse(value);
                                 break;
                             case "Add":
-                                handler.o = (int)handler.o + int.Parse(value);
+                                handler.wrappedObject = (int)handler.wrappedObject + int.Parse(value);
                                 break;
                             // Any action other than Set or Add is ignored.
                             default:
@@ -400,7 +400,7 @@ namespace InfiniteCave
                         // from handler.subType, so it has to be set for every list handler before
                         // compile or apply runs.
                         var info = GetObjectInfo(handler.subType);
-                        foreach (var entry in (List<ObjectHandler>)handler.o)
+                        foreach (var entry in (List<ObjectHandler>)handler.wrappedObject)
                         {
                             info.compile(entry);
                         }
@@ -409,7 +409,7 @@ namespace InfiniteCave
                         // Non-basic lists hand back the selected child so later commands go to it.
                         // Basic lists keep the choice in handler.target, and every action other
                         // than Target or Remove is forwarded to that element.
-                        var list = (List<ObjectHandler>)handler.o;
+                        var list = (List<ObjectHandler>)handler.wrappedObject;
                         int target;
                         switch (action)
                         {
@@ -425,7 +425,7 @@ namespace InfiniteCave
                                     {
                                         // The new element is generated with the list's own parent,
                                         // not the list handler. ActiveSkill and SkillEffect cast
-                                        // parent.o to Skill, so those lists must hang directly
+                                        // parent.wrappedObject to Skill, so those lists must hang directly
                                         // under a Skill handler.
                                         list.Add(GetObjectInfo(handler.subType).generate(null, handler.parent));
                                     }

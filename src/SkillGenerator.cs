@@ -128,7 +128,7 @@ namespace InfiniteCave{
 
         public static Skill GenerateSkill(SkillBasis basis, SkillSpace space, string name, int skillLevel){
             int nextPriority = Int32.MinValue;
-            bool two = true;
+            bool anotherPass = true;
             Skill res = new Skill(){
                 Name = name,
                 MainActive = space.HasActive ? 0 : -1,
@@ -138,15 +138,15 @@ namespace InfiniteCave{
                 SkillSpace = space
             };
             string trimmedName = name.Replace(" ", "");
-            List<ObjectHandler> oh = new List<ObjectHandler>();
-            oh.Add(ObjectInfo.GetObjectInfo(res.GetType()).generate(res, null));
+            List<ObjectHandler> handlers = new List<ObjectHandler>();
+            handlers.Add(ObjectInfo.GetObjectInfo(res.GetType()).generate(res, null));
             int frag = -1;
             Dictionary<string, string> variables = new Dictionary<string, string>();
             // Each pass runs the one fragment with the lowest priority that is strictly above the
             // last one run. Two fragments with equal priority mean only the first one found runs.
             // The loop ends when no higher priority is left.
-            while(two){
-                two = false;
+            while(anotherPass){
+                anotherPass = false;
                 int priority = Int32.MaxValue;
                 SkillSpace.SkillFragment nextFrag = null;
                 for(int i = 0; i < space.Constants.Count; i++){
@@ -174,8 +174,8 @@ namespace InfiniteCave{
                     }
                 }
                 if(nextFrag != null){
-                    foreach(string toke in nextFrag.SkillCreationScript){
-                        string[] tokens = toke.Split(' ');
+                    foreach(string scriptLine in nextFrag.SkillCreationScript){
+                        string[] tokens = scriptLine.Split(' ');
                         if(tokens[0].StartsWith("$")){
                             // A token such as $var[X] becomes the name X by dropping the
                             // five-character prefix and the closing bracket.
@@ -192,20 +192,20 @@ namespace InfiniteCave{
                         // Scripts rely on this to step back out of nested objects. If no handler
                         // on the stack has the attribute, the stack runs empty and indexing
                         // throws.
-                        while(!ObjectInfo.GetObjectInfo(oh[oh.Count - 1].o.GetType()).attributes.Contains(tokens[0])){
-                            oh.RemoveAt(oh.Count - 1);
+                        while(!ObjectInfo.GetObjectInfo(handlers[handlers.Count - 1].wrappedObject.GetType()).attributes.Contains(tokens[0])){
+                            handlers.RemoveAt(handlers.Count - 1);
                         }
-                        ObjectHandler handle = oh[oh.Count - 1].Apply(tokens[0], tokens[1], tokenStringize(tokens, 2, name, trimmedName, skillLevel, frag, basis, variables));
+                        ObjectHandler handle = handlers[handlers.Count - 1].Apply(tokens[0], tokens[1], tokenStringize(tokens, 2, name, trimmedName, skillLevel, frag, basis, variables));
                         if(handle != null){
-                            oh.Add(handle);
+                            handlers.Add(handle);
                         }
                     }
                     nextPriority = priority;
-                    two = true;
+                    anotherPass = true;
                 }
             }
             // Only the root handler is compiled, after all fragments have been applied.
-            oh[0].Compile();
+            handlers[0].Compile();
             return res;
         }
 

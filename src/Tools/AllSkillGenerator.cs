@@ -26,7 +26,7 @@ namespace InfiniteCave.Tools
             }
 
             bool continueLooping = true;
-            int[] commbinationTracker = new int[skillSpace.VariablePieces.Length];
+            int[] combinationTracker = new int[skillSpace.VariablePieces.Length];
 
             while (continueLooping)
             {
@@ -34,7 +34,7 @@ namespace InfiniteCave.Tools
                 {
                     // Levels receives the stored lists themselves, not copies, and the same basis
                     // is reused for every skill.
-                    basis.Levels[i] = allCombinations[i][commbinationTracker[i]];
+                    basis.Levels[i] = allCombinations[i][combinationTracker[i]];
                 }
 
                 skills.Add(SkillGenerator.GenerateSkill(basis, skillSpace, "test skill", 0));
@@ -43,16 +43,16 @@ namespace InfiniteCave.Tools
                 int idx;
                 // This works like an odometer: the last slot advances fastest, and a slot at its
                 // last combination wraps to 0 and carries into the slot on its left.
-                for (idx = commbinationTracker.Length - 1; idx >= 0; idx--)
+                for (idx = combinationTracker.Length - 1; idx >= 0; idx--)
                 {
-                    if (commbinationTracker[idx] != allCombinations[idx].Count - 1)
+                    if (combinationTracker[idx] != allCombinations[idx].Count - 1)
                     {
-                        commbinationTracker[idx]++;
+                        combinationTracker[idx]++;
                         break;
                     }
                     else
                     {
-                        commbinationTracker[idx] = 0;
+                        combinationTracker[idx] = 0;
                     }
                 }
 
@@ -87,29 +87,29 @@ namespace InfiniteCave.Tools
             }
 
             bool continueLooping = true;
-            int[] commbinationTracker = new int[skillSpace.VariablePieces.Length];
+            int[] combinationTracker = new int[skillSpace.VariablePieces.Length];
 
             while (continueLooping)
             {
                 for (int i = 0; i < basis.Levels.Length; i++)
                 {
-                    basis.Levels[i] = allCombinations[i][commbinationTracker[i]];
+                    basis.Levels[i] = allCombinations[i][combinationTracker[i]];
                 }
 
                 skillAction(SkillGenerator.GenerateSkill(basis, skillSpace, "test skill", 0));
 
                 //step forward through all of the combinations
                 int idx;
-                for (idx = commbinationTracker.Length - 1; idx >= 0; idx--)
+                for (idx = combinationTracker.Length - 1; idx >= 0; idx--)
                 {
-                    if (commbinationTracker[idx] != allCombinations[idx].Count - 1)
+                    if (combinationTracker[idx] != allCombinations[idx].Count - 1)
                     {
-                        commbinationTracker[idx]++;
+                        combinationTracker[idx]++;
                         break;
                     }
                     else
                     {
-                        commbinationTracker[idx] = 0;
+                        combinationTracker[idx] = 0;
                     }
                 }
 
@@ -184,19 +184,19 @@ namespace InfiniteCave.Tools
                 combinations.Add(new List<int>(combination));
 
                 //move from the last made combination to the next one
-                int lastTwo = 0; //the rightmost element thats >0
+                int lastNonZero = 0; //the rightmost element thats >0
                 for (int i = bins.Count - 1; i >= 0; i--)
                 {
                     if (combination[i] > 0)
                     {
-                        lastTwo = i;
+                        lastNonZero = i;
                         break;
                     }
                 }
 
 
                 //shift the last thing one left when its all the way on the right
-                if (lastTwo == bins.Count - 1)
+                if (lastNonZero == bins.Count - 1)
                 {
                     // When the rightmost bin holds something, no unit can shift right by one, so
                     // this gathers and clears the trailing full bins plus the first bin that is
@@ -262,10 +262,10 @@ namespace InfiniteCave.Tools
                 }
                 else
                 {
-                    // lastTwo is the rightmost nonzero bin, so the bin to its right is empty, and
+                    // lastNonZero is the rightmost nonzero bin, so the bin to its right is empty, and
                     // moving one unit into it gives the next combination.
-                    combination[lastTwo]--; //decrement the left
-                    combination[lastTwo + 1]++; //increment the right
+                    combination[lastNonZero]--; //decrement the left
+                    combination[lastNonZero + 1]++; //increment the right
                 }
 
             } while (keepLooping);

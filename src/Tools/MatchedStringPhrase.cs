@@ -18,12 +18,12 @@ namespace InfiniteCave.Tools
     }
 
     /// <summary>
-    /// A phrase is either a single word (isWord, s) or a list of alternatives. Each alternative is
+    /// A phrase is either a single word (isWord, word) or a list of alternatives. Each alternative is
     /// a word sequence, and ToString joins alternatives with "|" inside braces.
     /// </summary>
     class MatchedStringPhrase
     {
-        public string s;
+        public string word;
         public bool isWord;
         public List<List<MatchedStringPhrase>> internalStrings;
 
@@ -48,8 +48,8 @@ namespace InfiniteCave.Tools
                 this.internalStrings = new List<List<MatchedStringPhrase>>();
                 this.internalStrings.Add(new List<MatchedStringPhrase>());
                 string[] words = s.Split(' ');
-                foreach (string newS in words)
-                    this.internalStrings[0].Add(new MatchedStringPhrase(newS, false));
+                foreach (string newWord in words)
+                    this.internalStrings[0].Add(new MatchedStringPhrase(newWord, false));
                 // The empty second alternative lets the phrase be skipped, so it prints as "{a
                 // b|}".
                 this.internalStrings.Add(new List<MatchedStringPhrase>());
@@ -60,7 +60,7 @@ namespace InfiniteCave.Tools
                 if (!s.Contains(" "))
                 {
                     this.isWord = true;
-                    this.s = s;
+                    this.word = s;
                 }
                 else
                 {
@@ -69,13 +69,13 @@ namespace InfiniteCave.Tools
                     //if it isn't a word it IS a list of words
                     this.internalStrings.Add(new List<MatchedStringPhrase>());
                     string[] words = s.Split(' ');
-                    foreach (string newS in words)
-                        this.internalStrings[0].Add(new MatchedStringPhrase(newS, false));
+                    foreach (string newWord in words)
+                        this.internalStrings[0].Add(new MatchedStringPhrase(newWord, false));
                 }
             }
         }
 
-        public string EachIntenalString()
+        public string EachInternalString()
         {
             // Braces appear only when there is more than one alternative, so a plain sequence "a
             // b" prints without them.
@@ -105,7 +105,7 @@ namespace InfiniteCave.Tools
             {
                 this.internalStrings = new List<List<MatchedStringPhrase>>();
                 this.internalStrings.Add(new List<MatchedStringPhrase>());
-                this.internalStrings[0].Add(new MatchedStringPhrase(this.s, false));
+                this.internalStrings[0].Add(new MatchedStringPhrase(this.word, false));
             }
             // Calling this on a phrase with internalStrings still null and isWord false would fail
             // here.
@@ -179,9 +179,9 @@ namespace InfiniteCave.Tools
                             buildString = "";
                         }
                         else if (i == iEnd)
-                            buildString += this.internalStrings[internalStringNum][i].s;
+                            buildString += this.internalStrings[internalStringNum][i].word;
                         else
-                            buildString += " " + this.internalStrings[internalStringNum][i].s;
+                            buildString += " " + this.internalStrings[internalStringNum][i].word;
                     }
                     if (buildString != "")
                         thisInternal.Add(new MatchedStringPhrase(buildString, false));
@@ -232,11 +232,11 @@ namespace InfiniteCave.Tools
                         {
                             if(thisInternal[0].internalStrings[i].Count > 0)
                             {
-                                string[] wrdsPass = buildString.Split(' ');
+                                string[] gapWords = buildString.Split(' ');
                                 // Cell [0][0].value is the length of the longest common word run.
-                                // It equals wrdsPass.Length only when every new word is matched.
-                                int newMatchVal = thisInternal[0].internalStrings[i][0].MatchString(wrdsPass, 0)[0][0].value;
-                                if (newMatchVal == wrdsPass.Length)
+                                // It equals gapWords.Length only when every new word is matched.
+                                int newMatchVal = thisInternal[0].internalStrings[i][0].MatchString(gapWords, 0)[0][0].value;
+                                if (newMatchVal == gapWords.Length)
                                 {
                                     hasPerfectMatch = true;
                                     break;
@@ -294,9 +294,9 @@ namespace InfiniteCave.Tools
                             buildString = "";
                         }
                         else if (i == iEnd)
-                            buildString += this.internalStrings[internalStringNum][i].s;
+                            buildString += this.internalStrings[internalStringNum][i].word;
                         else
-                            buildString += " " + this.internalStrings[internalStringNum][i].s;
+                            buildString += " " + this.internalStrings[internalStringNum][i].word;
                     }
                     if (buildString != "")
                         retVal.Add(new MatchedStringPhrase(buildString, true));
@@ -321,7 +321,7 @@ namespace InfiniteCave.Tools
             {
                 this.internalStrings = new List<List<MatchedStringPhrase>>();
                 this.internalStrings.Add(new List<MatchedStringPhrase>());
-                this.internalStrings[0].Add(new MatchedStringPhrase(this.s, false));
+                this.internalStrings[0].Add(new MatchedStringPhrase(this.word, false));
             }
             Match[][] matchedStr = new Match[this.internalStrings[internalStringNum].Count + 1][];
             for (int i = 0; i < matchedStr.Length; i++)
@@ -363,7 +363,7 @@ namespace InfiniteCave.Tools
 
                     // Only word items can match. Nested phrases never equal a new word.
                     if (this.internalStrings[internalStringNum][i].isWord &&
-                        newWords[j] == this.internalStrings[internalStringNum][i].s &&
+                        newWords[j] == this.internalStrings[internalStringNum][i].word &&
                         matchedStr[i][j].value <= matchedStr[i + 1][j + 1].value + 1)
                     {
                         matchedStr[i][j].value = matchedStr[i + 1][j + 1].value + 1;
@@ -387,8 +387,8 @@ namespace InfiniteCave.Tools
         public override string ToString()
         {
             if (!isWord)
-                return EachIntenalString();
-            return s;
+                return EachInternalString();
+            return word;
         }
     }
 }
