@@ -79,7 +79,7 @@ namespace InfiniteCave
 
             // Five slots is the fixed cap used throughout: the new-slot row, cursor limit and file
             // name search all assume indexes 0 to 4.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Session.MaximumSaveGameDescriptions; i++)
             {
                 saveBoxes.Add(new InputBox());
             }
@@ -212,7 +212,7 @@ namespace InfiniteCave
 
                 // In Save mode the next free row is a tappable "new slot"; with 3 saves,
                 // saveBoxes[3] sits one row below the last save.
-                if (mode == SaveLoadScreen.SaveLoadScreenMode.Save && saveGameDescriptions.Count < 5)
+                if (mode == SaveLoadScreen.SaveLoadScreenMode.Save && saveGameDescriptions.Count < Session.MaximumSaveGameDescriptions)
                 {
                     int count = saveGameDescriptions.Count;
                     Vector2 textPos = startingDescriptionTextPosition + new Vector2(0, count * (Fonts.GearInfoFont.LineSpacing + 27));
@@ -354,7 +354,7 @@ namespace InfiniteCave
                     {
                         // Save mode allows one extra row for the new slot, capped at five; with 5
                         // saves max stays 5, so the cursor stops at index 4.
-                        max = Math.Min(max + 1, 5);
+                        max = Math.Min(max + 1, Session.MaximumSaveGameDescriptions);
                     }
 
                     if (currentSlot < max - 1)
@@ -424,7 +424,7 @@ namespace InfiniteCave
                             // five are taken, fileName stays empty and the save is reported as
                             // failed.
                             int saveSlot;
-                            for (saveSlot = 0; saveSlot < 5; saveSlot++)
+                            for (saveSlot = 0; saveSlot < Session.MaximumSaveGameDescriptions; saveSlot++)
                             {
                                 // make sure filename doesn't match any other file name slot
                                 if (!saveGameDescriptions.Exists(delegate(SaveGameDescription saveGameDescription) { return (saveGameDescription.FileName == "SaveGame" + saveSlot + ".json"); }))
@@ -433,7 +433,7 @@ namespace InfiniteCave
                                 }
                             }
 
-                            if (saveSlot != 5)
+                            if (saveSlot != Session.MaximumSaveGameDescriptions)
                             {
                                 fileName = "SaveGame" + saveSlot + ".json";
                             }
@@ -660,7 +660,7 @@ namespace InfiniteCave
                         spriteBatch.DrawString(Fonts.GearInfoFont, saveGameDescriptions[i].ElapsedTime, textPos, color);
                     }
 
-                    if (mode == SaveLoadScreen.SaveLoadScreenMode.Save && saveGameDescriptions.Count < 5)
+                    if (mode == SaveLoadScreen.SaveLoadScreenMode.Save && saveGameDescriptions.Count < Session.MaximumSaveGameDescriptions)
                     {
                         int count = saveGameDescriptions.Count;
                         Vector2 textPos = startingDescriptionTextPosition + new Vector2(0, count * (Fonts.GearInfoFont.LineSpacing + 27));

@@ -157,7 +157,7 @@ namespace InfiniteCave
             }
 
             // a save that could not be read ends the session, back at the main menu with a message
-            if (!Session.singleton.loadedSuccesfully)
+            if (!Session.singleton.loadedSuccessfully)
             {
                 Session.EndSession();
                 ScreenManager.AddScreen(new MainMenuScreen());

@@ -274,12 +274,11 @@ namespace InfiniteCave
                         {
                             try
                             {
-                                JsonSerializer serializer = new JsonSerializer();
                                 descriptions = JsonConvert.DeserializeObject<List<SaveGameDescription>>(Encoding.UTF8.GetString(rawData));
                             }
-                            catch (Exception e1)
+                            catch (Exception ex)
                             {
-                                InfiniteCaveGame.SendErrorEvent("googlePlaySaveDescription", e1);
+                                InfiniteCaveGame.SendErrorEvent("googlePlaySaveDescription", ex);
                                 // Unreadable JSON is reported and treated as an empty list, so the
                                 // game goes on with no cloud saves listed.
                                 descriptions = new List<SaveGameDescription>();
@@ -307,7 +306,6 @@ namespace InfiniteCave
                 else if (statusCode == GamesStatusCodes.StatusSnapshotConflict)
                 {
                     String conflictId = openSnapshotResult.ConflictId;
-                    ISnapshot mySnapshot = openSnapshotResult.Snapshot;
                     ISnapshot conflictSnapshot = openSnapshotResult.ConflictingSnapshot;
 
                     // Keeps the server's conflicting copy. The same callback runs again on the
@@ -434,7 +432,6 @@ namespace InfiniteCave
                 else if (statusCode == GamesStatusCodes.StatusSnapshotConflict)
                 {
                     String conflictId = openSnapshotResult.ConflictId;
-                    ISnapshot mySnapshot = openSnapshotResult.Snapshot;
                     ISnapshot conflictSnapshot = openSnapshotResult.ConflictingSnapshot;
 
                     // Resolves in favour of the other copy, then runs this callback again with the

@@ -39,7 +39,7 @@ namespace InfiniteCave
         public int elapsedSeconds;
         public DateTime startTime;
         public Guid originalGuid;
-        public bool loadedSuccesfully;
+        public bool loadedSuccessfully;
 
         // the current session
         public static Session singleton;
@@ -224,7 +224,7 @@ namespace InfiniteCave
                         ScreenManager.AddScreen(loadingScreen);
 
                         // add event handler for loading screen finished
-                        loadingScreen.Finished += (object a, EventArgs b) =>
+                        loadingScreen.Finished += (object sender, EventArgs e) =>
                         {
                             // set map
                             map = MapGeneratorManager.GetMap(generatedMapNum);
@@ -647,7 +647,7 @@ namespace InfiniteCave
                         int numChests = floorData.Chests;
 
                         // remove taken chests
-                        numChests -= (int)singleton.removedMapChests.Count(location => location.MapName == @"LVL" + (i + 1));
+                        numChests -= singleton.removedMapChests.Count(location => location.MapName == @"LVL" + (i + 1));
 
                         // add floor data
                         availableFloors.Insert(0, new FloorInfo() { Floor = i + 1, Level = level, Chests = numChests, MaxChests = floorData.Chests });
@@ -688,7 +688,7 @@ namespace InfiniteCave
             if (totalDistance > tileSize * randomCombat.MinTiles)
             {
                 // calculate encounter rate
-                double encounterRate = (Math.Min((double)randomCombat.MaxEncounterRateNum, totalDistance/tileSize) * randomCombat.EncounterRateRate);
+                double encounterRate = (Math.Min(randomCombat.MaxEncounterRateNum, totalDistance/tileSize) * randomCombat.EncounterRateRate);
 
                 // check random encounter chance
                 if (random.NextDouble() < encounterRate * distance/tileSize)
@@ -1697,7 +1697,7 @@ namespace InfiniteCave
                 if (entry.Content != null)
                 {
                     // draw player 2
-                    Vector2 tileOffset2 = TileEngine.GetScreenPosition(entry.MapPosition);
+                    Vector2 entryOffset = TileEngine.GetScreenPosition(entry.MapPosition);
                     entry.Content.ResetAnimation(false);
                     switch (entry.Content.State)
                     {
@@ -1705,7 +1705,7 @@ namespace InfiniteCave
                             if (entry.Content.MapSprite != null)
                             {
                                 entry.Content.MapSprite.UpdateAnimation(elapsedTime);
-                                entry.Content.MapSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                                entry.Content.MapSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                             }
                             break;
 
@@ -1713,12 +1713,12 @@ namespace InfiniteCave
                             if (entry.Content.WalkingSprite != null)
                             {
                                 entry.Content.WalkingSprite.UpdateAnimation(elapsedTime);
-                                entry.Content.WalkingSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                                entry.Content.WalkingSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                             }
                             else if (entry.Content.MapSprite != null)
                             {
                                 entry.Content.MapSprite.UpdateAnimation(elapsedTime);
-                                entry.Content.MapSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                                entry.Content.MapSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                             }
                             break;
                     }
@@ -1732,7 +1732,7 @@ namespace InfiniteCave
                 if (entry.Content != null)
                 {
                     // draw quest NPC
-                    Vector2 tileOffset2 = TileEngine.GetScreenPosition(entry.MapPosition);
+                    Vector2 entryOffset = TileEngine.GetScreenPosition(entry.MapPosition);
                     entry.Content.ResetAnimation(false);
                     switch (entry.Content.State)
                     {
@@ -1740,7 +1740,7 @@ namespace InfiniteCave
                             if (entry.Content.MapSprite != null)
                             {
                                 entry.Content.MapSprite.UpdateAnimation(elapsedTime);
-                                entry.Content.MapSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                                entry.Content.MapSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                             }
                             break;
 
@@ -1748,12 +1748,12 @@ namespace InfiniteCave
                             if (entry.Content.WalkingSprite != null)
                             {
                                 entry.Content.WalkingSprite.UpdateAnimation(elapsedTime);
-                                entry.Content.WalkingSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                                entry.Content.WalkingSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                             }
                             else if (entry.Content.MapSprite != null)
                             {
                                 entry.Content.MapSprite.UpdateAnimation(elapsedTime);
-                                entry.Content.MapSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                                entry.Content.MapSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                             }
                             break;
                     }
@@ -1767,9 +1767,9 @@ namespace InfiniteCave
                 if (entry.Content != null && entry.Content.Entries.Count > 0)
                 {
                     // draw fixed combat with slime
-                    Vector2 tileOffset2 = TileEngine.GetScreenPosition(entry.MapPosition);
+                    Vector2 entryOffset = TileEngine.GetScreenPosition(entry.MapPosition);
                     entry.MapSprite.UpdateAnimation(elapsedTime);
-                    entry.MapSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                    entry.MapSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                 }
             }
 
@@ -1786,9 +1786,9 @@ namespace InfiniteCave
                         if (entry.Content != null && entry.Content.Entries.Count > 0 && TileEngine.Map.AssetName.EndsWith(entry.MapContentName))
                         {
                             // draw fixed combat with slime
-                            Vector2 tileOffset2 = TileEngine.GetScreenPosition(entry.MapPosition);
+                            Vector2 entryOffset = TileEngine.GetScreenPosition(entry.MapPosition);
                             entry.MapSprite.UpdateAnimation(elapsedTime);
-                            entry.MapSprite.Draw(spriteBatch, tileOffset2, 1 - (tileOffset2.Y / TileEngine.Viewport.Height));
+                            entry.MapSprite.Draw(spriteBatch, entryOffset, 1 - (entryOffset.Y / TileEngine.Viewport.Height));
                         }
                     }
                 }
@@ -1952,7 +1952,7 @@ namespace InfiniteCave
 
             // create gameplay object
             singleton = new Session(screenManager, gameplayScreen);
-            singleton.loadedSuccesfully = false;
+            singleton.loadedSuccessfully = false;
 
             // set save settings
             singleton.saveSlot = -1;
@@ -1992,7 +1992,7 @@ namespace InfiniteCave
             singleton.questLine = (content.Load<QuestLine>(Path.Combine("Quests\\QuestLines", gameStartDescription.QuestLineContentName))).Clone() as QuestLine;
 
             // set loaded successfully for global score posting
-            singleton.loadedSuccesfully = true;
+            singleton.loadedSuccessfully = true;
 
             // submit lead score
             SubmitLeaderboardPost(LeaderboardService.GameState.NEW_GAME);
@@ -2048,7 +2048,7 @@ namespace InfiniteCave
         public static void LoadSessionResult(System.IO.Stream stream)
         {
             // load set to unsuccessful
-            singleton.loadedSuccesfully = false;
+            singleton.loadedSuccessfully = false;
 
             try
             {
@@ -2077,7 +2077,6 @@ namespace InfiniteCave
             JObject jsonObject = JObject.Parse(jsonStringRaw);
             JToken saveGameDataJson = jsonObject["SaveGameData"];
             string saveGameDataJsonStringRaw = saveGameDataJson.ToString(Newtonsoft.Json.Formatting.None);
-            JsonSerializer serializer = new JsonSerializer();
             HashedSaveGameData hashedSaveGameData = JsonConvert.DeserializeObject<HashedSaveGameData>(jsonStringRaw);
             SaveGameData saveGameData = hashedSaveGameData.SaveGameData;
 
@@ -2085,7 +2084,7 @@ namespace InfiniteCave
             byte[] raw = System.Text.Encoding.UTF8.GetBytes(saveGameDataJsonStringRaw);
             string hashCodeSecret = "SAVE_HASH_SECRET_PLACEHOLDER";
             byte[] secret = System.Text.Encoding.UTF8.GetBytes(hashCodeSecret);
-            int saveGameDataLength = ((saveGameData.Version == "1.1.0") && (raw.Length > 4096)) ? 4096 : raw.Length;
+            int saveGameDataLength = ((saveGameData.Version == "1.1.0") && (raw.Length > InfiniteCaveGame.HashBugLength)) ? InfiniteCaveGame.HashBugLength : raw.Length;
             byte[] saltedData = new byte[saveGameDataLength + secret.Length];
             System.Buffer.BlockCopy(raw, 0, saltedData, 0, saveGameDataLength);
             System.Buffer.BlockCopy(secret, 0, saltedData, saveGameDataLength, secret.Length);
@@ -2142,7 +2141,7 @@ namespace InfiniteCave
             Session.SubmitLeaderboardPost(gameState);
 
             // set loaded successfully
-            singleton.loadedSuccesfully = true;
+            singleton.loadedSuccessfully = true;
         }
 
         /// <summary>
@@ -2226,7 +2225,7 @@ namespace InfiniteCave
             IsolatedStorageFile isolatedStore = InfiniteCaveGame.GetIsolatedStorage();
 
             // check for filename design
-            string description;
+            string saveGameName;
             string saveGameFilename;
             string descriptionFilename;
             SaveGameDescription saveGameDescription = null;
@@ -2249,8 +2248,8 @@ namespace InfiniteCave
                     fileNumber++;
 
                     // create unique names
-                    description = "SaveGame" + fileNumber.ToString();
-                    saveGameFilename = description + ".json";
+                    saveGameName = "SaveGame" + fileNumber.ToString();
+                    saveGameFilename = saveGameName + ".json";
                     descriptionFilename = "SaveGameDescription" + fileNumber.ToString() + ".json";
                 } while (isolatedStore.FileExists(saveGameFilename));
             }
@@ -2332,7 +2331,7 @@ namespace InfiniteCave
                 using (StreamWriter writer = new StreamWriter(stream))
                 {
                     // convert if current game is autosave
-                    SavedPlayerPosition convertedPosition = ConvertFromPlayerPosition(InfiniteCaveGame.Version, autoSave ? TileEngine.LastInteractionPostion : TileEngine.PartyLeaderPosition);
+                    SavedPlayerPosition convertedPosition = ConvertFromPlayerPosition(InfiniteCaveGame.Version, autoSave ? TileEngine.LastInteractionPosition : TileEngine.PartyLeaderPosition);
 
                     // make unhashed data
                     SaveGameData saveGameData = new SaveGameData()
@@ -2416,12 +2415,12 @@ namespace InfiniteCave
                 // prepare description item
                 SaveGameDescription saveGameDescription = new SaveGameDescription();
                 saveGameDescription.FileName = filename;
-                int maxFloor = 0;
+                int maxLevel = 0;
                 foreach (Player player in party.Players)
                 {
-                    if (player.CharacterLevel > maxFloor)
+                    if (player.CharacterLevel > maxLevel)
                     {
-                        maxFloor = player.CharacterLevel;
+                        maxLevel = player.CharacterLevel;
                         saveGameDescription.MaxCharacterDescription = player.Name + " LVL. " + player.CharacterLevel;
                     }
                 }

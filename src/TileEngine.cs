@@ -89,7 +89,7 @@ namespace InfiniteCave
         /// <summary>
         /// Party leader position at the last interaction, which autosaves use.
         /// </summary>
-        public static PlayerPosition LastInteractionPostion { get; private set; } = new PlayerPosition();
+        public static PlayerPosition LastInteractionPosition { get; private set; } = new PlayerPosition();
 
         /// <summary>
         /// The touch boxes of the movement arrows, indexed by Direction (Up, Down, Left, Right).
@@ -159,8 +159,8 @@ namespace InfiniteCave
         /// </summary>
         public static void UpdateLastInteraction()
         {
-            LastInteractionPostion = PartyLeaderPosition.Clone();
-            LastInteractionPostion.IsMoving = false;
+            LastInteractionPosition = PartyLeaderPosition.Clone();
+            LastInteractionPosition.IsMoving = false;
         }
 
         /// <summary>
