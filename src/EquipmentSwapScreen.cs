@@ -7,14 +7,14 @@ namespace InfiniteCave
 {
     internal class EquipmentSwapScreen : InventoryScreen
     {
-        private InfiniteCave.GameData.Player p;
+        private InfiniteCave.GameData.Player player;
         private ReadOnlyCollection<ContentEntry<InfiniteCave.GameData.Gear>> _equipmentList;
         
         private Armor.ArmorSlot? slot;
         
-        public EquipmentSwapScreen(InfiniteCave.GameData.Player c, Armor.ArmorSlot? slot) : base(false)
+        public EquipmentSwapScreen(InfiniteCave.GameData.Player player, Armor.ArmorSlot? slot) : base(false)
         {
-            this.p = c;
+            this.player = player;
             this.slot = slot;
         }
         
@@ -27,7 +27,7 @@ namespace InfiniteCave
                 return _equipmentList;
             }
             
-            List<ContentEntry<Gear>> v = new List<ContentEntry<Gear>>();
+            List<ContentEntry<Gear>> entries = new List<ContentEntry<Gear>>();
             foreach (ContentEntry<Gear> gearEntry in Session.Party.Inventory)
             {
                 // With a slot, keep only armour for that slot. Without a slot, keep only weapons.
@@ -36,21 +36,21 @@ namespace InfiniteCave
                 {
                     continue;
                 }
-                if ((gearEntry.Content as Equipment).CheckClassRestrictions(p))
+                if ((gearEntry.Content as Equipment).CheckClassRestrictions(player))
                 {
                     // When filtering is on, items with too high a level requirement are left out.
                     // Otherwise they are listed but marked disabled.
                     if (InfiniteCaveGame.FilterByLevelRestriction)
                     {
-                        if ((gearEntry.Content as Equipment).CheckLevelRestrictions(p))
+                        if ((gearEntry.Content as Equipment).CheckLevelRestrictions(player))
                         {
-                            v.Add(gearEntry);
+                            entries.Add(gearEntry);
                         }
                     }
                     else
                     {
-                        v.Add(gearEntry);
-                        if (!(gearEntry.Content as Equipment).CheckLevelRestrictions(p))
+                        entries.Add(gearEntry);
+                        if (!(gearEntry.Content as Equipment).CheckLevelRestrictions(player))
                         {
                             disabledEntries.Add(gearEntry);
                         }
@@ -59,7 +59,7 @@ namespace InfiniteCave
             }
             // Sort by gold value from highest to lowest, so 120 comes before 80. Equal values are
             // ordered by name, and null entries or content go last.
-            v.Sort((gearEntry1, gearEntry2) =>
+            entries.Sort((gearEntry1, gearEntry2) =>
                 {
                     if (gearEntry1 != null && gearEntry1.Content != null)
                     {
@@ -78,7 +78,7 @@ namespace InfiniteCave
                     
                     return ((gearEntry2 == null) || (gearEntry2.Content == null)) ? 0 : 1;
                 });
-            _equipmentList = v.AsReadOnly();
+            _equipmentList = entries.AsReadOnly();
 
             return _equipmentList;
         }
@@ -87,7 +87,7 @@ namespace InfiniteCave
         {
             if (!disabledEntries.Contains(entry))
             {
-                Session.ScreenManager.AddScreen(new StatisticsScreen(p, entry.Content as Equipment));
+                Session.ScreenManager.AddScreen(new StatisticsScreen(player, entry.Content as Equipment));
             }
         }
         
@@ -100,7 +100,7 @@ namespace InfiniteCave
             
             // Equip first so the displaced piece is known. Then move the new item out of the
             // inventory and put the old one back in.
-            p.Equip(entry.Content as Equipment, out var unequippedEquipment);
+            player.Equip(entry.Content as Equipment, out var unequippedEquipment);
             Session.Party.RemoveFromInventory(entry.Content, 1);
             Session.Party.AddToInventory(unequippedEquipment, 1);
             // Stats are recalculated only after the inventory changes are done.

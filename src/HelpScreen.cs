@@ -173,8 +173,6 @@ namespace InfiniteCave
 			// more room below the text than above it.
 			titlePosition.Y = plankPosition.Y + ((int)(plankTexture.Height - (Fonts.HeaderFont.MeasureString("Help").Y * 5.0f / 4.0f)) / 2);
 
-			Vector2 backSize = Fonts.ButtonNamesFont.MeasureString("Back");
-
 			// Bounds come from the texture size, so the touch area matches the drawn button.
 			backBox.SetBounds(buttonTexture, backPosition);
 

@@ -47,14 +47,14 @@ namespace InfiniteCave
 
         public static void Update(bool isTouched, int x, int y, bool newTouch)
         {
-            bool touch = true;
+            bool noBoxHit = true;
             if (isTouched)
             {
                 foreach (var box in inputScreen.boxes)
                 {
                     if (box.InsideBounds(x, y))
                     {
-                        touch = false;
+                        noBoxHit = false;
                         if (newTouch)
                         {
                             box.condition = InputBox.TouchCondition.DOWN;
@@ -65,13 +65,13 @@ namespace InfiniteCave
                         }
                     }
                 }
-                if (touch)
+                if (noBoxHit)
                 {
                     foreach (var box in inputScreen.boxes)
                     {
                         if (box.InsideWiderBounds(x, y))
                         {
-                            touch = false;
+                            noBoxHit = false;
                             if (newTouch)
                             {
                                 box.condition = InputBox.TouchCondition.DOWN;
@@ -82,13 +82,13 @@ namespace InfiniteCave
                             }
                         }
                     }
-                    if (touch)
+                    if (noBoxHit)
                     {
                         foreach (var box in inputScreen.boxes)
                         {
                             if (box.InsideLargerBounds(x, y))
                             {
-                                touch = false;
+                                noBoxHit = false;
                                 if (newTouch)
                                 {
                                     box.condition = InputBox.TouchCondition.DOWN;

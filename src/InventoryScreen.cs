@@ -218,7 +218,7 @@ namespace InfiniteCave
         {
             Item item = entry.Content as Item;
             return item != null && item.ItemSkill != null &&
-                global::InfiniteCave.CombatEngine.IsSkillUsable(global::InfiniteCave.CombatEngine.HighlightedCombatant, item.ItemSkill);
+                CombatEngine.IsSkillUsable(CombatEngine.HighlightedCombatant, item.ItemSkill);
         }
 
         #endregion

@@ -207,7 +207,7 @@ namespace InfiniteCave
         {
             // During combat both trigger labels are blanked. Otherwise the right trigger names the
             // view it would switch to.
-            if (this.CombatEngine.IsActive)
+            if (CombatEngine.IsActive)
             {
                 this.leftTriggerText = this.rightTriggerText = String.Empty;
             }

@@ -170,9 +170,7 @@ namespace InfiniteCave
 
             rowPosition.X += powerColumnInterval;
             string statIncreases = entry.GetStatIncreases(3);
-            Vector2 statIncreasesSize = Fonts.GearInfoFont.MeasureString(statIncreases);
-            Vector2 statIncreasesPosition = rowPosition;
-            spriteBatch.DrawString(Fonts.GearInfoFont, statIncreases, statIncreasesPosition, fontColor);
+            spriteBatch.DrawString(Fonts.GearInfoFont, statIncreases, rowPosition, fontColor);
 
             rowPosition.X += skillColumnInterval;
             Fonts.DrawString(spriteBatch, Fonts.GearInfoFont, entry.NewSkill.Name, rowPosition, levelColumnInterval, fontColor);
@@ -238,10 +236,7 @@ namespace InfiniteCave
             }
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            Vector2 position = descriptionTextPosition;
-
-            string description = "";
-            description = entry.NewSkill.Description;
+            string description = entry.NewSkill.Description;
 
             if (!string.IsNullOrEmpty(description))
             {

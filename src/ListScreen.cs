@@ -13,45 +13,6 @@ namespace InfiniteCave
     /// </summary>
     abstract class ListScreen<T> : GameScreen
     {
-        #region Combat Engine View
-
-        /// <summary>
-        /// Instance view of the static CombatEngine members that list screens read.
-        /// </summary>
-        protected sealed class CombatEngineView
-        {
-            /// <summary>
-            /// Whether a combat is running.
-            /// </summary>
-            public bool IsActive
-            {
-                get { return global::InfiniteCave.CombatEngine.IsActive; }
-            }
-
-            /// <summary>
-            /// The running combat's stat calculator.
-            /// </summary>
-            public StatCalculator StatCalculator
-            {
-                get { return global::InfiniteCave.CombatEngine.StatCalculator; }
-            }
-
-            /// <summary>
-            /// Cost of a skill for a combatant in the running combat.
-            /// </summary>
-            public int EvaluateCost(Combatant c, ActiveSkill skill)
-            {
-                return global::InfiniteCave.CombatEngine.EvaluateCost(c, skill);
-            }
-        }
-
-        /// <summary>
-        /// The combat engine as seen from a list screen (instance access, as in this.CombatEngine.IsActive).
-        /// </summary>
-        protected CombatEngineView CombatEngine { get; } = new CombatEngineView();
-
-        #endregion
-
         #region Fields
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace InfiniteCave
 		Vector2 confirmPosition;
 		Vector2 messagePosition;
 
-		Thread t;
+		Thread thread;
 		#endregion
 
 		#region events
@@ -38,7 +38,7 @@ namespace InfiniteCave
 		/// The thread passed in may already be running. It is started in LoadContent only if it is
 		/// still unstarted.
 		/// </summary>
-		public LoadingBoxScreen(string title, string message, Thread t)
+		public LoadingBoxScreen(string title, string message, Thread thread)
 		{
 			this.title = title;
 			this.message = message;
@@ -48,7 +48,7 @@ namespace InfiniteCave
 			TransitionOnTime = TimeSpan.FromSeconds(.2);
 			TransitionOffTime = TimeSpan.FromSeconds(.2);
 
-			this.t = t;
+			this.thread = thread;
 		}
 		#endregion
 
@@ -77,9 +77,9 @@ namespace InfiniteCave
 			messagePosition.Y = (backgroundPosition.Y * 2) - 13;
 
 			// Starting here means the work begins only once the popup exists and can be shown.
-			if (t.ThreadState == ThreadState.Unstarted)
+			if (thread.ThreadState == ThreadState.Unstarted)
 			{
-				t.Start();
+				thread.Start();
 			}
 		}
 		#endregion
@@ -88,7 +88,7 @@ namespace InfiniteCave
 		{
 			// The screen polls the thread state each input pass instead of blocking. Finished
 			// fires before ExitScreen, so handlers run while the popup is still present.
-			if(t.ThreadState == ThreadState.Stopped)
+			if(thread.ThreadState == ThreadState.Stopped)
 			{
 				if(Finished != null)
 				{
@@ -124,7 +124,7 @@ namespace InfiniteCave
 		/// </summary>
 		public void Join()
 		{
-			t.Join();
+			thread.Join();
 		}
 		#endregion
 	}

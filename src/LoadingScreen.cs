@@ -137,14 +137,14 @@ namespace InfiniteCave
 				if (Session.Party != null)
 				{
 					List<GameData.Player> playersLevelingUp = new List<GameData.Player>();
-					foreach (GameData.Player p in Session.Party.Players)
+					foreach (GameData.Player player in Session.Party.Players)
 					{
 						// A player is offered a level-up when their level is more than one above
 						// the number of recorded level choices plus one. For example, level 5 with
 						// 3 recorded choices qualifies, since 3 + 1 < 5.
-						if (p.LevelingOrder.Levels.Count + 1 < p.CharacterLevel)
+						if (player.LevelingOrder.Levels.Count + 1 < player.CharacterLevel)
 						{
-							playersLevelingUp.Add(p);
+							playersLevelingUp.Add(player);
 						}
 					}
 					if (playersLevelingUp.Count > 0)
@@ -185,8 +185,6 @@ namespace InfiniteCave
 			// to bother drawing the message.
 			if (loadingIsSlow)
 			{
-				Rectangle titleSafe = InfiniteCaveGame.DISPLAY_RECTANGLE;
-				Vector2 viewportSize = new Vector2((float)titleSafe.Width, (float)titleSafe.Height);
 				
 				// The fade texture follows the transition alpha, while the logo is always drawn
 				// fully opaque.

@@ -20,7 +20,7 @@ namespace InfiniteCave
             }
 
             this.mapEntry = mapEntry;
-            character = (Character)mapEntry.Content;
+            character = mapEntry.Content;
 
             // Rejected here so TitleText can read character.Name without a null check.
             if (character == null)

@@ -76,7 +76,7 @@ namespace InfiniteCave
         /// also its user, and the item is used up.
         /// </summary>
         public PlayerSelectionScreen(Item item)
-            : this(((Gear)item).ItemSkill, null)
+            : this(item.ItemSkill, null)
         {
             this.item = item;
         }

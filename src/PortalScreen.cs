@@ -12,12 +12,12 @@ namespace InfiniteCave
     class PortalScreen : ListScreen<FloorInfo>
     {
         private const int nameColumnInterval = 0;
-        private const int quantityColumnInterval = 242;
+        private const int levelColumnInterval = 242;
         private const int chestsColumnInterval = 242;
         private ReadOnlyCollection<FloorInfo> dataList;
 
         protected string nameColumnText = "Floor";
-        private string quantityColumnText = "Suggested Level";
+        private string levelColumnText = "Suggested Level";
         private string chestsColumnText = "Chests";
 
         public PortalScreen(ReadOnlyCollection<FloorInfo> dataList)
@@ -70,7 +70,7 @@ namespace InfiniteCave
             textPosition.X += nameColumnInterval;
             spriteBatch.DrawString(
                 Fonts.GearInfoFont, entry.Floor.ToString(), textPosition, color);
-            textPosition.X += quantityColumnInterval;
+            textPosition.X += levelColumnInterval;
             spriteBatch.DrawString(
                 Fonts.GearInfoFont, ((int)entry.Level).ToString(), textPosition, color);
             textPosition.X += chestsColumnInterval;
@@ -89,10 +89,10 @@ namespace InfiniteCave
                 spriteBatch.DrawString(Fonts.CaptionFont, nameColumnText, textPosition, Fonts.CaptionColor);
             }
 
-            textPosition.X += quantityColumnInterval;
-            if (!String.IsNullOrEmpty(quantityColumnText))
+            textPosition.X += levelColumnInterval;
+            if (!String.IsNullOrEmpty(levelColumnText))
             {
-                spriteBatch.DrawString(Fonts.CaptionFont, quantityColumnText, textPosition, Fonts.CaptionColor);
+                spriteBatch.DrawString(Fonts.CaptionFont, levelColumnText, textPosition, Fonts.CaptionColor);
             }
 
             textPosition.X += chestsColumnInterval;

@@ -29,10 +29,10 @@ namespace InfiniteCave
         public delegate void SpellSelectedHandler(Skill Skill);
         public event SpellSelectedHandler SpellSelected;
 
-        public SkillScreen(Combatant c)
+        public SkillScreen(Combatant combatant)
         {
-            if (c == null) { throw new ArgumentNullException("fightingCharacter"); }
-            combatant = c;
+            if (combatant == null) { throw new ArgumentNullException("fightingCharacter"); }
+            this.combatant = combatant;
             List<Skill> updatedSkillList = new List<Skill>();
             this.CalculatedSkillCosts = new Dictionary<Skill, int>();
             foreach (Skill skill in this.combatant.Character.Skills)
@@ -50,13 +50,13 @@ namespace InfiniteCave
                     {
                         if (CombatEngine.IsActive)
                         {
-                            cost = CombatEngine.EvaluateCost(c, skill.GetMainActive());
+                            cost = CombatEngine.EvaluateCost(combatant, skill.GetMainActive());
                         }
                         else
                         {
                             // The party calculator evaluates against its current combatant, so it
-                            // must be pointed at c first. It stays pointed at c afterwards.
-                            Session.Party.partyCalculator.CurrentCombatant = c;
+                            // must be pointed at combatant first. It stays pointed at combatant afterwards.
+                            Session.Party.partyCalculator.CurrentCombatant = combatant;
                             // The cast truncates the result toward zero, so 7.9 becomes 7.
                             cost = (int)InfiniteCave.GameData.Calculator.EvaluateExpression(skill.GetMainActive().Cost, Session.Party.partyCalculator);
                         }

@@ -9,7 +9,7 @@ namespace InfiniteCave
     {
         private Player player;
 
-        private Texture2D statisticsScreen;
+        private Texture2D backgroundTexture;
         private Texture2D buttonTexture;
         private Texture2D plankTexture;
         private Texture2D fadeTexture;
@@ -134,7 +134,7 @@ namespace InfiniteCave
 
             // Current HP, MP and energy are saved because the trial equip or level-up below and
             // the recalculation can change them; they are written back once the preview is undone.
-            int[] hmm = new int[]
+            int[] savedStatus = new int[]
             {
                 player.CurrentStatus["CHP"],
                 player.CurrentStatus["CMP"],
@@ -143,11 +143,11 @@ namespace InfiniteCave
 
             if (deltaEquipment != null)
             {
-                Equipment retval;
-                // Trial equip for the preview only. Whatever this displaces comes back in retval,
-                // and the branch below restores it, so the gear the player is wearing after this
-                // method matches what was worn before.
-                player.Equip(deltaEquipment, out retval);
+                Equipment unequippedEquipment;
+                // Trial equip for the preview only. Whatever this displaces comes back in
+                // unequippedEquipment, and the branch below restores it, so the gear the player is
+                // wearing after this method matches what was worn before.
+                player.Equip(deltaEquipment, out unequippedEquipment);
                 // Stats must be recalculated between every change and every read, or Current would
                 // report the values from before the change.
                 Session.RecalculateStats();
@@ -156,9 +156,9 @@ namespace InfiniteCave
 
                 // If the slot was empty, nothing comes back to re-equip, so the previewed item is
                 // unequipped instead.
-                if (retval != null)
+                if (unequippedEquipment != null)
                 {
-                    player.Equip(retval);
+                    player.Equip(unequippedEquipment);
                 }
                 else
                 {
@@ -204,9 +204,9 @@ namespace InfiniteCave
 
             // Restored after every branch, including the plain comparisons. Otherwise previewing
             // gear or a level could leave current health, magic or energy altered.
-            player.CurrentStatus["CHP"] = hmm[0];
-            player.CurrentStatus["CMP"] = hmm[1];
-            player.CurrentStatus["CEN"] = hmm[2];
+            player.CurrentStatus["CHP"] = savedStatus[0];
+            player.CurrentStatus["CMP"] = savedStatus[1];
+            player.CurrentStatus["CEN"] = savedStatus[2];
 
             // Index 0 is the level row. Only the level-preview constructor sets it, to 1, after
             // this method runs. Index 3 is never written, so it stays 0.
@@ -287,10 +287,10 @@ namespace InfiniteCave
         }
         
         /// <summary>
-        /// Combat view. c.Character is cast with "as", so a non-Player character gives null to the
-        /// chained constructor, which then reads player.ActivePortraitTexture.
+        /// Combat view. combatant.Character is cast with "as", so a non-Player character gives null to
+        /// the chained constructor, which then reads player.ActivePortraitTexture.
         /// </summary>
-        public StatisticsScreen(Combatant c) : this(c.Character as Player)
+        public StatisticsScreen(Combatant combatant) : this(combatant.Character as Player)
         {
             // Outside a gear or level preview, CalculateDeltas compares combat stats with party
             // stats only while CombatEngine.IsActive is true.
@@ -303,7 +303,7 @@ namespace InfiniteCave
             ContentManager content = ScreenManager.Game.Content;
             Rectangle displayArea = InfiniteCaveGame.DISPLAY_RECTANGLE;
 
-            statisticsScreen = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
+            backgroundTexture = content.Load<Texture2D>("Textures\\GameScreens\\GameScreenBkgd");
             plankTexture = content.Load<Texture2D>("Textures\\MainMenu\\MainMenuPlank03");
             scoreBoardTexture = content.Load<Texture2D>("Textures\\GameScreens\\CountShieldWithArrow");
             buttonTexture = content.Load<Texture2D>("Textures\\Buttons\\PhoneButton");
@@ -388,13 +388,13 @@ namespace InfiniteCave
                             playerIndex = Session.Party.Players.Count - 1;
                         }
 
-                        Player temp = Session.Party.Players[playerIndex];
+                        Player selectedPlayer = Session.Party.Players[playerIndex];
 
                         // In a one-member party the wrap lands on the same player, and the
                         // reassignment is skipped.
-                        if (temp != player)
+                        if (selectedPlayer != player)
                         {
-                            this.player = temp;
+                            this.player = selectedPlayer;
                             characterPortrait = player.ActivePortraitTexture;
                         }
                     }
@@ -408,11 +408,11 @@ namespace InfiniteCave
                             playerIndex = 0;
                         }
 
-                        Player temp = Session.Party.Players[playerIndex];
+                        Player selectedPlayer = Session.Party.Players[playerIndex];
 
-                        if (temp != player)
+                        if (selectedPlayer != player)
                         {
-                            this.player = temp;
+                            this.player = selectedPlayer;
                             characterPortrait = player.ActivePortraitTexture;
                         }
                     }
@@ -430,11 +430,11 @@ namespace InfiniteCave
                         playerIndex = Session.Party.Players.Count - 1;
                     }
 
-                    Player temp = Session.Party.Players[playerIndex];
+                    Player selectedPlayer = Session.Party.Players[playerIndex];
 
-                    if (temp != player)
+                    if (selectedPlayer != player)
                     {
-                        this.player = temp;
+                        this.player = selectedPlayer;
                         characterPortrait = player.ActivePortraitTexture;
 
                         CalculateDeltas();
@@ -450,11 +450,11 @@ namespace InfiniteCave
                         playerIndex = 0;
                     }
 
-                    Player temp = Session.Party.Players[playerIndex];
+                    Player selectedPlayer = Session.Party.Players[playerIndex];
 
-                    if (temp != player)
+                    if (selectedPlayer != player)
                     {
-                        this.player = temp;
+                        this.player = selectedPlayer;
                         characterPortrait = player.ActivePortraitTexture;
 
                         CalculateDeltas();
@@ -481,7 +481,7 @@ namespace InfiniteCave
             var spriteBatch = ScreenManager.SpriteBatch;
 
             spriteBatch.Draw(fadeTexture, screenRectangle, Color.White);
-            spriteBatch.Draw(statisticsScreen, screenRectangle, Color.White);
+            spriteBatch.Draw(backgroundTexture, screenRectangle, Color.White);
             spriteBatch.Draw(plankTexture, plankPosition, Color.White);
             spriteBatch.Draw(characterPortrait, idlePortraitPosition, Color.White);
             spriteBatch.DrawString(Fonts.HeaderFont, "Statistics", statisticsNamePosition, Fonts.TitleColor);
@@ -686,38 +686,38 @@ namespace InfiniteCave
         private void DrawPlayerCount()
         {
             var spriteBatch = ScreenManager.SpriteBatch;
-            Vector2 matrixPosition = new Vector2();
+            Vector2 countPosition = new Vector2();
 
             spriteBatch.Draw(scoreBoardTexture, shieldPosition, Color.White);
 
-            matrixPosition = scoreBoardPosition;
+            countPosition = scoreBoardPosition;
             // Each number is centred on scoreBoardPosition.X. The total is placed 30 pixels (20 ×
             // 1.5) below the current index.
-            matrixPosition.X = scoreBoardPosition.X - Fonts.GearInfoFont.MeasureString((playerIndex + 1).ToString()).X / 2;
-            spriteBatch.DrawString(Fonts.GearInfoFont, (playerIndex + 1).ToString(), matrixPosition, Fonts.CountColor);
+            countPosition.X = scoreBoardPosition.X - Fonts.GearInfoFont.MeasureString((playerIndex + 1).ToString()).X / 2;
+            spriteBatch.DrawString(Fonts.GearInfoFont, (playerIndex + 1).ToString(), countPosition, Fonts.CountColor);
 
-            matrixPosition.X = scoreBoardPosition.X - Fonts.GearInfoFont.MeasureString(Session.Party.Players.Count.ToString()).X / 2;
-            matrixPosition.Y += intervalBetweenEachInfo * 1.5f;
-            spriteBatch.DrawString(Fonts.GearInfoFont, Session.Party.Players.Count.ToString(), matrixPosition, Fonts.CountColor);
+            countPosition.X = scoreBoardPosition.X - Fonts.GearInfoFont.MeasureString(Session.Party.Players.Count.ToString()).X / 2;
+            countPosition.Y += intervalBetweenEachInfo * 1.5f;
+            spriteBatch.DrawString(Fonts.GearInfoFont, Session.Party.Players.Count.ToString(), countPosition, Fonts.CountColor);
         }
 
         /// <summary>
         /// The delta is drawn right after the measured text: red with "-" for a loss, blue with "+"
         /// for a gain, and nothing for zero.
         /// </summary>
-        private void DrawStat(string s, int delta, SpriteBatch spriteBatch)
+        private void DrawStat(string text, int delta, SpriteBatch spriteBatch)
         {
-            spriteBatch.DrawString(Fonts.DescriptionFont, s, currentTextPosition, Color.Black);
+            spriteBatch.DrawString(Fonts.DescriptionFont, text, currentTextPosition, Color.Black);
 
             if (delta < 0)
             {
-                Vector2 deltaPosition = currentTextPosition + new Vector2(Fonts.DescriptionFont.MeasureString(s).X, 0);
+                Vector2 deltaPosition = currentTextPosition + new Vector2(Fonts.DescriptionFont.MeasureString(text).X, 0);
 
                 spriteBatch.DrawString(Fonts.DescriptionFont, "-" + (delta * -1), deltaPosition, Color.Red);
             }
             else if (delta > 0)
             {
-                Vector2 deltaPosition = currentTextPosition + new Vector2(Fonts.DescriptionFont.MeasureString(s).X, 0);
+                Vector2 deltaPosition = currentTextPosition + new Vector2(Fonts.DescriptionFont.MeasureString(text).X, 0);
 
                 spriteBatch.DrawString(Fonts.DescriptionFont, "+" + delta, deltaPosition, Color.Blue);
             }

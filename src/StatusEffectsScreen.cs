@@ -9,7 +9,7 @@ namespace InfiniteCave
 {
     class StatusEffectsScreen : ListScreen<BattleEffect>
     {
-        InfiniteCave.GameData.Player p;
+        InfiniteCave.GameData.Player player;
 
         /// <summary>
         /// Each interval is the width of the column before it and the offset to the next one. The
@@ -35,14 +35,14 @@ namespace InfiniteCave
         /// </summary>
         public ReadOnlyCollection<BattleEffect> _currentEffects = null;
 
-        public StatusEffectsScreen(InfiniteCave.GameData.Player p)
+        public StatusEffectsScreen(InfiniteCave.GameData.Player player)
         {
             backButtonText = "Back";
             drawGold = false;
 
             this.titleText = "Status Effects";
 
-            this.p = p;
+            this.player = player;
         }
 
         public override ReadOnlyCollection<BattleEffect> GetDataList()
@@ -53,18 +53,18 @@ namespace InfiniteCave
             }
             else
             {
-                var l = new List<BattleEffect>();
-                foreach (BattleEffect e in CombatEngine.StatCalculator.AllSkillEffects)
+                var effects = new List<BattleEffect>();
+                foreach (BattleEffect effect in CombatEngine.StatCalculator.AllSkillEffects)
                 {
                     // Keeps only effects aimed at this player that have a battle description;
                     // effects with no main target are skipped.
-                    if (e.MainTarget != null && e.MainTarget.Character == p && e.BaseEffect.HasBattleDescription)
+                    if (effect.MainTarget != null && effect.MainTarget.Character == player && effect.BaseEffect.HasBattleDescription)
                     {
-                        l.Add(e);
+                        effects.Add(effect);
                     }
                 }
 
-                _currentEffects = l.AsReadOnly();
+                _currentEffects = effects.AsReadOnly();
 
                 return _currentEffects;
             }
@@ -104,12 +104,10 @@ namespace InfiniteCave
                 throw new ArgumentNullException("entry");
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            Vector2 pos = descriptionTextPosition;
             string battleDesc = entry.GetBattleDescription();
             if (!string.IsNullOrEmpty(battleDesc))
             {
-                spriteBatch.DrawString(Fonts.DescriptionFont, Fonts.BreakTextIntoLines(battleDesc, 80, 3), pos, Fonts.DescriptionColor);
-                pos.Y += Fonts.DescriptionFont.LineSpacing;
+                spriteBatch.DrawString(Fonts.DescriptionFont, Fonts.BreakTextIntoLines(battleDesc, 80, 3), descriptionTextPosition, Fonts.DescriptionColor);
             }
         }
 

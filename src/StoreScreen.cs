@@ -292,8 +292,7 @@ namespace InfiniteCave
         /// </summary>
         protected override void DrawSelectedDescription(ContentEntry<Gear> entry)
         {
-            string description = entry.Content.Description;
-            DrawDescription(description);
+            DrawDescription(entry.Content.Description);
         }
 
         /// <summary>
