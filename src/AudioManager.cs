@@ -557,8 +557,8 @@ namespace InfiniteCave
                     {
                         using (StreamReader sr = new StreamReader(inputFile))
                         {
-                            var JsonSerializer = new Newtonsoft.Json.JsonSerializer();
-                            var settings = (AudioSettings)(JsonSerializer.Deserialize(sr, typeof(AudioSettings)));
+                            var serializer = new Newtonsoft.Json.JsonSerializer();
+                            var settings = (AudioSettings)(serializer.Deserialize(sr, typeof(AudioSettings)));
 
                             audioManager.playingSounds = settings.PlayingSounds;
                             audioManager.playingMusic = settings.PlayingMusic;
@@ -590,11 +590,11 @@ namespace InfiniteCave
                 // CreateFile overwrites the previous file, so only the latest settings are kept.
                 using (IsolatedStorageFileStream outputFile = isolatedStorage.CreateFile("AudioSettings.json"))
                 {
-                    using (StreamWriter sr = new StreamWriter(outputFile))
+                    using (StreamWriter writer = new StreamWriter(outputFile))
                     {
-                        var JsonSerializer = new Newtonsoft.Json.JsonSerializer();
+                        var serializer = new Newtonsoft.Json.JsonSerializer();
                         var settings = new AudioSettings() { Version = InfiniteCaveGame.Version, PlayingSounds = audioManager.playingSounds, PlayingMusic = audioManager.playingMusic, Volume = audioManager.volume };
-                        JsonSerializer.Serialize(sr, settings);
+                        serializer.Serialize(writer, settings);
                     }
                 }
             }

@@ -305,9 +305,9 @@ namespace InfiniteCave
             {
                 var menuEntry = MenuEntries[i];
                 // The highlight only shows while this screen is the active one.
-                bool flag = (IsActive && i == selectedEntry);
+                bool isSelected = IsActive && i == selectedEntry;
 
-                menuEntry.Draw(this, flag, gameTime);
+                menuEntry.Draw(this, isSelected, gameTime);
             }
 
             MenuEntry selectedMenuEntry = SelectedMenuEntry;
@@ -336,10 +336,10 @@ namespace InfiniteCave
             spriteBatch.DrawString(Fonts.ButtonNamesFont, "Select", textPosition, Color.White);
 
             spriteBatch.Draw(phoneButton, backPosition, Color.White);
-            Vector2 textPosition2 = Fonts.GetCenterPositionInButton(
+            Vector2 backTextPosition = Fonts.GetCenterPositionInButton(
                             Fonts.ButtonNamesFont, "Back", backPosition, phoneButton.Bounds
                         );
-            spriteBatch.DrawString(Fonts.ButtonNamesFont, "Back", textPosition2, Color.White);
+            spriteBatch.DrawString(Fonts.ButtonNamesFont, "Back", backTextPosition, Color.White);
 
             spriteBatch.End();
         }

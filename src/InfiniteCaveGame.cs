@@ -255,12 +255,12 @@ namespace InfiniteCave {
     private static void SetLeaderboardName(string newName) {
       if (!string.IsNullOrEmpty(newName)) {
         // Trim name down to a max length
-        string oldName = newName.Substring(0, Math.Min(newName.Length, 16));
+        string trimmedName = newName.Substring(0, Math.Min(newName.Length, 16));
         // Make sure only valid characters are used
-        oldName = new string(oldName.Where(c => Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c) || c == '-').ToArray());
-        if (!string.IsNullOrEmpty(oldName)) {
+        trimmedName = new string(trimmedName.Where(c => Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c) || c == '-').ToArray());
+        if (!string.IsNullOrEmpty(trimmedName)) {
             
-          InfiniteCaveGame.LeaderboardName = oldName;
+          InfiniteCaveGame.LeaderboardName = trimmedName;
           InfiniteCaveGame.SaveSettings();
           InfiniteCave.Session.SubmitLeaderboardPost(LeaderboardService.GameState.SET_NAME);
         }
@@ -383,9 +383,8 @@ namespace InfiniteCave {
       }
     }
 
-    public static void SetAdSize(int adSize, int apperantWindowSize) {
-      var height = instance.graphics.GraphicsDevice.Viewport.Height;
-      AdSize = instance.graphics.GraphicsDevice.Viewport.Height * adSize / apperantWindowSize;
+    public static void SetAdSize(int adSize, int apparentWindowSize) {
+      AdSize = instance.graphics.GraphicsDevice.Viewport.Height * adSize / apparentWindowSize;
     }
 
     public static void StartMultiplayerCombat() {
@@ -446,7 +445,7 @@ namespace InfiniteCave {
       CombatEngine.StartMultiplayerCombat(players, enemies, 0, match.Seed, new List<ReplayArtificialIntelligence.TurnChoice>(), match.FirstPlayer);
     }
 
-    Monster GenerateNormalMonster(int level, CharacterClass characterClass, GearSpace[] equimentTypes, int seed, double[] skillWeights = null, Dictionary<string, int> skillChoiceWeights = null, Dictionary<string, int> statChoiceWeights = null, int gearLevel = 0, int gearPower = 0, Dictionary<string, int> gearPickWeights = null, int gearChoices = 0) {
+    Monster GenerateNormalMonster(int level, CharacterClass characterClass, GearSpace[] equipmentTypes, int seed, double[] skillWeights = null, Dictionary<string, int> skillChoiceWeights = null, Dictionary<string, int> statChoiceWeights = null, int gearLevel = 0, int gearPower = 0, Dictionary<string, int> gearPickWeights = null, int gearChoices = 0) {
       Random rand = new Random(seed);
 
       Monster monster = new Monster();
@@ -516,14 +515,14 @@ namespace InfiniteCave {
         monster.AddSkill(LevelGenerator.GenerateNewSkill(monster.CharacterClass.SkillSets[monster.LevelingOrder[i]], levelRand.Next(), monster, i));
       }
 
-      for (int i = 0; i < equimentTypes.Length; ++i) {
+      for (int i = 0; i < equipmentTypes.Length; ++i) {
         if (gearPickWeights != null) {
           Equipment best = null;
           int bestValue = int.MinValue;
           for (int j = 0; j < gearChoices; ++j) {
             List<Benefit> starterBenefits = new List<Benefit>();
             List<int> starterBenefitValues = new List<int>();
-            Equipment newGear = (Equipment)GearGenerator.GenerateGear(equimentTypes[i], gearLevel, rand.Next(), gearPower, starterBenefits, starterBenefitValues);
+            Equipment newGear = (Equipment)GearGenerator.GenerateGear(equipmentTypes[i], gearLevel, rand.Next(), gearPower, starterBenefits, starterBenefitValues);
             int weight = 0;
             for (int k = 0; k < starterBenefits.Count; ++k) {
               weight += gearPickWeights[starterBenefits[k].Name] * starterBenefitValues[k];
@@ -535,7 +534,7 @@ namespace InfiniteCave {
           }
           monster.Equip(best);
         } else {
-          monster.Equip((Equipment)GearGenerator.GenerateGear(equimentTypes[i], gearLevel, rand.Next(), gearPower));
+          monster.Equip((Equipment)GearGenerator.GenerateGear(equipmentTypes[i], gearLevel, rand.Next(), gearPower));
         }
       }
       return monster;

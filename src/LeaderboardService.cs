@@ -49,7 +49,7 @@ namespace InfiniteCave
                 callback(true);
                 return;
             }
-            if ((!LeaderboardService.instance.endpointRequestError || (DateTime.Now - LeaderboardService.instance.errorTime).TotalMinutes > 15.0) | forceCheck)
+            if ((!LeaderboardService.instance.endpointRequestError || (DateTime.Now - LeaderboardService.instance.errorTime).TotalMinutes > errorInterval) | forceCheck)
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(LeaderboardService.instance.leaderboardEndpoints);
                 httpWebRequest.Method = "GET";
@@ -143,7 +143,7 @@ namespace InfiniteCave
                 LeaderboardService.instance.submitOnLeaderboardEnabled = true;
                 return;
             }
-            if (!LeaderboardService.instance.submitOnLeaderboardEnabled && post.GameState == 5)
+            if (!LeaderboardService.instance.submitOnLeaderboardEnabled && post.GameState == (int)GameState.LEADERBOARD_ENABLED)
             {
                 return;
             }
@@ -162,26 +162,26 @@ namespace InfiniteCave
                              {
                                  using (Stream requestStream = httpWebRequest.EndGetRequestStream(getRequestStreamResult))
                                  {
-                                     DataContractJsonSerializer dataContractJsonSerializer1 = new DataContractJsonSerializer(typeof(LeaderboardService.LeaderboardPost));
+                                     DataContractJsonSerializer postSerializer = new DataContractJsonSerializer(typeof(LeaderboardService.LeaderboardPost));
                                      string rawKey = "LEADERBOARD_HASH_KEY_PLACEHOLDER";
                                      byte[] rawKeyBytes = Encoding.UTF8.GetBytes(rawKey);
                                      byte[] postBytes;
                                      using (MemoryStream memStream = new MemoryStream())
                                      {
-                                         dataContractJsonSerializer1.WriteObject(memStream, post);
+                                         postSerializer.WriteObject(memStream, post);
                                          postBytes = memStream.ToArray();
                                      }
                                      byte[] postKeyBytes = new byte[postBytes.Length + rawKeyBytes.Length];
                                      System.Buffer.BlockCopy(postBytes, 0, postKeyBytes, 0, postBytes.Length);
                                      System.Buffer.BlockCopy(rawKeyBytes, 0, postKeyBytes, postBytes.Length, rawKeyBytes.Length);
                                      byte[] hashBytes = new SHA256Managed().ComputeHash(postKeyBytes);
-                                     DataContractJsonSerializer dataContractJsonSerializer2 = new DataContractJsonSerializer(typeof(LeaderboardService.HashedLeaderboardPost));
+                                     DataContractJsonSerializer hashedPostSerializer = new DataContractJsonSerializer(typeof(LeaderboardService.HashedLeaderboardPost));
                                      LeaderboardService.HashedLeaderboardPost hashedLeaderboardPost = new LeaderboardService.HashedLeaderboardPost()
                                      {
                                          Post = post,
                                          Hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLower()
                                      };
-                                     dataContractJsonSerializer2.WriteObject(requestStream, hashedLeaderboardPost);
+                                     hashedPostSerializer.WriteObject(requestStream, hashedLeaderboardPost);
                                  }
                                  LeaderboardService.instance.updateLeaderboard = true;
                                  httpWebRequest.BeginGetResponse(new AsyncCallback((result) =>
@@ -262,7 +262,7 @@ namespace InfiniteCave
                 }
                 if ((isGlobal ? LeaderboardService.instance.globalCache : LeaderboardService.instance.localCache) != null)
                 {
-                    if ((DateTime.Now - (isGlobal ? LeaderboardService.instance.globalLoadTime : LeaderboardService.instance.localLoadTime)).TotalMinutes < 15)
+                    if ((DateTime.Now - (isGlobal ? LeaderboardService.instance.globalLoadTime : LeaderboardService.instance.localLoadTime)).TotalMinutes < leaderboardLoadInterval)
                     {
                         callback(null, (isGlobal ? LeaderboardService.instance.globalCache : LeaderboardService.instance.localCache));
                         return;
@@ -333,7 +333,7 @@ namespace InfiniteCave
             }); 
         }
 
-        public static void SubmitReport(LeaderboardService.LeaderboardReport post, string version)
+        public static void SubmitReport(LeaderboardService.LeaderboardReport report, string version)
         {
             if (!InfiniteCaveGame.LeaderboardEnabled)
             {
@@ -353,8 +353,8 @@ namespace InfiniteCave
                         {
                             using (Stream requestStream = httpWebRequest.EndGetRequestStream(getRequestStreamResult))
                             {
-                                DataContractJsonSerializer dataContractJsonSerializer1 = new DataContractJsonSerializer(typeof(LeaderboardService.LeaderboardReport));
-                                dataContractJsonSerializer1.WriteObject(requestStream, post);
+                                DataContractJsonSerializer reportSerializer = new DataContractJsonSerializer(typeof(LeaderboardService.LeaderboardReport));
+                                reportSerializer.WriteObject(requestStream, report);
                             }
                             LeaderboardService.instance.updateLeaderboard = true;
                             httpWebRequest.BeginGetResponse(new AsyncCallback((result) =>

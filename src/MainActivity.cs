@@ -84,8 +84,8 @@ namespace InfiniteCave
     {
         private static InfiniteCaveActivity _instance;
         private TextView tv;
-        private LinearLayout ll;
-        private FrameLayout fl;
+        private LinearLayout bannerLayout;
+        private FrameLayout frameLayout;
         private AdView bannerAd;
         private GooglePlayHelper googlePlayHelper;
         private const string bannerID = "ca-app-pub-0000000000000000/0000000000";
@@ -119,24 +119,24 @@ namespace InfiniteCave
             // layered over it.
             InfiniteCaveGame game = new InfiniteCaveGame();
 
-            fl = new FrameLayout(this);
+            frameLayout = new FrameLayout(this);
 
-            fl.AddView((View)(game.Services.GetService(typeof(View))));
-            SetContentView(fl);
+            frameLayout.AddView((View)(game.Services.GetService(typeof(View))));
+            SetContentView(frameLayout);
             // Every static member here reads _instance, so none of them may run before this
             // assignment. game.Run() comes last, once everything below is set up.
             _instance = this;
 
-            View gameView = _instance.Window.DecorView;
+            View decorView = _instance.Window.DecorView;
             tv = new EditText(_instance) { ImeOptions = Android.Views.InputMethods.ImeAction.Search };
 
-            View mView = (View)(game.Services.GetService(typeof(View)));
+            View gameView = (View)(game.Services.GetService(typeof(View)));
             // Hides the status and navigation bars on the game view. The listener below restores
             // these flags after the system changes them.
-            mView.SystemUiVisibility = (StatusBarVisibility)((int)SystemUiFlags.Fullscreen |
-                                                             (int)SystemUiFlags.HideNavigation |
-                                                             (int)SystemUiFlags.ImmersiveSticky);
-            mView.SetOnSystemUiVisibilityChangeListener(new UiVisibilityChangeListener(mView));
+            gameView.SystemUiVisibility = (StatusBarVisibility)(SystemUiFlags.Fullscreen |
+                                                                SystemUiFlags.HideNavigation |
+                                                                SystemUiFlags.ImmersiveSticky);
+            gameView.SetOnSystemUiVisibilityChangeListener(new UiVisibilityChangeListener(gameView));
 
             MobileAds.Initialize(this, "ADMOB_APP_ID");
 
@@ -160,20 +160,20 @@ namespace InfiniteCave
         {
             // Only one banner exists at a time. A second call while it is shown does nothing, so
             // the hide call inside is a no-op on this path.
-            if (ll == null)
+            if (bannerLayout == null)
             {
                 _HideBannerAd();
 
-                ll = new LinearLayout(this);
-                ll.Orientation = Orientation.Horizontal;
-                ll.SetGravity(GravityFlags.Top | GravityFlags.CenterHorizontal);
+                bannerLayout = new LinearLayout(this);
+                bannerLayout.Orientation = Orientation.Horizontal;
+                bannerLayout.SetGravity(GravityFlags.Top | GravityFlags.CenterHorizontal);
 
                 bannerAd = new AdView(this);
                 bannerAd.AdSize = AdSize.SmartBanner;
                 bannerAd.AdUnitId = bannerID;
-                ll.AddView(bannerAd);
+                bannerLayout.AddView(bannerAd);
 
-                fl.AddView(ll);
+                frameLayout.AddView(bannerLayout);
 
                 bannerAd.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
@@ -186,7 +186,7 @@ namespace InfiniteCave
 
         private void _HideBannerAd()
         {
-            if (ll != null)
+            if (bannerLayout != null)
             {
                 // Zero tells the game that no banner height needs room. OnAdLoaded sets it to the
                 // banner's pixel height once an ad arrives.
@@ -194,14 +194,14 @@ namespace InfiniteCave
 
                 // The container is detached from the frame before the banner is detached and both
                 // are disposed, so no disposed view stays in the layout.
-                fl.RemoveView(ll);
-                ll.RemoveView(bannerAd);
+                frameLayout.RemoveView(bannerLayout);
+                bannerLayout.RemoveView(bannerAd);
 
                 bannerAd.Dispose();
                 bannerAd = null;
 
-                ll.Dispose();
-                ll = null;
+                bannerLayout.Dispose();
+                bannerLayout = null;
             }
         }
 
@@ -338,9 +338,9 @@ namespace InfiniteCave
             if (targetView.SystemUiVisibility != (StatusBarVisibility)(SystemUiFlags.Immersive | SystemUiFlags.Fullscreen | SystemUiFlags.HideNavigation))
             {
                 targetView.SystemUiVisibility =
-                    (StatusBarVisibility)((int)SystemUiFlags.Fullscreen |
-                                            (int)SystemUiFlags.HideNavigation |
-                                            (int)SystemUiFlags.ImmersiveSticky);
+                    (StatusBarVisibility)(SystemUiFlags.Fullscreen |
+                                          SystemUiFlags.HideNavigation |
+                                          SystemUiFlags.ImmersiveSticky);
             }
         }
     }

@@ -15,7 +15,7 @@ namespace InfiniteCave
     /// </summary>
     public class MultiplayerConnection
     {
-        // The match server: the MATCH_SERVER setting, else this machine (never the address the code named).
+        // The match server: the MATCH_SERVER setting, else this machine.
         private static string serverIp = Environment.GetEnvironmentVariable("MATCH_SERVER") ?? "127.0.0.1";
         private static int MAX_BUFFER_SIZE = 4096;
 
@@ -109,7 +109,6 @@ namespace InfiniteCave
             // After connect is finished, sends the party.
             EventHandler<SocketAsyncEventArgs> connected = ((s, e) =>
             {
-                var status = e.SocketError.ToString();
                 if (e.SocketError == SocketError.Success)
                 {
                     SendParty();
@@ -145,19 +144,18 @@ namespace InfiniteCave
                 Character[] party = new Character[4];
                 for (int j = 0; j < 4; j++)
                 {
-                    Player p = Session.Party.Players[j];
+                    Player player = Session.Party.Players[j];
 
-                    string[] equipment = new string[p.EquippedEquipment.Count];
+                    string[] equipment = new string[player.EquippedEquipment.Count];
                     for (int i = 0; i < equipment.Length; i++)
                     {
-                        Gear g = p.EquippedEquipment[i];
-                        equipment[i] = g.AssetName;
+                        equipment[i] = player.EquippedEquipment[i].AssetName;
                     }
 
                     party[j] = new Character()
                     {
-                        Seed = p.SkillSeed,
-                        LevelingOrder = p.LevelingOrder.Levels.ToArray(),
+                        Seed = player.SkillSeed,
+                        LevelingOrder = player.LevelingOrder.Levels.ToArray(),
                         EquipmentList = equipment
                     };
                 }
@@ -171,8 +169,8 @@ namespace InfiniteCave
                 };
 
                 MemoryStream memStream = new MemoryStream();
-                DataContractJsonSerializer mySTweet = new DataContractJsonSerializer(typeof(Message));
-                mySTweet.WriteObject(memStream, msg);
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(Message));
+                serializer.WriteObject(memStream, msg);
                 // GetBuffer returns the stream's whole internal array, which can be longer than
                 // the JSON. The length passed to SetBuffer limits the send to the bytes actually
                 // written.
@@ -208,7 +206,7 @@ namespace InfiniteCave
                 });
 
                 MemoryStream memStream = new MemoryStream();
-                DataContractJsonSerializer mySTweet = new DataContractJsonSerializer(typeof(Message));
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(Message));
 
                 TurnChoice choice = new TurnChoice();
                 choice.SkillChoice = skill;
@@ -220,7 +218,7 @@ namespace InfiniteCave
                     MessageType = MultiplayerConnection.MessageType.TURN,
                     TurnChoice = choice
                 };
-                mySTweet.WriteObject(memStream, message);
+                serializer.WriteObject(memStream, message);
                 byte[] msgArray = memStream.GetBuffer();
                 completeArgs.SetBuffer(msgArray, 0, (int)memStream.Length);
                 _socket.SendAsync(completeArgs);
@@ -249,16 +247,16 @@ namespace InfiniteCave
                     }
                     string responseString = new string(responseChars);
 
-                    MemoryStream stream1 = new MemoryStream();
-                    DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(Message));
+                    MemoryStream messageStream = new MemoryStream();
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(Message));
                     // Copies only the bytes received this time, so leftover data from an earlier,
                     // longer message in the reused buffer is not parsed.
-                    stream1.Write(e.Buffer, e.Offset, e.BytesTransferred);
-                    stream1.Position = 0;
+                    messageStream.Write(e.Buffer, e.Offset, e.BytesTransferred);
+                    messageStream.Position = 0;
                     Message incomingMessage = null;
                     try
                     {
-                        incomingMessage = (Message)ser.ReadObject(stream1);
+                        incomingMessage = (Message)serializer.ReadObject(messageStream);
                     }
                     catch (SerializationException)
                     {

@@ -310,7 +310,7 @@ namespace InfiniteCave
         private void DrawMainMenu()
         {
             SpriteBatch batch = ScreenManager.SpriteBatch;
-            Vector2 itemPostion = Vector2.Zero;
+            Vector2 arrowPosition = Vector2.Zero;
             Vector2 highlightPosition = Vector2.Zero;
             Vector2 position = textPosition;
             
@@ -325,13 +325,13 @@ namespace InfiniteCave
                 {
                     // Offsets are subtracted from the row's text position. The first row at (354,
                     // 133) puts the arrow at (287, 117) and the highlight at (87, 120).
-                    itemPostion.X = position.X - selectionArrowOffset.X;
-                    itemPostion.Y = position.Y - selectionArrowOffset.Y;
+                    arrowPosition.X = position.X - selectionArrowOffset.X;
+                    arrowPosition.Y = position.Y - selectionArrowOffset.Y;
                     highlightPosition.X = position.X - highlightItemOffset.X;
                     highlightPosition.Y = position.Y - highlightItemOffset.Y;
                     // The highlight and arrow come before the text so the text draws over them.
                     batch.Draw(highlightItem, highlightPosition, Color.White);
-                    batch.Draw(selectionArrow, itemPostion, Color.White);
+                    batch.Draw(selectionArrow, arrowPosition, Color.White);
                     batch.DrawString(Fonts.GearInfoFont, titles[i], position, Fonts.HighlightColor);
                 }
                 else {

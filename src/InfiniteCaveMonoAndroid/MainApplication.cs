@@ -15,8 +15,8 @@ namespace InfiniteCaveMonoAndroid
         /// Constructor the Android runtime needs to create the managed wrapper for an existing Java
         /// object; it must stay even though it does nothing.
         /// </summary>
-        public MainApplication(IntPtr handle, JniHandleOwnership transer)
-          :base(handle, transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer)
+          :base(handle, transfer)
         {
         }
 

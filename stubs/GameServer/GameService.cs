@@ -1,5 +1,5 @@
 // Part of the stand-in for the game's servers: the addresses of game-service.example that the game
-// calls (src/LeaderboardService.cs and src/Littlewatson.cs): the leaderboard's endpoints, posts,
+// calls (src/LeaderboardService.cs and src/LittleWatson.cs): the leaderboard's endpoints, posts,
 // lists and player reports, and the error reports of crashed games. Each request is logged on
 // standard output.
 using System;
