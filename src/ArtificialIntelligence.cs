@@ -351,9 +351,9 @@ namespace InfiniteCave
             if (skills.Count == 0)
             {
                 Skill useSkill = Skill.BaseSkills[4];
-                CombatSkill combatSkill1 = new CombatSkill(useSkill);
-                combatSkill1.User = Combatant;
-                return combatSkill1;
+                CombatSkill defaultCombatSkill = new CombatSkill(useSkill);
+                defaultCombatSkill.User = Combatant;
+                return defaultCombatSkill;
             }
             //Parsing the tree
             Skill movingSkill = null;
@@ -366,8 +366,7 @@ namespace InfiniteCave
                 //Checking percentage decision
                 if (movingNode.decider is BoolDecider)
                 {
-                    bool success = (movingNode.decider as BoolDecider).Decide(Combatant);
-                    if (success)
+                    if ((movingNode.decider as BoolDecider).Decide(Combatant))
                     {
                         if (movingNode.successSkill != null)
                         {

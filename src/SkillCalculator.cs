@@ -198,8 +198,7 @@ namespace InfiniteCave
                                     string[] targets = line_values["Target"].Split(',');
                                     for (int i = 0; i < targets.Length; i++)
                                     {
-                                        var target = targets[i];
-                                        Combatant statusTarget = statCalculator.GetTarget(target);
+                                        Combatant statusTarget = statCalculator.GetTarget(targets[i]);
                                         // "This" compares against the skill effect of the current
                                         // skill at the given Number. Any other value compares the
                                         // effect name. In both cases the effect must sit on one of
@@ -1016,8 +1015,7 @@ namespace InfiniteCave
                             {
                                 foreach (string targetString in line_values["Targets"].Split(','))
                                 {
-                                    var target_list = new List<Combatant> { statCalculator.GetTarget(targetString) };
-                                    battleEffect.Targets.Add(target_list);
+                                    battleEffect.Targets.Add(new List<Combatant> { statCalculator.GetTarget(targetString) });
                                 }
                             }
                             battleEffect.SourceSkill = currentSkill.BaseSkill;
@@ -1580,8 +1578,8 @@ namespace InfiniteCave
                 }
                 else
                 {
-                    var temp = m.Value.Trim();
-                    finalResponse += temp.Substring(1, temp.Length - 2);
+                    var quoted = m.Value.Trim();
+                    finalResponse += quoted.Substring(1, quoted.Length - 2);
                 }
             }
             return finalResponse;
@@ -1785,9 +1783,9 @@ namespace InfiniteCave
                         // slot assigned to local number n.
                         string findString = "-Prelink-" + j + "-";
                         string replaceString = "-Link-" + returnToSelf[j] + "-";
-                        for (int i2 = 0; i2 < modifier.Response.Count; i2++)
+                        for (int i = 0; i < modifier.Response.Count; i++)
                         {
-                            currentSkill.CurrentScript[line + i2] = currentSkill.CurrentScript[line + i2].Replace(findString, replaceString);
+                            currentSkill.CurrentScript[line + i] = currentSkill.CurrentScript[line + i].Replace(findString, replaceString);
                         }
                     }
                 }
@@ -1864,13 +1862,13 @@ namespace InfiniteCave
             List<BattleEffect> mainEffects = new List<BattleEffect>();
             if (line.ContainsKey("Target")) // If Target exists in Battle Effect
             {
-                SkillEffect targettedEffect = null;
+                SkillEffect targetedEffect = null;
 
                 if (line.ContainsKey("Location") && line["Location"] == "Skill")
                 {
                     if (line["Name"] == "This")
                     {
-                        targettedEffect = currentSkill.BaseSkill.SkillEffects[int.Parse(line["Number"])];
+                        targetedEffect = currentSkill.BaseSkill.SkillEffects[int.Parse(line["Number"])];
                     }
                     else
                     {
@@ -1882,7 +1880,7 @@ namespace InfiniteCave
                                 expandedSkill = s;
                             }
                         }
-                        targettedEffect = expandedSkill.SkillEffects[int.Parse(line["Number"])];
+                        targetedEffect = expandedSkill.SkillEffects[int.Parse(line["Number"])];
                     }
                 }
                 else if (line.ContainsKey("Name"))
@@ -1892,7 +1890,7 @@ namespace InfiniteCave
                         if (line["Name"] == skill.Name)
                         {
                             // A normal status effect is matched by its first skill effect.
-                            targettedEffect = skill.SkillEffects[0];
+                            targetedEffect = skill.SkillEffects[0];
                         }
                     }
                 }
@@ -1916,8 +1914,8 @@ namespace InfiniteCave
                     var target = statCalculator.GetTarget(line["Target"]);
                     battleEffectSort.Add(battleEffect => battleEffect.MainTarget == target);
                 }
-                if (targettedEffect != null)
-                    battleEffectSort.Add(battleEffect => battleEffect.BaseEffect == targettedEffect);
+                if (targetedEffect != null)
+                    battleEffectSort.Add(battleEffect => battleEffect.BaseEffect == targetedEffect);
                 if (line.ContainsKey("User"))
                     battleEffectSort.Add(battleEffect => battleEffect.Source == statCalculator.GetTarget(line["User"]));
                 if (line.ContainsKey("Tags"))

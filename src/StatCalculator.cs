@@ -204,10 +204,10 @@ namespace InfiniteCave
 						// not.
 						string[] split = varName.Split('|');
 						string numOrTag = split[0];
-						Combatant s = null;
+						Combatant source = null;
 						if (split.Length > 2)
 						{
-							s = GetTarget(split[2]);
+							source = GetTarget(split[2]);
 						}
 						if (int.TryParse(numOrTag, out var result))
 						{
@@ -216,13 +216,13 @@ namespace InfiniteCave
 						else if (numOrTag.StartsWith("tag^"))
 						{
 							string tag = numOrTag.Substring("tag^".Length);
-							foreach (BattleEffect bE2 in allSkillEffects)
+							foreach (BattleEffect candidate in allSkillEffects)
 							{
-								if (bE2.MainTarget == target && SkillCalculator.MatchTags(tag, bE2.Tags))
+								if (candidate.MainTarget == target && SkillCalculator.MatchTags(tag, candidate.Tags))
 								{
-									if (s == null || bE2.Source == s)
+									if (source == null || candidate.Source == source)
 									{
-										bE = bE2;
+										bE = candidate;
 										break;
 									}
 								}
@@ -234,13 +234,13 @@ namespace InfiniteCave
 						}
 						else
 						{
-							foreach (BattleEffect bE3 in allSkillEffects)
+							foreach (BattleEffect candidate in allSkillEffects)
 							{
-								if (bE3.MainTarget == target && bE3.Name.Replace(" ", "") == numOrTag)
+								if (candidate.MainTarget == target && candidate.Name.Replace(" ", "") == numOrTag)
 								{
-									if (s == null || bE3.Source == s)
+									if (source == null || candidate.Source == source)
 									{
-										bE = bE3;
+										bE = candidate;
 										break;
 									}
 								}
@@ -281,14 +281,14 @@ namespace InfiniteCave
 			{
 				allSkillEffects = new List<BattleEffect>();
 				allSkillEffects.Add(BattleEffect.BaseCombatEffect);
-				foreach (Combatant i in AllCalculatedStats.Keys)
+				foreach (Combatant combatant in AllCalculatedStats.Keys)
 				{
-					if (i.Character.CurrentStatus != null && i.Character.CurrentStatus["CHP"] == 0)
+					if (combatant.Character.CurrentStatus != null && combatant.Character.CurrentStatus["CHP"] == 0)
 					{
-						i.IsDeadOrDying = true;
+						combatant.IsDeadOrDying = true;
 					}
 
-					foreach (Equipment e in i.Character.EquippedEquipment)
+					foreach (Equipment e in combatant.Character.EquippedEquipment)
 					{
 						if (e.ItemSkill.MainPassive != -1)
 						{
@@ -296,7 +296,7 @@ namespace InfiniteCave
 							{
 								BaseEffect = e.ItemSkill.GetMainPassive(),
 								Duration = -1,
-								MainTarget = i,
+								MainTarget = combatant,
 								Name = e.Name,
 								Tags = e.ItemSkill.GetMainPassive().Tags,
 								SourceSkill = e.ItemSkill
@@ -304,7 +304,7 @@ namespace InfiniteCave
 							allSkillEffects.Add(equipBattleEffect);
 						}
 					}
-					foreach (Skill k in i.Character.Skills)
+					foreach (Skill k in combatant.Character.Skills)
 					{
 						if (k.MainPassive != -1)
 						{
@@ -313,8 +313,8 @@ namespace InfiniteCave
 								BaseEffect = k.GetMainPassive(),
 								Duration = -1,
 								LookupValues = new Dictionary<string, double>(),
-								MainTarget = i,
-								Source = i,
+								MainTarget = combatant,
+								Source = combatant,
 								SourceSkill = k,
 								Name = k.GetMainPassive().Name,
 								Tags = k.GetMainPassive().Tags,
@@ -324,21 +324,21 @@ namespace InfiniteCave
 						}
 					}
 
-					if (i.Character.IsDeadOrDying)
+					if (combatant.Character.IsDeadOrDying)
 					{
-						BattleEffect e2 = new BattleEffect
+						BattleEffect deathEffect = new BattleEffect
 						{
 							BaseEffect = SkillEffect.NormalStatusEffects["Death"].GetMainPassive(),
 							Duration = -1,
 							LookupValues = new Dictionary<string, double>(),
-							MainTarget = i,
-							Source = i,
+							MainTarget = combatant,
+							Source = combatant,
 							SourceSkill = null,
 							Name = SkillEffect.NormalStatusEffects["Death"].GetMainPassive().Name,
 							Tags = SkillEffect.NormalStatusEffects["Death"].GetMainPassive().Tags,
 							Targets = new List<List<Combatant>>()
 						};
-						allSkillEffects.Add(e2);
+						allSkillEffects.Add(deathEffect);
 					}
 				}
 			}
@@ -361,9 +361,9 @@ namespace InfiniteCave
 			}
 
 			List<int> priorityList = new List<int>();
-			foreach (BattleEffect AllSkillEffect in AllSkillEffects)
+			foreach (BattleEffect battleEffect in AllSkillEffects)
 			{
-				foreach (StatEffect statEffect in AllSkillEffect.BaseEffect.StatEffects)
+				foreach (StatEffect statEffect in battleEffect.BaseEffect.StatEffects)
 				{
 					priorityList.Add(statEffect.Priority);
 				}
@@ -408,15 +408,15 @@ namespace InfiniteCave
 					foreach (BattleEffect bE in AllSkillEffects)
 					{
 						currentBattleEffect = bE;
-						foreach (StatEffect statEffect2 in bE.BaseEffect.StatEffects)
+						foreach (StatEffect statEffect in bE.BaseEffect.StatEffects)
 						{
 							// Target selection is worked out from the effect holder's point of
-							// view. Line 387 then switches to the affected combatant, so bare
+							// view. The loop below then switches to the affected combatant, so bare
 							// lookups in the expression read the receiver's stats.
 							currentCombatant = bE.MainTarget;
-							if (statEffect2.Priority == thisPriority && bE.GetTargets(statEffect2.Targets, inCombat).Contains(c))
+							if (statEffect.Priority == thisPriority && bE.GetTargets(statEffect.Targets, inCombat).Contains(c))
 							{
-								foreach (string statEffect in statEffect2.Effects)
+								foreach (string effect in statEffect.Effects)
 								{
 									currentCombatant = c;
 									// The first eight characters of each effect string are a
@@ -424,27 +424,27 @@ namespace InfiniteCave
 									// three-letter stat or damage code, a bracket, a space, an
 									// operator at index 6, and one more character. The expression
 									// starts at index 8.
-									int change = (int)Calculator.EvaluateExpression(statEffect.Substring(8), this);
-									if (statEffect[0] == '[')
+									int change = (int)Calculator.EvaluateExpression(effect.Substring(8), this);
+									if (effect[0] == '[')
 									{
-										if (statEffect[6] == '%')
+										if (effect[6] == '%')
 										{
 											// A '%' effect scales by the stats as they stood
 											// before this priority pass, not by the copy being
 											// built. Two +10% effects on ATK 200 at the same
 											// priority therefore add 20 each, 240 in total, not
 											// 242.
-											change = cs.CurrentStats[StatNames.GetStatIndex(statEffect.Substring(1, 3))] * change / 100;
+											change = cs.CurrentStats[StatNames.GetStatIndex(effect.Substring(1, 3))] * change / 100;
 										}
-										newStats[j][StatNames.GetStatIndex(statEffect.Substring(1, 3))] += change;
+										newStats[j][StatNames.GetStatIndex(effect.Substring(1, 3))] += change;
 									}
-									else if (statEffect[0] == '{')
+									else if (effect[0] == '{')
 									{
-										if (statEffect[6] == '%')
+										if (effect[6] == '%')
 										{
-											change = cs.Resistances[DamageType.GetDamageTypeIndex(statEffect.Substring(1, 3))] * change / 100;
+											change = cs.Resistances[DamageType.GetDamageTypeIndex(effect.Substring(1, 3))] * change / 100;
 										}
-										newResistances[j][DamageType.GetDamageTypeIndex(statEffect.Substring(1, 3))] += change;
+										newResistances[j][DamageType.GetDamageTypeIndex(effect.Substring(1, 3))] += change;
 									}
 								}
 							}
@@ -453,42 +453,42 @@ namespace InfiniteCave
 					j++;
 				}
 				j = 0;
-				foreach (CalculatedStats cs2 in AllCalculatedStats.Values)
+				foreach (CalculatedStats calculatedStats in AllCalculatedStats.Values)
 				{
-					cs2.CurrentStats = newStats[j];
-					cs2.Resistances = newResistances[j];
+					calculatedStats.CurrentStats = newStats[j];
+					calculatedStats.Resistances = newResistances[j];
 					j++;
 				}
 			}
-			foreach (Combatant c2 in AllCalculatedStats.Keys)
+			foreach (Combatant c in AllCalculatedStats.Keys)
 			{
 				if (inCombat)
 				{
-					if (c2.CurrentStatus == null || c2.CurrentStatus.Current == null)
+					if (c.CurrentStatus == null || c.CurrentStatus.Current == null)
 					{
-						c2.CurrentStatus = new CurrentStatus(AllCalculatedStats[c2].CurrentStats);
+						c.CurrentStatus = new CurrentStatus(AllCalculatedStats[c].CurrentStats);
 					}
 					else
 					{
-						c2.CurrentStatus.UpdateStats(AllCalculatedStats[c2].CurrentStats);
+						c.CurrentStatus.UpdateStats(AllCalculatedStats[c].CurrentStats);
 					}
 				}
-				else if (c2.Character.CurrentStatus == null || c2.Character.CurrentStatus.Current == null)
+				else if (c.Character.CurrentStatus == null || c.Character.CurrentStatus.Current == null)
 				{
-					c2.Character.CurrentStatus = new CurrentStatus(AllCalculatedStats[c2].CurrentStats);
+					c.Character.CurrentStatus = new CurrentStatus(AllCalculatedStats[c].CurrentStats);
 				}
 				else
 				{
-					c2.Character.CurrentStatus.UpdateStats(AllCalculatedStats[c2].CurrentStats);
+					c.Character.CurrentStatus.UpdateStats(AllCalculatedStats[c].CurrentStats);
 				}
 			}
-			foreach (CalculatedStats value in AllCalculatedStats.Values)
+			foreach (CalculatedStats calculatedStats in AllCalculatedStats.Values)
 			{
-				for (int m = 0; m < value.CurrentStats.Length; m++)
+				for (int m = 0; m < calculatedStats.CurrentStats.Length; m++)
 				{
 					// Negative stats are floored to zero only after CurrentStatus has been
 					// updated, so the statuses may still hold the negative values.
-					value.CurrentStats[m] = ((value.CurrentStats[m] >= 0) ? value.CurrentStats[m] : 0);
+					calculatedStats.CurrentStats[m] = ((calculatedStats.CurrentStats[m] >= 0) ? calculatedStats.CurrentStats[m] : 0);
 				}
 			}
 		}

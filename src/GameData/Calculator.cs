@@ -150,7 +150,7 @@ namespace InfiniteCave.GameData
         private static int MULTIPLY_PRIORITY = 300;
         private static int ADDITION_PRIORITY = 200;
         private static int EQUALITY_PRIORITY = 100;
-        private static int CONJUCTION_PRIORITY = 0;
+        private static int CONJUNCTION_PRIORITY = 0;
 
         /// <summary>
         /// Shared static state, so concurrent evaluations would share r.
@@ -262,15 +262,15 @@ namespace InfiniteCave.GameData
                 double a1 = operands.Pop();
                 // Both operands must be exactly 1. Any other truthy value counts as false.
                 return (a2 == 1 && a2 == a1) ? 1 : 0;
-            }, CONJUCTION_PRIORITY, 1, 1));
+            }, CONJUNCTION_PRIORITY, 1, 1));
             knownOperations.Add("or", new Operation((operands) =>
             {
                 return operands.Pop() + operands.Pop() >= 1 ? 1 : 0;
-            }, CONJUCTION_PRIORITY, 1, 1));
+            }, CONJUNCTION_PRIORITY, 1, 1));
             knownOperations.Add("!", new Operation((operands) =>
             {
                 return operands.Pop() == 1 ? 0 : 1;
-            }, CONJUCTION_PRIORITY, 0, 1));
+            }, CONJUNCTION_PRIORITY, 0, 1));
             // The condition comes before "?" and its two branches after. It returns the first
             // branch when the condition is 1, and the second branch otherwise.
             knownOperations.Add("?", new Operation((operands) =>
@@ -281,7 +281,7 @@ namespace InfiniteCave.GameData
                 double third = operands.Pop();
                 double first = operands.Pop();
                 return first == 1 ? third : second;
-            }, CONJUCTION_PRIORITY, 1, 2));
+            }, CONJUNCTION_PRIORITY, 1, 2));
             return knownOperations;
         }
     }
