@@ -44,7 +44,7 @@ namespace InfiniteCave.Tests
         }
 
         /// <summary>
-        /// JOBS 17: sign in, save a game with its description, list it, load its bytes, delete it.
+        /// Sign in, save a game with its description, list it, load its bytes, delete it.
         /// </summary>
         [Fact]
         public void SaveListLoadAndDeleteRoundTrip()

@@ -56,7 +56,7 @@ namespace InfiniteCave.Tests
         {
             using (Game game = new Game())
             {
-                InputManager.Initialize(new ScreenManager(game) { width = 800, height = 480 });
+                InputManager.Initialize(new ScreenManager(game) { width = InfiniteCaveGame.DISPLAY_WIDTH, height = InfiniteCaveGame.DISPLAY_HEIGHT });
 
                 InputManager.Update(new MouseState(), new KeyboardState(key));
                 Assert.True(InputManager.IsActionTriggered(action));
@@ -71,7 +71,7 @@ namespace InfiniteCave.Tests
         {
             using (Game game = new Game())
             {
-                InputManager.Initialize(new ScreenManager(game) { width = 800, height = 480 });
+                InputManager.Initialize(new ScreenManager(game) { width = InfiniteCaveGame.DISPLAY_WIDTH, height = InfiniteCaveGame.DISPLAY_HEIGHT });
 
                 InputManager.Update(new MouseState(), new KeyboardState(Keys.Escape));
 
