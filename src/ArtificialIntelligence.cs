@@ -297,10 +297,10 @@ namespace InfiniteCave
                     int currentIndex = 0;
                     for(int a=0;a<possibleChoices.Count;a++)
                     {
-                        int stat = CombatEngine.StatCalculator[possibleChoices[a], this.stat];
-                        if ((greaterThan ? stat > currentMax : stat < currentMax))
+                        int statValue = CombatEngine.StatCalculator[possibleChoices[a], this.stat];
+                        if ((greaterThan ? statValue > currentMax : statValue < currentMax))
                         {
-                            currentMax = stat;
+                            currentMax = statValue;
                             currentIndex = a;
                         }
                     }
@@ -402,7 +402,7 @@ namespace InfiniteCave
                 else if (movingNode.decider is CombatantDecider)
                 {
                     CombatantDecider combatantDecider = movingNode.decider as CombatantDecider;
-                    List<Combatant> target;
+                    List<Combatant> targets;
                     // Candidates come from the success skill's first target type when it has one;
                     // otherwise every combatant in the stat calculator is considered.
                     if (movingNode.successSkill != null &&
@@ -412,13 +412,13 @@ namespace InfiniteCave
                             {
                                 User = Combatant
                             }.NextTargetType());
-                        target = CombatEngine.PossibleTargets;
+                        targets = CombatEngine.PossibleTargets;
                     }
                     else
                     {
-                        target = CombatEngine.StatCalculator.Combatants;
+                        targets = CombatEngine.StatCalculator.Combatants;
                     }
-                    Combatant choice = combatantDecider.Decide(Combatant, target, null);
+                    Combatant choice = combatantDecider.Decide(Combatant, targets, null);
                     if (choice == null)
                     {
                         if (movingNode.failedSkill != null)

@@ -44,8 +44,6 @@ namespace InfiniteCave.Tools
                 //the internal strings will either just be one internal
                 //string, OR if the string is assumed to be optional it will have
                 //two internal strings, the first is the true string and the second is a blank string
-                this.internalStrings = new List<List<MatchedStringPhrase>>();
-                this.internalStrings = new List<List<MatchedStringPhrase>>();
                 this.internalStrings.Add(new List<MatchedStringPhrase>());
                 string[] words = s.Split(' ');
                 foreach (string newWord in words)
